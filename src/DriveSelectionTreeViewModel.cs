@@ -388,6 +388,7 @@ namespace DalvoVel
         }
         public void Submit()
         {
+            DoubleClickMethod();
         }
         public ICommand SubmitCommand
         {

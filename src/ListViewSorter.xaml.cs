@@ -1,4 +1,3 @@
-using DalvoVel.Methods;
 using System;
 using System.Collections;
 using System.Collections.Generic;

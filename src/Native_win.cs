@@ -55,6 +55,9 @@ namespace DalvoVel
     /// </summary>
     public delegate void ProgressCallback(IntPtr strNode, IntPtr cb_LPStaticTree);
     public delegate void ProgressCallbackQS(IntPtr strNode);
+    public delegate void GetScanSectorCallback(UInt64 ullScannedCurrentLocation);
+    public delegate void GetScanSectorCallbackQS(UInt64 ullScannedCurrentLocation, UInt64 ullTotalSectors);
+    public delegate void GetSavingBufferCallback(UInt64 sectorno, UInt64 nFilecount, bool nrenameDialog, string nfilename, bool dll_NodeSaved);
 
     /// <summary>
     /// Pairs a category number with its label.

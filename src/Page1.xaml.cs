@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Windows.Markup;
 using System.Collections.ObjectModel;
-using DalvoVel.Methods;
 using System.Data.SQLite;
 using DalvoVel.Properties;
 using System.Windows.Threading;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.IO;
-using static DalvoVel.NativeMethods;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Diagnostics;
-using DalvoVel.Common;
 using Microsoft.Win32;
 using System.IO;
 

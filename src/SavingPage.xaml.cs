@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using DalvoVel.Common;
 using Microsoft.Win32;
 
 namespace DalvoVel

@@ -964,6 +964,32 @@ namespace DalvoVel
         }
 
         /// <summary>
+        /// Scales the image to fit width x height, keeping its proportions, and returns it as PNG
+        /// bytes. Returns null for data that does not decode; ByteToImage then gives null and
+        /// callers show the file icon.
+        /// </summary>
+        public static byte[] MakeThumbnail(byte[] data, int width, int height)
+        {
+            try
+            {
+                BitmapFrame frame = BitmapFrame.Create(new MemoryStream(data), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                double scale = Math.Min((double)width / frame.PixelWidth, (double)height / frame.PixelHeight);
+                PngBitmapEncoder encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(new TransformedBitmap(frame, new ScaleTransform(scale, scale))));
+                using (MemoryStream thumbnail = new MemoryStream())
+                {
+                    encoder.Save(thumbnail);
+                    return thumbnail.ToArray();
+                }
+            }
+            catch (Exception e)
+            {
+                Global.LogFile(e.Message, ExceptionHelper.LineNumber(e), "MakeThumbnail");
+                return null;
+            }
+        }
+
+        /// <summary>
         /// The stream is not disposed, because the image keeps reading it when loaded with the
         /// default cache option.
         /// </summary>

@@ -108,7 +108,7 @@ namespace DalvoVel
                         if (this._SearchNodes.IsSelected && Global.PreviewLaunched)
                         {
                             Global.DS_PreviewLaunched = false;
-                            Global.QS_PreviewLaunched = true;
+                            Global.QS_PreviewLaunched = false;
 
                             Global.Preview_Window.CurrentFileName.Content = _SearchNodes.Name;
                             {
@@ -571,7 +571,7 @@ namespace DalvoVel
 
         public void Submit()
         {
-            
+            DoubleClickMethod();
         }
         #region SubmitCommand
         private ICommand _SubmitCommand;

@@ -25,7 +25,6 @@ namespace DalvoVel
     using System.Windows.Shell;
     using System.Management;
     using System.Linq;
-    using OffScreen;
     using System.Windows.Media.Media3D;
 
     public partial class TreePagexaml : Page

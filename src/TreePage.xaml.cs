@@ -19,7 +19,6 @@ using System.Management;
 using System.Resources;
 using System.Windows.Interop;
 using System.IO.IsolatedStorage;
-using DalvoVel.Drive_Cleaner;
 using DalvoVel.Dialogs;
 
 namespace DalvoVel

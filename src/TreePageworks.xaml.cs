@@ -133,9 +133,6 @@ namespace DalvoVel
         public bool quickscanGotFullNode = false;
         public bool quickscanGotFullTree = false;
         private int i = 0;
-        private int j = 0;
-        private double totSecRemain = 0;
-        private TimeSpan timertRemain = new TimeSpan(0, 0, 0);
         private TimeSpan temprtRemain = new TimeSpan(0, 0, 0);
         private string strrtRemain = "";
         System.Drawing.Graphics graphicsK = System.Drawing.Graphics.FromImage(new System.Drawing.Bitmap(1, 1));

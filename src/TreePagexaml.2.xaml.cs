@@ -6,27 +6,17 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.ComponentModel;
-using Microsoft.Expression.Drawing;
 using WpfAnimatedGif;
 using System.Management;
 using System.Data;
 using System.Windows.Media.Imaging;
-using DalvoVel.ViewModels;
 using System.Windows.Media;
 using System.Management.Instrumentation;
 using System.Windows.Threading;
-using DesktopNotifications;
 using System.Windows.Media.Animation;
 using System.Security.Cryptography;
 using DalvoVel.Dialogs;
 using System.Windows.Controls.Primitives;
-using Windows.UI.Popups;
-using Windows.Foundation;
-using Windows.ApplicationModel.DataTransfer.ShareTarget;
-using Windows.Storage.Streams;
-using Windows.Foundation;
-using Windows.UI.Popups;
-using DalvoVel.Backstage_Menubar;
 
 namespace DalvoVel
 {
@@ -651,6 +641,79 @@ namespace DalvoVel
             {
                 Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "callbackQS");
             }
+        }
+
+        /// <summary>
+        /// Builds both trees of a saved session, which Scan.ReadRecoverySession has already read
+        /// into the engine, with the steps that end a scan: the quick tree through
+        /// setQuickscanStaticTree, then the deep tree, the totals and the drive view. The
+        /// "Loading_Recovery_Session" wait is shown meanwhile.
+        /// </summary>
+        public void LoadSessionTreePage()
+        {
+            // BeginInvoke, because ShowDialog would block this thread. The dialog's own loop runs
+            // the dispatcher calls made below.
+            Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                Global.pleasewaitDialog = new PleaseWait("Loading_Recovery_Session");
+                Global.pleasewaitDialog.Owner = Global.mainWindow;
+                Global.pleasewaitDialog.ShowDialog();
+            }));
+            try
+            {
+                // The list set-up of ProcessStart, without starting a scan.
+                Application.Current.Dispatcher.Invoke(new System.Action(() =>
+                {
+                    Global.DetailView = true;
+                    AllFiles.IsChecked = true;
+                    _driveSelectionViewModel = new DriveSelectionViewModel(new DriveSelectionNodes());
+                    ListViewDriveSelection.DataContext = _driveSelectionViewModel;
+                }));
+
+                NODE quickRootNode = new NODE();
+                NODE deletedRootNode = new NODE();
+                Scan.GetQuickRootNode(ref quickRootNode);
+                Scan.GetDeletedRootNode(ref deletedRootNode);
+                Global.Commontree = quickRootNode;
+                Global.DeletedTree = deletedRootNode;
+                setQuickscanStaticTree();
+
+                NODE deepRootNode = new NODE();
+                Scan.GetDeepRootNode(ref deepRootNode);
+                Global.Commontree = deepRootNode;
+                ResetDeepFileCountadndSize();
+                ds_TemprootPerson = db.GetDeepScanTree(Global.Commontree, null);
+                db.Deinitialize();
+                _familyTreeDeepSCan = new DeepScanFamilyModel(ds_TemprootPerson);
+                CallFileCalculation();
+                Global.Commontree = default(NODE);
+                ds_TemprootPerson = null;
+
+                Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    TreeViewD.Secondtree.DataContext = _familyTreeDeepSCan._quickscan;
+                    TreeViewD.Secondtree.Visibility = Visibility.Visible;
+                    TreeViewD.QuickTick.Visibility = Visibility.Visible;
+                    TreeViewD.DeepTick.Visibility = Visibility.Visible;
+                    Global.DriveView = true;
+                    Global.DeepScanView = false;
+                    Global.QuickScanView = false;
+                    DriveSelectionview();
+                }));
+            }
+            catch (Exception ex)
+            {
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "LoadSessionTreePage");
+            }
+            // Queued after the dialog's BeginInvoke, so it cannot run before the dialog is shown.
+            Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                if (Global.pleasewaitDialog != null)
+                {
+                    Global.pleasewaitDialog.Close();
+                    Global.pleasewaitDialog = null;
+                }
+            }));
         }
 
         public void setQuickscanStaticTree()

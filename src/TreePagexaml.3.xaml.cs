@@ -14,7 +14,6 @@ using System.ComponentModel;
 using System.Collections.Concurrent;
 using System.Windows.Media.Effects;
 using System.Runtime.InteropServices.WindowsRuntime;
-using Windows.UI.Notifications;
 
 namespace DalvoVel
 {

@@ -15,7 +15,6 @@ using Microsoft.Win32;
 using DalvoVel.Dialogs;
 using System.Net.NetworkInformation;
 using System.Windows.Controls.Primitives;
-using DalvoVel.StartStatePages;
 using System.Media;
 using System.Windows.Media.Media3D;
 using System.IO;

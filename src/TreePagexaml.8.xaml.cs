@@ -20,7 +20,6 @@ using System.Windows.Threading;
 using System.Windows.Shell;
 using System.Management;
 using System.Net.NetworkInformation;
-using DalvoVel.PaidVersion;
 
 namespace DalvoVel
 {

@@ -973,6 +973,7 @@ namespace DalvoVel
 
         public void Submit()
         {
+            DoubleClickMethod();
         }
         public ICommand SubmitCommand
         {

@@ -3,19 +3,15 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.ComponentModel;
-using WPF_TreeView_Binding_Exmple;
 using System.Windows.Media;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Shapes;
-using DalvoVel.TreeViewModel;
 using DalvoVel.Dialogs;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Diagnostics.Eventing.Reader;
-using DalvoVel.ViewModels;
-using DalvoVel.Core;
 
 namespace DalvoVel
 {
@@ -857,6 +853,7 @@ namespace DalvoVel
         #region Commands
         public void Submit()
         {
+            DoubleClickMethod();
         }
 
         #endregion

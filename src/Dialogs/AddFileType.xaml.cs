@@ -15,7 +15,6 @@ using WpfAnimatedGif;
 using static DalvoVel.Activation;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
-using Microsoft.Expression.Drawing;
 using System.Data;
 
 

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
-using DalvoVel.Models;
 using Microsoft.Win32;
 using System.Threading;
 using System.Windows.Threading;

@@ -196,6 +196,19 @@ namespace DalvoVel.Dialogs
             }
         }
 
+        /// <summary>
+        /// Also runs when the window is closed other than through Close_Click (title bar, or
+        /// TreePagexaml.SavingCall), so selections no longer route to a closed window.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            Global.PreviewLaunched = false;
+            if (Global.Preview_Window == this)
+            {
+                Global.Preview_Window = null;
+            }
+        }
+
         private void RecoverButton_Click(object sender, RoutedEventArgs e)
         {
             Global.TreePagexaml.SavingCall();            

@@ -10,7 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 
 using static DalvoVel.Global;
-using static FileReading;
+using static DalvoVel.FileReading;
 
 namespace DalvoVel.Dialogs
 {
@@ -87,7 +87,7 @@ namespace DalvoVel.Dialogs
             // Location includes the file name, so combining with "../" resolves to the assembly's
             // folder with a trailing separator, e.g. C:\App\DalvoVel.exe gives C:\App\.
             string sDrive = Path.GetFullPath(Path.Combine(System.Reflection.Assembly.GetExecutingAssembly().Location, @"../"));
-            string pathFileType = sDrive + "~sydenor-slt.dat";
+            string pathFileType = Global.sltWritePath;
             _parent.IsChecked = tempcheck;
 
             WriteSltDat(pathFileType);
@@ -95,7 +95,7 @@ namespace DalvoVel.Dialogs
 
         public void RemoveFromList()
         {
-            string pathFileType = Global.appdataPath + "~sydenor-slt.dat";
+            string pathFileType = Global.sltWritePath;
             // Only a selected user-defined type (FileUserType not 0) can be deleted.
             if (_parent == null) return;
             if (_parent.FileUserType == 0) return;
@@ -268,7 +268,7 @@ namespace DalvoVel.Dialogs
             }
 
             //Writing AppData file.
-            string pathFileType = Global.appdataPath + "~sydenor-slt.dat";
+            string pathFileType = Global.sltWritePath;
             FileReading.WriteSltDat(pathFileType);
         }
 
