@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Management;
-using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using DalvoVel.Dialogs;
@@ -29,7 +28,8 @@ namespace DalvoVel
         /// </summary>
         public Disk dr;
 
-        private List<Disk> diskList = new List<Disk>();
+        private List<Disk> diskList;
+        private static readonly string systemDrive = Path.GetPathRoot(Environment.SystemDirectory).Substring(0, 2);
         private Dictionary<string, Disk> diskOfDrive = new Dictionary<string, Disk>();
 
         public MainWindow()
@@ -86,7 +86,6 @@ namespace DalvoVel
                 Global.szDriveLogPhy[k] = "";
             }
 
-            string systemDrive = Path.GetPathRoot(Environment.SystemDirectory).Substring(0, 2);
             foreach (DriveInfo drive in DriveInfo.GetDrives())
             {
                 if (!drive.IsReady || (drive.DriveType != DriveType.Fixed && drive.DriveType != DriveType.Removable))
@@ -160,7 +159,6 @@ namespace DalvoVel
 
         private void Load_Drive_Click(object sender, RoutedEventArgs e)
         {
-            DriveList.ItemsSource = null;
             LoadDrives();
         }
 
@@ -195,7 +193,7 @@ namespace DalvoVel
                 Global.SelectedSpecialFolder = item.Name;
                 Global.PathDriveName = item.Name;
                 Global.szScanDriveName = "";
-                dr = DiskOf(Path.GetPathRoot(Environment.SystemDirectory).Substring(0, 2));
+                dr = DiskOf(systemDrive);
             }
             else if (item.Name == "Select Folder")
             {

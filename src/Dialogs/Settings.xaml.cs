@@ -84,9 +84,6 @@ namespace DalvoVel.Dialogs
         public void CheckUncheck(bool? tempcheck)
         {
 
-            // Location includes the file name, so combining with "../" resolves to the assembly's
-            // folder with a trailing separator, e.g. C:\App\DalvoVel.exe gives C:\App\.
-            string sDrive = Path.GetFullPath(Path.Combine(System.Reflection.Assembly.GetExecutingAssembly().Location, @"../"));
             string pathFileType = Global.sltWritePath;
             _parent.IsChecked = tempcheck;
 
