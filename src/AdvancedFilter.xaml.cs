@@ -834,5 +834,16 @@ namespace DalvoVel
             // alive for the next time it is shown.
             this.Hide();
         }
+
+        /// <summary>
+        /// The title bar's X takes the path of the window's own X while it is shown; a hidden
+        /// window closes with the program.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (!IsVisible) return;
+            e.Cancel = true;
+            AF_Close(sender, null);
+        }
     }
 }

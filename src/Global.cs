@@ -79,7 +79,7 @@ namespace DalvoVel
         public static bool BackClick;
         public static bool bScanClicked;
         public static bool bOrgShow;
-        public static bool bRetryBorder;
+        public static bool bRetryBorder = true;
         public static bool bDoNotBorder;
         public static bool bCurSecequal;
         public static bool GotLostPartitionStatictree;
@@ -142,15 +142,15 @@ namespace DalvoVel
         public static List<bool> FilesizeFilter = new List<bool>();
         public static List<List<string>> FilterLists = new List<List<string>>();
         public static List<string> FileTypeDefault = new List<string>();
-        public static List<string> ImagesFilter = new List<string> { ".jpg", ".jpeg", ".gif", ".bmp", ".psd", ".arw", ".cr2", ".cr3", ".crw", ".dcr", ".dng", ".k2g", ".kdc", ".mrw", ".nef", ".nrw", ".orf", ".pef", ".raf", ".raw", ".sr2", ".srf", ".x3f" };
-        public static List<string> ImagesFilterSupported = new List<string> { ".jpg", ".jpeg", ".gif", ".bmp" };
+        public static List<string> ImagesFilter = new List<string> { ".jpg", ".jpeg", ".gif", ".bmp", ".tif", ".tiff", ".png", ".psd", ".arw", ".cr2", ".cr3", ".crw", ".dcr", ".dng", ".k2g", ".kdc", ".mrw", ".nef", ".nrw", ".orf", ".pef", ".raf", ".raw", ".sr2", ".srf", ".x3f" };
+        public static List<string> ImagesFilterSupported = new List<string> { ".jpg", ".jpeg", ".gif", ".bmp", ".tif", ".tiff", ".png" };
         public static List<string> AudioFilter = new List<string> { ".mp3", ".wav", ".wma", ".amr", ".m4a", ".m4b", ".aiff", ".mid", ".midi", ".ra", ".ram" };
         public static List<string> VideoFilter = new List<string> { ".mp4", ".avi", ".mov", ".wmv", ".mpg", ".asf", ".m4v", ".3gp", ".divx", ".xvid", ".qt", ".rm" };
         public static List<string> Word = new List<string> { ".doc", ".docx" };
         public static List<string> Excel = new List<string> { ".xls", ".xlsx" };
         public static List<string> PPT = new List<string> { ".ppt", ".pptx" };
         public static List<string> PDF = new List<string> { ".pdf" };
-        public static List<string> DocumentFilter = new List<string> { ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".pdf", ".dbf" };
+        public static List<string> DocumentFilter = new List<string> { ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".pdf", ".dbf", ".rtf", ".csv", ".txt" };
         public static List<string> EmailFilter = new List<string> { ".pst" };
         public static List<string> OtherFilter = new List<string> { ".zip", ".7z", ".arj", ".mdb", ".mny", ".m3d" };
         public static List<Person> GnodeDetails = new List<Person>();

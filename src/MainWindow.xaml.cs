@@ -160,6 +160,12 @@ namespace DalvoVel
         private void Load_Drive_Click(object sender, RoutedEventArgs e)
         {
             LoadDrives();
+            // With no results page open (after StopScan) both frames are cleared off the drive list.
+            if (Global.TreePagexaml == null)
+            {
+                NoTreePage.Visibility = Visibility.Collapsed;
+                TreePageFrame.Visibility = Visibility.Collapsed;
+            }
         }
 
         /// <summary>
@@ -191,8 +197,8 @@ namespace DalvoVel
             else if (item.Name == "Recycle Bin")
             {
                 Global.SelectedSpecialFolder = item.Name;
-                Global.PathDriveName = item.Name;
-                Global.szScanDriveName = "";
+                Global.PathDriveName = systemDrive + "\\$Recycle.Bin";
+                Global.szScanDriveName = systemDrive;
                 dr = DiskOf(systemDrive);
             }
             else if (item.Name == "Select Folder")
@@ -231,6 +237,11 @@ namespace DalvoVel
             Global.ChangeDriveSelected = false;
             Global.HomeButtonClicked = false;
             Global.bScanClicked = true;
+            Global.bRetryBorder = true;
+            Global.QuickScanper = 0;
+            Global.bOrgShow = false;
+            Global.nDSselfnum = 0;
+            Global.TempLastInsterted = null;
             Setting.IsEnabled = false;
             OpenRecoverySession.IsEnabled = false;
             Global.ConnectingDrivePageObj = new ConnectingDrivePage();
@@ -271,6 +282,7 @@ namespace DalvoVel
                 return;
             try
             {
+                Scan.initialize();
                 string scannedPath = Scan.ReadRecoverySession(dlg.FileName) ? Scan.GetScannedPath() : "";
                 if (scannedPath.Length < 2 || !Directory.Exists(scannedPath.Substring(0, 2) + "\\"))
                 {
@@ -325,6 +337,9 @@ namespace DalvoVel
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
+            // The dialog's own close leaves bMessageresult as it was, so a true left by an
+            // earlier dialog must not count as Exit.
+            Global.bMessageresult = false;
             ShowMessage("Exit_App");
             if (!Global.bMessageresult)
             {

@@ -57,6 +57,7 @@ namespace DalvoVel
     public delegate void ProgressCallbackQS(IntPtr strNode);
     public delegate void GetScanSectorCallback(UInt64 ullScannedCurrentLocation);
     public delegate void GetScanSectorCallbackQS(UInt64 ullScannedCurrentLocation, UInt64 ullTotalSectors);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
     public delegate void GetSavingBufferCallback(UInt64 sectorno, UInt64 nFilecount, bool nrenameDialog, string nfilename, bool dll_NodeSaved);
 
     /// <summary>

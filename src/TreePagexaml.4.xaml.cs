@@ -550,9 +550,9 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
         /// </summary>
         /// <param name="sender">sender if dtTicker</param>
         /// <param name="e">EventArgs of DateTime</param>
-        static double j = -1;
-        static double totSecRemain;
-        static TimeSpan timertRemain;
+        double j = -1;
+        double totSecRemain;
+        TimeSpan timertRemain;
         public  void dtTickerRemaining(object sender, EventArgs e)
         {
             // Both sector sizes must be non-zero. The current size is the divisor, and a zero

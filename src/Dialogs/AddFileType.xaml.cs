@@ -147,8 +147,8 @@ namespace DalvoVel.Dialogs
             fileTypeNode.m_blFallsInCat = 1;
             fileTypeNode.m_bIsSelected = 1; //Its first kept as selected no use in work
             fileTypeNode.m_dwScanner = 0;
-            // Sno is the count before adding, so a list of 5 entries gives the new node Sno 5.
-            fileTypeNode.Sno = tagFTNList.Count();  //Serial number count while storing file type structure in list
+            // Sno is one above the highest stored one, so it stays unique after a type is deleted.
+            fileTypeNode.Sno = tagFTNList.Select(t => t.Sno).DefaultIfEmpty(-1).Max() + 1;  //Serial number while storing file type structure in list
              tagFTNList.Add(fileTypeNode); //storing type structure in list
             // The order matters: the list is updated, then the file is written, and then the
             // settings page is rebuilt from the list.

@@ -59,18 +59,6 @@ namespace DalvoVel.Dialogs
             InitializeComponent();
             SignatureAdding();
 
-            int nCount = 0;
-            // Assumes exactly 12 categories. Clear_Click, Apply_Click and ParentCheckStart walk
-            // them in the same order, so their flat indexes line up with these lists.
-            for (int j = 0; j < 12; j++)
-            {
-                for (int i = 0; i < _settingsViewModel.ChildrenList[j].ChildrenList.Count; i++)
-                {
-                    _ClearOldsettingsViewModel.Add(_settingsViewModel.ChildrenList[j].ChildrenList[i].IsChecked);
-                    _OldsettingsViewModel.Add(_settingsViewModel.ChildrenList[j].ChildrenList[i].IsChecked);
-                    nCount = nCount + 1;
-                }
-            }
             // Raising Click runs Apply_Click, which writes the selection file. It must run after
             // the snapshot lists are filled, because Apply_Click indexes into them.
             if (!System.IO.File.Exists(Global.sltWritePath)) //Add Config Value
@@ -104,6 +92,7 @@ namespace DalvoVel.Dialogs
                 tagFTNList.Remove(tagFTNList.Single(S => S.Sno == _parent.Sno));
                 var x = _settingsViewModel._childrenList.Single(X => X.FileName == _parent.FileTitle);
                 x._childrenList.Remove(x._childrenList.Single(S => S.Sno == _parent.Sno)); //Filetype List                      
+                FillSnapshots();
                 WriteSltDat(pathFileType);
             }
             catch (Exception ex)
@@ -147,7 +136,7 @@ namespace DalvoVel.Dialogs
                     FileTitle = FileCategory(tagFTNList[i].m_nCategory),
                     FileUserType = tagFTNList[i].m_bIsUserType,
                     IsCheck = false,
-                    Sno = i
+                    Sno = tagFTNList[i].Sno
                 });
             }
             this.nOldCount = CountValue;
@@ -155,6 +144,26 @@ namespace DalvoVel.Dialogs
             _settingsViewModel = new SettingsViewModel(person1);
 
             FileTypeTree.ItemsSource = _settingsViewModel.ChildrenList;
+            FillSnapshots();
+        }
+
+        /// <summary>
+        /// Fills both snapshot lists from the tree as it stands, so they hold one entry per child.
+        /// </summary>
+        private void FillSnapshots()
+        {
+            _ClearOldsettingsViewModel.Clear();
+            _OldsettingsViewModel.Clear();
+            // Assumes exactly 12 categories. Clear_Click, Apply_Click and ParentCheckStart walk
+            // them in the same order, so their flat indexes line up with these lists.
+            for (int j = 0; j < 12; j++)
+            {
+                for (int i = 0; i < _settingsViewModel.ChildrenList[j].ChildrenList.Count; i++)
+                {
+                    _ClearOldsettingsViewModel.Add(_settingsViewModel.ChildrenList[j].ChildrenList[i].IsChecked);
+                    _OldsettingsViewModel.Add(_settingsViewModel.ChildrenList[j].ChildrenList[i].IsChecked);
+                }
+            }
         }
 
         /// <summary>
@@ -287,6 +296,17 @@ namespace DalvoVel.Dialogs
             // Hides rather than closes, so the instance and its snapshots survive and the dialog
             // can be shown again.
             Hide();
+        }
+
+        /// <summary>
+        /// The title bar's X takes the path of the dialog's own X while it is shown; a hidden
+        /// dialog closes with the program.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (!IsVisible) return;
+            e.Cancel = true;
+            Close_Click(sender, null);
         }
 
         public void uncheck()
