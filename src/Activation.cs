@@ -32,6 +32,7 @@ namespace DalvoVel
         {
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
+                Global.bCheckedActkey = false;
                 ActKey actKey = new ActKey();
                 actKey.Owner = Global.mainWindow;
                 actKey.ShowDialog();

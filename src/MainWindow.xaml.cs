@@ -242,6 +242,13 @@ namespace DalvoVel
             Global.bOrgShow = false;
             Global.nDSselfnum = 0;
             Global.TempLastInsterted = null;
+            Scan.SelectedFileCount = 0;
+            Scan.SelectedFileCounttoCore = 0;
+            Scan.SelectedFilesSize = 0;
+            Global.SavingNodesHashSet.Clear();
+            Global.TempSavingNodesHashSet.Clear();
+            Global.DeepScanCheckBoxRetain.Clear();
+            Global.SavingNodesList.Clear();
             Setting.IsEnabled = false;
             OpenRecoverySession.IsEnabled = false;
             Global.ConnectingDrivePageObj = new ConnectingDrivePage();
