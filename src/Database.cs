@@ -343,9 +343,8 @@ namespace DalvoVel
                             {
                                 if (ms2.wCT == 0)
                                 {
-                                    // A wCT of 0 shows today's date, even in the branch that
-                                    // formats wAT. ActualDate is still computed from the raw word
-                                    // below.
+                                    // A wCT of 0 shows today's date. ActualDate is still computed
+                                    // from the raw word below.
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
@@ -354,7 +353,7 @@ namespace DalvoVel
                             }
                             else
                             {
-                                if (ms2.wCT == 0)
+                                if (ms2.wAT == 0)
                                 {
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -420,7 +419,7 @@ namespace DalvoVel
                             }
                             else
                             {
-                                if (ms2.wCT == 0)
+                                if (ms2.wAT == 0)
                                 {
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -511,11 +510,11 @@ namespace DalvoVel
                             p.dwSelfNum = ms2.dwSelfNum;
                             p.dwParentNum = ms2.dwParentNum;
                             tempPerson.Children.Add(p);
-                            if (Global.ms2.bStatus == 0)
+                            if (p.bStatus == 0)
 
                             {
                                 Global.nDeletedCount++;
-                                Global.nDeletedSize = Global.nDeletedSize + Global.ms2.ullSize;
+                                Global.nDeletedSize = Global.nDeletedSize + p.ullSize;
                             }
                             p = null;
                         }
@@ -565,7 +564,7 @@ namespace DalvoVel
                             }
                             else
                             {
-                                if (ms2.wCT == 0)
+                                if (ms2.wAT == 0)
                                 {
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -636,9 +635,11 @@ namespace DalvoVel
                     p5.SystemIcon = Global.CommonFolderImage;
                     p5.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
 
-                    // Only the "Deleted Files" node is added to root here. "Existing Files"
-                    // becomes the parent that the walk below fills.
+                    // Both group nodes are added to root here, "Deleted Files" first and
+                    // "Existing Files" second. "Existing Files" is the parent that the walk below
+                    // fills.
                     Value2.Children.Add(p4);
+                    Value2.Children.Add(p5);
 
                     Global.DriveView = true;
                     Global.DeepScanView = false;
@@ -649,8 +650,7 @@ namespace DalvoVel
                     Global.nExistingCount = 0;
                     Global.nExistingSize = 0;
 
-                    // With no children the walk is skipped, and root holds only the "Deleted
-                    // Files" group.
+                    // With no children the walk is skipped, and root holds the two empty groups.
                     if ((System.IntPtr)pRootNode.pChild == System.IntPtr.Zero)
                     {
                         return Value2;
@@ -742,7 +742,7 @@ namespace DalvoVel
                             }
                             else
                             {
-                                if (Global.ms2.wCT == 0)
+                                if (Global.ms2.wAT == 0)
                                 {
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -820,7 +820,7 @@ namespace DalvoVel
                             }
                             else
                             {
-                                if (Global.ms2.wCT == 0)
+                                if (Global.ms2.wAT == 0)
                                 {
                                     q.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -905,6 +905,7 @@ namespace DalvoVel
                     p5.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
 
                     Value2.Children.Add(p4);
+                    Value2.Children.Add(p5);
 
                     Global.DriveView = true;
                     Global.DeepScanView = false;
@@ -955,7 +956,7 @@ namespace DalvoVel
                         IntPtr pParent = (System.IntPtr)Global.ms2.pParent;
                         if ((System.IntPtr)Global.ms2.pChild == System.IntPtr.Zero)
                         {
-                            if (Global.ms2.bStatus == 0 && Global.ms2.bStatus == 1)
+                            if (Global.ms2.bStatus == 0 || Global.ms2.bStatus == 1)
                             {
 
                                 Person p = new Person();
@@ -1037,7 +1038,7 @@ namespace DalvoVel
                             }
                             else
                             {
-                                if (Global.ms2.wCT == 0)
+                                if (Global.ms2.wAT == 0)
                                 {
                                     q.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -1177,7 +1178,7 @@ namespace DalvoVel
                                 }
                                 else
                                 {
-                                    if (Global.ds_ms2.wCT == 0)
+                                    if (Global.ds_ms2.wAT == 0)
                                     {
                                         p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }
@@ -1234,7 +1235,7 @@ namespace DalvoVel
                                 }
                                 else
                                 {
-                                    if (Global.ds_ms2.wCT == 0)
+                                    if (Global.ds_ms2.wAT == 0)
                                     {
                                         q.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }

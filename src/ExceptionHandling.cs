@@ -41,7 +41,7 @@ namespace DalvoVel
             public int ClientPointers;
         }
 
-        private static readonly int MiniDumpWithFullMemory;
+        private static readonly int MiniDumpWithFullMemory = 2;
 
         public static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {

@@ -54,6 +54,10 @@ namespace DalvoVel
         public static bool bNodeVectorProcessCompleted = true;
         public static Thread threadNodeVector = null;
         public static int threadNodeVectorCount = 0;
+        // The engine keeps these callbacks after registration returns, so they are held here
+        // where the garbage collector cannot free them.
+        private static GetSavingBufferCallback savingBufferCallbackDelegate;
+        private static GetScanSectorCallback scanSectorCallbackDelegate;
         #endregion
 
         #region Callbacktocsharp
@@ -312,7 +316,7 @@ namespace DalvoVel
             // The engine calls this back during saving with the sector it is working on and
             // whether a name clash needs an answer; the handler records both for the progress
             // display and, on a clash, asks the user and passes the answer back.
-            GetSavingBufferCallback callbackDelegate = new GetSavingBufferCallback(delegate (UInt64 sectorno,
+            savingBufferCallbackDelegate = new GetSavingBufferCallback(delegate (UInt64 sectorno,
                                 UInt64 nFilecount,
                                 bool nrenameDialog, string nfilename, bool dll_NodeSaved)
             {
@@ -366,7 +370,7 @@ namespace DalvoVel
                     }
                 }
             });
-            BufferCalculation(callbackDelegate);
+            BufferCalculation(savingBufferCallbackDelegate);
         }
 
         public static void ScanningQuickScanNamedPipe()
@@ -378,11 +382,11 @@ namespace DalvoVel
         /// </summary>
         public static void ScanningbufferCallback()
         {
-            GetScanSectorCallback callbackDelegate = new GetScanSectorCallback(delegate (UInt64 ullScannedCurrentLocation)
+            scanSectorCallbackDelegate = new GetScanSectorCallback(delegate (UInt64 ullScannedCurrentLocation)
             {
                 b_CurrentSecotrsize = ullScannedCurrentLocation;
             });
-            SectorCalculation(callbackDelegate);
+            SectorCalculation(scanSectorCallbackDelegate);
         }
 
         /// <summary>
@@ -442,8 +446,9 @@ namespace DalvoVel
                             }
                             catch (Exception ex)
                             {
-                                // A failure while reading one node is logged, and the callback
-                                // returns without releasing the engine for that node.
+                                // A failure while reading one node is logged, and the engine is
+                                // still released, so one bad node cannot stall the scan.
+                                GotNodeQS(true);
                                 Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "GotNode");
                             }
                         }
@@ -490,7 +495,10 @@ namespace DalvoVel
             {
                 // The list is emptied before the consumer thread starts, so pointers left over
                 // from an earlier scan are not processed again.
-                if (pListOfNodeVectors.Count > 0) pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
+                lock (pListOfNodeVectors)
+                {
+                    if (pListOfNodeVectors.Count > 0) pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
+                }
                 // Nodes from the deep scan are collected on the engine's callback thread and
                 // turned into tree items on this separate thread, so the engine is not held up by
                 // the UI work.
@@ -508,7 +516,7 @@ namespace DalvoVel
                         {
                             if (Global.bAbortScan || Global.bDeepCompleted)
                             {
-                                pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
+                                lock (pListOfNodeVectors) pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
                                 break;
                             }
                             Thread.Sleep(50);
@@ -519,7 +527,7 @@ namespace DalvoVel
                             tempNode = strNode;
                             if (tempNode != IntPtr.Zero)
                             {
-                                pListOfNodeVectors.Add(strNode);
+                                lock (pListOfNodeVectors) pListOfNodeVectors.Add(strNode);
                             }
                         }
                         // GotNode(true) lets the engine send the next node; it is sent on the
@@ -558,7 +566,7 @@ namespace DalvoVel
                     {
                         if (Global.bAbortScan || Global.bDeepCompleted)
                         {
-                            pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
+                            lock (pListOfNodeVectors) pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
                             break;
                         }
                         Thread.Sleep(50);
@@ -569,10 +577,13 @@ namespace DalvoVel
                     }
                     // For example, with 12000 queued only the first 5000 are handled in this pass
                     // and the other 7000 wait for the following passes.
-                    if (pListOfNodeVectors.Count >= 5000)
-                        count = 5000;
-                    else
-                        count = (uint)pListOfNodeVectors.Count;
+                    lock (pListOfNodeVectors)
+                    {
+                        if (pListOfNodeVectors.Count >= 5000)
+                            count = 5000;
+                        else
+                            count = (uint)pListOfNodeVectors.Count;
+                    }
                     if (bNodeVectorProcessCompleted)
                     {
                         // Batches of one or two nodes are left in the queue until more arrive.
@@ -581,7 +592,11 @@ namespace DalvoVel
                             bNodeVectorProcessCompleted = false;
                             for (int i = 0; i < count; i++)
                             {
-                                ProcessNodeVector((IntPtr)pListOfNodeVectors[i]);
+                                // Only the read is locked, so the engine's callback thread is not
+                                // held up while the node is turned into a tree item.
+                                IntPtr nodeVector;
+                                lock (pListOfNodeVectors) nodeVector = pListOfNodeVectors[i];
+                                ProcessNodeVector(nodeVector);
                                 tempcount++;
                                 // A pause ends the batch early; tempcount then holds only the
                                 // nodes already handled, so only those are removed from the front
@@ -591,17 +606,17 @@ namespace DalvoVel
                             }
                             if (tempcount != 0)
                             {
-                                pListOfNodeVectors.RemoveRange(0, tempcount);
-                                // percnt is true only for the first batch: it clears the abort,
-                                // pause and home flags and starts the 10 second deep-scan
-                                // percentage timer once.
+                                lock (pListOfNodeVectors) pListOfNodeVectors.RemoveRange(0, tempcount);
+                                // percnt is true only for the first batch: it clears the abort
+                                // and home flags and starts the 10 second deep-scan percentage
+                                // timer once. The pause flag is left as it is, so a pause pressed
+                                // during this batch holds.
                                 if (percnt)
                                 {
                                     percnt = false;
                                     g_bCloseWindow = false;
                                     Global.HomeButtonClicked = false;
                                     Global.bAbortScan = false;
-                                    Global.PauseClick = false;
                                     Global.TreePagexaml.PercentageDeepTimer.Interval = TimeSpan.FromSeconds(10);
                                     Global.TreePagexaml.PercentageDeepTimer.Tick += Global.TreePagexaml.percentageshowingDeepScan;
                                     Global.TreePagexaml.PercentageDeepTimer.Start();
@@ -954,13 +969,11 @@ namespace DalvoVel
 
         public static Image byteArrayToImage(byte[] bytesArr)
         {
-            // The Image is returned from inside the using block, so the stream it was built from
-            // is disposed before the caller gets it.
-            using (var memstr = new MemoryStream(bytesArr))
-            {
-                Image img = Image.FromStream(memstr);
-                return img;
-            }
+            // The stream is not disposed, because GDI+ keeps reading it for as long as the Image
+            // is used.
+            var memstr = new MemoryStream(bytesArr);
+            Image img = Image.FromStream(memstr);
+            return img;
         }
 
         /// <summary>

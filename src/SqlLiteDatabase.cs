@@ -37,15 +37,17 @@ namespace DalvoVel
         {
             try
             {
-                SQLiteConnection cn = new SQLiteConnection(dbConnection);
-                cn.Open();
-                SQLiteCommand cmd = new SQLiteCommand(cn);
-                cmd.CommandText = sql;
-                object value = cmd.ExecuteScalar();
-                cn.Close();
-                if (value != null)
-                {                    
-                    return value.ToString();
+                using (SQLiteConnection cn = new SQLiteConnection(dbConnection))
+                using (SQLiteCommand cmd = new SQLiteCommand(cn))
+                {
+                    cn.Open();
+                    cmd.CommandText = sql;
+                    object value = cmd.ExecuteScalar();
+                    cn.Close();
+                    if (value != null)
+                    {                    
+                        return value.ToString();
+                    }
                 }
             }
             catch (Exception ex)

@@ -10,7 +10,8 @@ namespace DalvoVel
             int linenum = 0;
             try
             {
-                linenum = Convert.ToInt32(e.StackTrace.Substring(e.StackTrace.LastIndexOf(":line") + 5));
+                // The first frame with a line number is the one nearest the throw.
+                linenum = Convert.ToInt32(e.StackTrace.Substring(e.StackTrace.IndexOf(":line") + 5).Split('\r', '\n')[0]);
             }
             catch
             {
