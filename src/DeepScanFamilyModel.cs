@@ -34,7 +34,8 @@ namespace DalvoVel
             get { return this._twoObservable; }
             set
             {
-                this.OnPropertyChanged("QuickScan");
+                this._twoObservable = value;
+                this.OnPropertyChanged("TwoObservable");
             }
 
         }
@@ -43,6 +44,7 @@ namespace DalvoVel
             get { return this._quickscan; }
             set
             {
+                this._quickscan = value;
                 this.OnPropertyChanged("QuickScan");
             }
 
@@ -53,6 +55,7 @@ namespace DalvoVel
             get { return this._deepscan; }
             set
             {
+                this._deepscan = value;
                 this.OnPropertyChanged("DeepScan");
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -173,7 +174,7 @@ namespace DalvoVel
                 if (value != _ChildrenDeep)
                 {
                     _ChildrenDeep = value;
-                    OnPropertyChanged("_ChildrenDeep");
+                    OnPropertyChanged("ChildrenDeep");
                 }
             }
         }
@@ -251,7 +252,7 @@ namespace DalvoVel
             set
             {
                 _DeepScanNodes.Name = value;
-                OnPropertyChanged("IsChecked");
+                OnPropertyChanged("Name");
             }
 
         }
@@ -334,7 +335,7 @@ namespace DalvoVel
                 if (value != _DeepScanNodes.path)
                 {
                     _DeepScanNodes.path = value;
-                    OnPropertyChanged("IsSelected");
+                    OnPropertyChanged("path");
                 }
             }
         }
@@ -1021,10 +1022,11 @@ namespace DalvoVel
             {
                 int fromsizeidx = Global.advancefiltertab.FromSize.SelectedIndex;
                 int tosizeidx = Global.advancefiltertab.ToSize.SelectedIndex;
-                // Convert.ToUInt64 throws on empty or non-numeric text. FiltersCheck catches that
-                // and passes the node; AllfilesChecked does not catch it.
-                ulong textboxvalue1 = Convert.ToUInt64(Global.advancefiltertab.SizeTextF.Text);
-                ulong textboxvalue2 = Convert.ToUInt64(Global.advancefiltertab.SizeTextT.Text);
+                // A box left empty or not holding a whole number leaves the range out, so the
+                // preset result stands.
+                ulong textboxvalue1, textboxvalue2;
+                if (!ulong.TryParse(Global.advancefiltertab.SizeTextF.Text, out textboxvalue1) || !ulong.TryParse(Global.advancefiltertab.SizeTextT.Text, out textboxvalue2))
+                    return temp_isContained;
 
 
                 ulong _tempsize = person.ullSize;
@@ -1130,10 +1132,10 @@ namespace DalvoVel
                 {
                     DateTime today = DateTime.Today.AddMonths(-1);
                     DateTime expiryDate = DateTime.Now;
-                    // Convert.ToDateTime parses with the current culture and throws on text it
-                    // cannot read. The window runs from midnight one month back up to the present
+                    // ModifiedDate is stored as "dd-MM-yyyy" and read in that form whatever the
+                    // culture. The window runs from midnight one month back up to the present
                     // moment.
-                    DateTime Date = Convert.ToDateTime(_person.ModifiedDate);
+                    DateTime Date = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     if (Date <= expiryDate && Date >= today)
                     {
                         return temp_isContained = true;
@@ -1146,7 +1148,7 @@ namespace DalvoVel
                 {
                     DateTime today = DateTime.Today.AddDays(-7);
                     DateTime expiryDate = DateTime.Now;
-                    DateTime Date = Convert.ToDateTime(_person.ModifiedDate);
+                    DateTime Date = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     if (Date <= expiryDate && Date >= today)
                     {
                         return temp_isContained = true;
@@ -1156,7 +1158,7 @@ namespace DalvoVel
                 }
                 if (Global.advancefiltertab.b_CustomDays_checked)
                 {
-                    DateTime Date = Convert.ToDateTime(_person.ModifiedDate);
+                    DateTime Date = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     // Custom range, inclusive at both ends.
                     if (Global.advancefiltertab.FromDays <= Date && Global.advancefiltertab.ToDays >= Date)
                     {

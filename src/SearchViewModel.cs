@@ -197,6 +197,13 @@ namespace DalvoVel
                                         
 
                                     }
+                                    // The notice shows this file's icon, name, size, modified date
+                                    // and type, as LaunchPreviewer fills it.
+                                    Global.Preview_Window.UnsupImage.Source = ListImage(_SearchNodes.ullSize, _SearchNodes.Name);
+                                    Global.Preview_Window.UnsupName.Content = _SearchNodes.Name;
+                                    Global.Preview_Window.UnsupSize.Content = Scan.SizeSuffix((long)_SearchNodes.ullSize, 2);
+                                    Global.Preview_Window.UnsupDM.Content = _SearchNodes.ModifiedDate;
+                                    Global.Preview_Window.UnsupType.Content = FType;
                                     
 
 
@@ -208,7 +215,7 @@ namespace DalvoVel
                     }
                     catch (Exception ex)
                     {
-
+                        Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "IsSelected");
                     }
                 }
             }
@@ -565,7 +572,9 @@ namespace DalvoVel
 			}
             catch (Exception e)
             {
-
+                // The preview did not open, so later selections must not be routed to it.
+                Global.PreviewLaunched = false;
+                Global.LogFile(e.Message, ExceptionHelper.LineNumber(e), "LaunchPreviewer");
             }
         }
 

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Collections.ObjectModel;
 using System.Collections;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Data.SqlClient;
@@ -215,7 +216,7 @@ namespace DalvoVel
             set
             {
                 _person.Name = value;
-                OnPropertyChanged("IsChecked");
+                OnPropertyChanged("Name");
             }
         }
         public int Count
@@ -742,7 +743,7 @@ namespace DalvoVel
 
         /// <summary>
         /// With no filter flags at all every item passes. Any exception inside, including a failing
-        /// size or date parse, also lets the item pass.
+        /// date parse, also lets the item pass.
         /// </summary>
         public bool FiltersCheck(Person person)
         {
@@ -850,13 +851,15 @@ namespace DalvoVel
             }
             // Range bounds are inclusive. Combo index 0 means bytes, 1 KB, 2 MB and 3 GB, each
             // step a factor of 1024. Example: From 10 with index 1 gives 10240 bytes. A size box
-            // that does not hold a whole non-negative number makes Convert.ToUInt64 throw.
+            // that does not hold a whole non-negative number leaves the range out, so the preset
+            // result stands.
             if (Global.advancefiltertab.b_Range_checked)
             {
                 int FromSizeSelecttedIndex = Global.advancefiltertab.FromSize.SelectedIndex;
                 int ToSizeSelecttedIndex = Global.advancefiltertab.ToSize.SelectedIndex;
-                UInt64 From = Convert.ToUInt64(Global.advancefiltertab.SizeTextF.Text.ToString());
-                UInt64 To = Convert.ToUInt64(Global.advancefiltertab.SizeTextT.Text.ToString());
+                UInt64 From, To;
+                if (!UInt64.TryParse(Global.advancefiltertab.SizeTextF.Text, out From) || !UInt64.TryParse(Global.advancefiltertab.SizeTextT.Text, out To))
+                    return temp_isContained;
                 UInt64 tempsize = person.ullSize;
                 switch (FromSizeSelecttedIndex)
                 {
@@ -966,13 +969,13 @@ namespace DalvoVel
                         temp_isContained = false;
                 }
                 // The month and seven-day windows run from midnight of the first day up to the
-                // current time, both ends inclusive. ModifiedDate is parsed with the current
-                // culture, and text that does not parse throws.
+                // current time, both ends inclusive. ModifiedDate is stored as "dd-MM-yyyy" and
+                // read in that form whatever the culture.
                 if (Global.advancefiltertab.b_Onemnth_checked)
                 {
                     DateTime Beforemnth = DateTime.Today.AddMonths(-1);
                     DateTime Today = DateTime.Now;
-                    DateTime temp = Convert.ToDateTime(_person.ModifiedDate);
+                    DateTime temp = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     if (temp <= Today && temp >= Beforemnth)
                     {
                         return temp_isContained = true;
@@ -984,7 +987,7 @@ namespace DalvoVel
                 {
                     DateTime WeekaBefore = DateTime.Today.AddDays(-7);
                     DateTime Today = DateTime.Now;
-                    DateTime temp = Convert.ToDateTime(_person.ModifiedDate);
+                    DateTime temp = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     if (temp <= Today && temp >= WeekaBefore)
                     {
                         return temp_isContained = true;
@@ -994,7 +997,7 @@ namespace DalvoVel
                 }
                 if (Global.advancefiltertab.b_CustomDays_checked)
                 {
-                    DateTime tempdate = Convert.ToDateTime(_person.ModifiedDate);
+                    DateTime tempdate = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     if (Global.advancefiltertab.FromDays <= tempdate && Global.advancefiltertab.ToDays >= tempdate)
                     {
                         return temp_isContained = true;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows.Media;
 using System.Windows;
 using System.Windows.Input;
@@ -465,10 +466,11 @@ namespace DalvoVel
             {
                 int from = Global.advancefiltertab.FromSize.SelectedIndex;
                 int to = Global.advancefiltertab.ToSize.SelectedIndex;
-                // Both boxes are parsed with Convert.ToUInt64, so non-numeric text throws; when
-                // called from FiltersCheck, its catch turns that into Visible.
-                UInt64 TempFrom = Convert.ToUInt64(Global.advancefiltertab.SizeTextF.Text);
-                UInt64 TempTo = Convert.ToUInt64(Global.advancefiltertab.SizeTextT.Text);
+                // A box left empty or not holding a whole number leaves the range out, so the
+                // preset result stands.
+                UInt64 TempFrom, TempTo;
+                if (!UInt64.TryParse(Global.advancefiltertab.SizeTextF.Text, out TempFrom) || !UInt64.TryParse(Global.advancefiltertab.SizeTextT.Text, out TempTo))
+                    return temp_isContained;
                 UInt64 TempLength = person.ullSize;
 
 
@@ -589,12 +591,12 @@ namespace DalvoVel
                 if (Global.advancefiltertab.b_Onemnth_checked)
                 {
                     // The window runs from midnight one month back up to the current moment, both
-                    // ends inclusive, so the whole first day counts. Convert.ToDateTime parses
-                    // ModifiedDate with the current culture and throws if it cannot.
+                    // ends inclusive, so the whole first day counts. ModifiedDate is stored as
+                    // "dd-MM-yyyy" and read in that form whatever the culture.
                     DateTime Lmonth = DateTime.Today.AddMonths(-1);
                     DateTime Todaytime = DateTime.Now;
 
-                    DateTime TempModifiedDate = Convert.ToDateTime(_person.ModifiedDate);
+                    DateTime TempModifiedDate = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     if (TempModifiedDate <= Todaytime && TempModifiedDate >= Lmonth)
                     {
                         return temp_isContained = true;
@@ -607,7 +609,7 @@ namespace DalvoVel
                     // month check.
                     DateTime last7Days = DateTime.Today.AddDays(-7);
                     DateTime Todaytime = DateTime.Now;
-                    DateTime TempModifiedDate = Convert.ToDateTime(_person.ModifiedDate);
+                    DateTime TempModifiedDate = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     if (TempModifiedDate <= Todaytime && TempModifiedDate >= last7Days)
                     {
                         return temp_isContained = true;
@@ -616,7 +618,7 @@ namespace DalvoVel
                 }
                 if (Global.advancefiltertab.b_CustomDays_checked)
                 {
-                    DateTime TempModifiedDate = Convert.ToDateTime(_person.ModifiedDate);
+                    DateTime TempModifiedDate = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     // Both ends are inclusive and compared with their time of day.
                     if (Global.advancefiltertab.FromDays <= TempModifiedDate && Global.advancefiltertab.ToDays >= TempModifiedDate)
                     {
@@ -722,9 +724,9 @@ namespace DalvoVel
             else
             {
                 UInt64 n = _person.ullSize;
-                // A size of zero is treated as a folder and navigated into; any other size opens
-                // the previewer.
-                if (n == 0)
+                // Folders (status 2 or 3) are navigated into; files, empty ones too, open the
+                // previewer.
+                if (_person.bStatus == 2 || _person.bStatus == 3)
                 {
                     FolderTraverse(_person);
                 }
@@ -848,7 +850,12 @@ namespace DalvoVel
                 Global.TreePagexaml.PreviewUpdate(_person.CurrentAddress);
                 Global.Preview_Window.ShowDialog();
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                // The preview did not open, so later selections must not be routed to it.
+                Global.PreviewLaunched = false;
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "LaunchPreviewer");
+            }
         }
         #region Commands
         public void Submit()
