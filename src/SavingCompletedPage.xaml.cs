@@ -130,8 +130,8 @@ namespace DalvoVel
         /// <param name="e"></param>
         private void OpenFile_Click(object sender, RoutedEventArgs e)
         {
-            // With an empty path the drive check is skipped and Process.Start receives the empty
-            // string.
+            // With an empty path (no destination set, or already cleared) there is no folder to
+            // open, and nothing is started.
             if (Global.SavingPath != "")
             {
                 // The first two characters are taken as the drive, for example "E:" from
@@ -160,7 +160,8 @@ namespace DalvoVel
                     }
                 }
             }
-            Process.Start(Global.SavingPath);     //to open the destination folder
+            if (Global.SavingPath != "")
+                Process.Start(Global.SavingPath);     //to open the destination folder
         }
     }
 }

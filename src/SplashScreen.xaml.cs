@@ -183,8 +183,9 @@ namespace DalvoVel
                 foreach (var line in lines)
                 {
                     // Splits on every '=', and only the first two parts are used. "a=b=c" gives
-                    // key "a" and text "b". A line without '=' throws and ends the whole method.
+                    // key "a" and text "b". A line without '=', such as a blank one, is skipped.
                     var Splitter = line.Split(new[] { '=' });
+                    if (Splitter.Length < 2) continue;
                     // A duplicate key throws here and no quote is shown.
                     Lib.Add(Splitter[0], Splitter[1]);
                 }
@@ -202,9 +203,9 @@ namespace DalvoVel
                 int istrue = 0;
                 foreach (var newpara in lines2)
                 {
-                    // Keys with empty text are never removed from the queue. If only such keys
-                    // remain, the file is never deleted and no quote appears. A queued key missing
-                    // from Reviewfile.txt throws.
+                    // A queued key with empty text, or no longer in Reviewfile.txt, can never be
+                    // shown, so it is dropped from the queue.
+                    if (!Lib.ContainsKey(newpara) || Lib[newpara].Length == 0) continue;
                     if (Lib[newpara].Length > 0 && istrue == 0)
                     {
                         ReviewBlock.Text = Lib[newpara];

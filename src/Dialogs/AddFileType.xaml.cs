@@ -128,6 +128,10 @@ namespace DalvoVel.Dialogs
         /// </summary>
         public void datafillstructure()
         {
+            // The digit filter does not see pasted text, so an offset or size that is not a
+            // number (or too large) leaves the dialog open with nothing added.
+            if (!int.TryParse(FileOffset.Text, out int nSigOffset) || !ulong.TryParse(FileSize.Text, out ulong ullFileSize))
+                return;
             tagFTN fileTypeNode = default(tagFTN);
             fileTypeNode.m_NfBytesFileExtension = FileExtension.Text.Length; //fileExtension length
             fileTypeNode.m_szExtension = FileExtension.Text; //fileExtension
@@ -136,11 +140,9 @@ namespace DalvoVel.Dialogs
             // length. For example, "AB12" gives 4 bytes of the characters themselves, not 2
             // decoded bytes.
             fileTypeNode.m_FileSign = Encoding.ASCII.GetBytes(FileSiganture.Text); //FileSiganture Hex coordination value
-            fileTypeNode.m_nSigOffset = Convert.ToInt32(FileOffset.Text); //Fileoffset
+            fileTypeNode.m_nSigOffset = nSigOffset; //Fileoffset
             fileTypeNode.m_nCategory = Category.SelectedIndex+1; //Category
-            // An empty value throws FormatException, and anything above UInt64.MaxValue throws
-            // OverflowException.
-            fileTypeNode.m_ullFileSize_DFL = Convert.ToUInt64(FileSize.Text); // fileSize
+            fileTypeNode.m_ullFileSize_DFL = ullFileSize; // fileSize
             fileTypeNode.m_NfBytesFileDescription = Description.Text.Length; //Description length
             fileTypeNode.m_szFileTypeDescription = Description.Text; //Description
             fileTypeNode.m_bIsUserType = 1; //its always 1

@@ -21,13 +21,18 @@ namespace DalvoVel.Dialogs
     public partial class BorderLogo : Window
     {
         public System.Drawing.Image SaveDBimg = null;
+        /// <summary>
+        /// This dialog's own message. Every click handler below branches on it, so a nested dialog
+        /// of this class, which overwrites Global.szMessage, does not change what these buttons do.
+        /// </summary>
+        private string szMessage = "";
         public BorderLogo(string message)
         {
             InitializeComponent();
-            // Every click handler below branches on this shared value, so it must be set before
-            // any button can be pressed. Opening another dialog of this class overwrites it. After
-            // that nested dialog closes, this window's handlers see the nested dialog's message.
+            // Global.szMessage stays the shared record of the latest dialog for the callers that
+            // read it; the handlers use szMessage.
             Global.szMessage = message;
+            szMessage = message;
             BitmapImage bit3 = new BitmapImage();
             // Optional parts start hidden here, and each case turns on only what it needs. An
             // unknown message leaves these hidden and keeps the XAML defaults: all five buttons
@@ -947,7 +952,7 @@ namespace DalvoVel.Dialogs
         /// </summary>
         private void CommonClose_Click(object sender, RoutedEventArgs e)
         {
-            switch (Global.szMessage)
+            switch (szMessage)
             {
                 case "Save_Same_Drive":
                     Global.bSaveConfirm = false;
@@ -989,8 +994,8 @@ namespace DalvoVel.Dialogs
                     break;
 
                 default:
-                    // This is the fallback for the saving dialog when Global.szMessage was
-                    // overwritten by a nested dialog. It matches on the title-bar text instead.
+                    // A dialog whose message has no case here but whose title bar is the saving
+                    // dialog's gets the same alert as the saving dialog.
                     if (Skltn_Border_Logo_Top.Text == "Saving recovered files")
                     {
 
@@ -1022,7 +1027,7 @@ namespace DalvoVel.Dialogs
         /// </summary>
         private void Skltn_Border_Logo_Btn1_click(object sender, RoutedEventArgs e)
         {
-            switch (Global.szMessage)
+            switch (szMessage)
             {
                 case "File_Rename":
                     Scan.n_renamedialog = 4;
@@ -1030,9 +1035,9 @@ namespace DalvoVel.Dialogs
                     break;
 
                 default:
-                    // When the shared message is empty, the handler falls back to the button's own
+                    // When the message is empty, the handler falls back to the button's own
                     // label to decide what to do.
-                    if (Global.szMessage == "")
+                    if (szMessage == "")
                     {
                         Button btn = sender as Button;
                         TextBlock txtblk = btn.Content as TextBlock;
@@ -1057,7 +1062,7 @@ namespace DalvoVel.Dialogs
 
         private void Skltn_Border_Logo_Btn2_click(object sender, RoutedEventArgs e)
         {
-            switch (Global.szMessage)
+            switch (szMessage)
             {
                 case "File_Rename":
                     Scan.n_renamedialog = 7;
@@ -1065,7 +1070,7 @@ namespace DalvoVel.Dialogs
                     break;
 
                 default:
-                    if (Global.szMessage == "")
+                    if (szMessage == "")
                     {
                         Button btn = sender as Button;
                         TextBlock txtblk = btn.Content as TextBlock;
@@ -1090,7 +1095,7 @@ namespace DalvoVel.Dialogs
 
         private void Skltn_Border_Logo_Btn3_click(object sender, RoutedEventArgs e)
         {
-            switch (Global.szMessage)
+            switch (szMessage)
             {
                 case "Abort_Saving":
                     Global.bMessageresult = false;
@@ -1149,7 +1154,7 @@ namespace DalvoVel.Dialogs
 
         private void Skltn_Border_Logo_Btn4_click(object sender, RoutedEventArgs e)
         {
-            switch (Global.szMessage)
+            switch (szMessage)
             {
                 case "Save_Same_Drive":
                     Global.bSaveConfirm = true;
@@ -1221,7 +1226,7 @@ namespace DalvoVel.Dialogs
                 default:
                     Button btn = sender as Button;
                     TextBlock txtblk = btn.Content as TextBlock;
-                    // The title-bar text tells the two "Stop" prompts apart when the shared
+                    // The title-bar text tells the two "Stop" prompts apart when the
                     // message does not.
                     string criteria = Skltn_Border_Logo_Top.Text;
                     if (txtblk.Text == "Save")
@@ -1277,7 +1282,7 @@ namespace DalvoVel.Dialogs
 
         private void Skltn_Border_Logo_Btn5_click(object sender, RoutedEventArgs e)
         {
-            switch (Global.szMessage)
+            switch (szMessage)
             {
                 case "File_Rename":
                     // start the renaming process
@@ -1478,7 +1483,7 @@ namespace DalvoVel.Dialogs
                         Close();
                         Global.TreePagexaml.SavingCancel_Click();
                     }
-                    else if (Global.szMessage == "")
+                    else if (szMessage == "")
                     {
                         Button btn = sender as Button;
                         TextBlock txtblk = btn.Content as TextBlock;

@@ -37,6 +37,18 @@ namespace DalvoVel.Dialogs
 
         public string CommonFileName = "";
 
+        /// <summary>
+        /// Updates the media slider; stopped in Window_Closed so it no longer holds the window.
+        /// </summary>
+        private DispatcherTimer timer;
+
+        /// <summary>
+        /// The XPS package behind the document on show. The viewer loads pages from it while
+        /// scrolling, so it stays open until the next document preview clears the temp folder or
+        /// the window closes.
+        /// </summary>
+        private XpsDocument ShownXps;
+
         public Previewer()
         {
             InitializeComponent();
@@ -46,7 +58,7 @@ namespace DalvoVel.Dialogs
             Commonpath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\~RennoVo";
 
             Activate();
-            var timer = new DispatcherTimer();
+            timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromSeconds(1);
             timer.Tick += timer_Tick;
             timer.Start();
@@ -152,6 +164,7 @@ namespace DalvoVel.Dialogs
         {
             try
             {
+                ReleaseShownXps();
                 if (!Directory.Exists(Commonpath))
                 {
                     var table = Directory.CreateDirectory(Commonpath);
@@ -168,6 +181,18 @@ namespace DalvoVel.Dialogs
             }
             catch (Exception)
             {
+            }
+        }
+
+        /// <summary>
+        /// Closes the shown document's package, which holds its XPS file in the temp folder open.
+        /// </summary>
+        private void ReleaseShownXps()
+        {
+            if (ShownXps != null)
+            {
+                ShownXps.Close();
+                ShownXps = null;
             }
         }
 
@@ -202,6 +227,8 @@ namespace DalvoVel.Dialogs
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
+            timer.Stop();
+            ReleaseShownXps();
             Global.PreviewLaunched = false;
             if (Global.Preview_Window == this)
             {
@@ -250,7 +277,7 @@ namespace DalvoVel.Dialogs
                     //root
                     foreach (var item in Global.TreePagexaml._familyTreeList.ChildrenList)
                     {
-                        if (item.Size != "0.00 bytes" && item.Size != "")
+                        if (item.Status == 0 || item.Status == 1)
                         {
                             item.IsChecked = true;
                         }
@@ -259,7 +286,7 @@ namespace DalvoVel.Dialogs
                     var familyTreeList = (ViewModel)ImageListbox.DataContext;
                     foreach (var item in familyTreeList.ChildrenList)
                     {
-                        if (item.Size != "0.00 bytes" && item.Size != "")
+                        if (item.Status == 0 || item.Status == 1)
                         {
                             item.IsChecked = true;
                         }
@@ -314,7 +341,7 @@ namespace DalvoVel.Dialogs
                     // root
                     foreach (var item in Global.TreePagexaml._familyTreeList.ChildrenList)
                     {
-                        if (item.Size != "0.00 bytes" && item.Size != "")
+                        if (item.Status == 0 || item.Status == 1)
                         {
                             item.IsChecked = false;
                         }
@@ -323,7 +350,7 @@ namespace DalvoVel.Dialogs
                     var familyTreeList = (ViewModel)ImageListbox.DataContext;
                     foreach (var item in familyTreeList.ChildrenList)
                     {
-                        if (item.Size != "0.00 bytes" && item.Size != "")
+                        if (item.Status == 0 || item.Status == 1)
                         {
                             item.IsChecked = false;
                         }
@@ -476,7 +503,8 @@ namespace DalvoVel.Dialogs
 
         /// <summary>
         /// Opens the XPS on the calling thread and hands the fixed document sequence to the viewer.
-        /// The package is closed on both success and failure.
+        /// On success the package stays open as ShownXps, since the viewer loads the later pages
+        /// from it; on failure it is closed.
         /// </summary>
         public void PptPreview(string FileName)
         {
@@ -489,7 +517,7 @@ namespace DalvoVel.Dialogs
                     PreviewerGif.Visibility = Visibility.Hidden;
                     DocumentPreview.Visibility = Visibility.Visible;
                     DocumentPreview.Document = xpsPackage.GetFixedDocumentSequence();
-                    xpsPackage.Close();
+                    ShownXps = xpsPackage;
                 }
                 catch (Exception)
                 {
@@ -557,7 +585,7 @@ namespace DalvoVel.Dialogs
                                 PreviewerGif.Visibility = Visibility.Hidden;
                                 DocumentPreview.Visibility = Visibility.Visible;
                                 DocumentPreview.Document = Document.GetFixedDocumentSequence();
-                                Document.Close();
+                                ShownXps = Document;
                             }
                             catch (Exception)
                             {
@@ -740,7 +768,7 @@ namespace DalvoVel.Dialogs
                         // an error.
                         if (DocumentPreview.Document == null)
                             Global.bCorruptedfile = true;
-                        xpsPackage.Close();
+                        ShownXps = xpsPackage;
                         PreviewerGif.Visibility = Visibility.Hidden;
                     }
                     catch (Exception)
@@ -801,6 +829,7 @@ namespace DalvoVel.Dialogs
                 var bytes1 = (uint)temp.Length;
                 // Deletes the whole temp folder, including any file the player still holds. If a
                 // delete fails, the method returns an empty string.
+                ReleaseShownXps();
                 if (Directory.Exists(Commonpath))
                 {
                     Directory.Delete(Commonpath, true);
@@ -845,12 +874,10 @@ namespace DalvoVel.Dialogs
                 sliProgress.Minimum = 0;
                 sliProgress.Maximum = mePlayer.NaturalDuration.TimeSpan.TotalSeconds;
                 sliProgress.Value = mePlayer.Position.TotalSeconds;
-                // At the end of playback the Play button returns, but only when it is Collapsed.
-                // Elsewhere Play is hidden with Hidden, so this test depends on which value was
-                // set.
+                // At the end of playback the Play button returns in place of Pause.
                 if (sliProgress.Value == sliProgress.Maximum)
                 {
-                    if (Play_Media.Visibility == Visibility.Collapsed)
+                    if (Play_Media.Visibility != Visibility.Visible)
                     {
                         Play_Media.Visibility = Visibility.Visible;
                         Pause_Media.Visibility = Visibility.Hidden;
@@ -860,9 +887,10 @@ namespace DalvoVel.Dialogs
         }
 
         /// <summary>
-        /// Pause_Media starts Collapsed (from XAML) and is later only set to Hidden. So the first
-        /// branch applies until Pause is first shown; after that the else branch always reloads
-        /// MediaFileName and plays from the start.
+        /// Pause_Media is Collapsed at start (from XAML) and after Pause; then the first branch
+        /// resumes a paused file from its position, or loads MediaFileName if nothing has played.
+        /// After Stop (also raised for each new file) or at the end of playback it is Hidden, and
+        /// the else branch reloads MediaFileName and plays from the start.
         /// </summary>
         private void Play_Media_Click(object sender, RoutedEventArgs e)
         {
@@ -911,7 +939,7 @@ namespace DalvoVel.Dialogs
         {
             mePlayer.Pause();
             Play_Media.Visibility = Visibility.Visible;
-            Pause_Media.Visibility = Visibility.Hidden;
+            Pause_Media.Visibility = Visibility.Collapsed;
         }
 
         private void Stop_Media_Click(object sender, RoutedEventArgs e)
@@ -998,13 +1026,14 @@ namespace DalvoVel.Dialogs
                     {
                         // Clearing LoadThumbnail tells a running loader to stop at its next item
                         // check. The loop below then spins until that loader sets
-                        // bThreadWaittoDone.
+                        // bThreadWaittoDone; the volatile read makes each pass see the loader's
+                        // write.
                         Global.LoadThumbnail = false;
                         if (ImageThread != null)
                         {
                             while (true)
                             {
-                                if (Global.bThreadWaittoDone)
+                                if (Volatile.Read(ref Global.bThreadWaittoDone))
                                 {
                                     break;
                                 }
@@ -1054,7 +1083,7 @@ namespace DalvoVel.Dialogs
                         {
                             while (true)
                             {
-                                if (Global.bThreadWaittoDone)
+                                if (Volatile.Read(ref Global.bThreadWaittoDone))
                                 {
                                     break;
                                 }
@@ -1101,7 +1130,7 @@ namespace DalvoVel.Dialogs
                         {
                             while (true)
                             {
-                                if (Global.bThreadWaittoDone)
+                                if (Volatile.Read(ref Global.bThreadWaittoDone))
                                 {
                                     break;
                                 }

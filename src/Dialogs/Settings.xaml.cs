@@ -341,10 +341,9 @@ namespace DalvoVel.Dialogs
                 myGridHeaderCheckBox.IsChecked = parentcheck(collectionViewGroup);
             }
 
-            // Apply is enabled only when the count differs from the one last seen, and that count
-            // is then stored.
-            if (nOldCount != nNewCount) { Apply.IsEnabled = true; nOldCount = nNewCount; }
-            else Apply.IsEnabled = false;
+            // Apply is enabled when any child differs from its state at the last Apply, which
+            // ParentCheckStart compares child by child.
+            ParentCheckStart();
         }
 
         /// <summary>
@@ -633,12 +632,14 @@ namespace DalvoVel.Dialogs
             String s = "";
             s = SearchtextBox.Text;
             // Any "*" causes the first character to be dropped, expecting a leading wildcard, e.g.
-            // "*jpg" becomes "jpg". A lone "*" becomes "", which Contains matches in every name.
+            // "*jpg" becomes "jpg". An empty search (or a lone "*") would match every name, so it
+            // changes nothing.
             if (s.Contains("*"))
             {
 
                 s = s.Substring(1);
             }
+            if (s == "") return;
             // The match is case-sensitive. Search only checks and expands matches; it never
             // unchecks anything.
             foreach (SettingsViewModel item in _settingsViewModel.ChildrenList)
