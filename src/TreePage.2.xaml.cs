@@ -356,7 +356,10 @@ namespace DalvoVel
                                 tmpcheck = Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep[i].Name + " (" + Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep[i].Count.ToString() + ")";
                                 // The measurement uses a 14 px bold font, matching the font of the
                                 // tree labels.
-                                NewSize = graphicsK.MeasureString(tmpcheck, new Font(ff, 14f, System.Drawing.FontStyle.Bold, GraphicsUnit.Pixel));
+                                using (Font labelFont = new Font(ff, 14f, System.Drawing.FontStyle.Bold, GraphicsUnit.Pixel))
+                                {
+                                    NewSize = graphicsK.MeasureString(tmpcheck, labelFont);
+                                }
                                 // OldBigsize only grows and is never reset here, so the column
                                 // never shrinks back when names get shorter.
                                 if (NewSize.Width > OldBigsize.Width)
@@ -461,6 +464,8 @@ namespace DalvoVel
                 Play.Visibility = Visibility.Visible;
                 Pause.Visibility = Visibility.Hidden;
                 Stop.Visibility = Visibility.Visible;
+                // Saved like Pause does, so a declined abort restores the current value.
+                Global.TBPer = Global.mainWindow.TaskBarProgress.ProgressValue;
                 Global.mainWindow.TaskBarProgress.ProgressState = TaskbarItemProgressState.Paused;
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
@@ -603,7 +608,7 @@ namespace DalvoVel
                         Play.Visibility = Visibility.Hidden;
                         Stop.Visibility = Visibility.Visible;
                         Global.mainWindow.TaskBarProgress.ProgressState = TaskbarItemProgressState.Normal;
-                        // This restores the progress value that Pause_Click stored in TBPer.
+                        // This restores the progress value stored in TBPer above.
                         Global.mainWindow.TaskBarProgress.ProgressValue = Global.TBPer;
                         if (ScanName.Text.Equals("Deep Scan paused") || ScanName.Text.Equals("Deep Scan in progress..."))
                         {

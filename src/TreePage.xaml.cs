@@ -85,8 +85,8 @@ namespace DalvoVel
                             }
                         }
                         // Selections over 1 MB show real progress from the byte counter. Smaller
-                        // selections take the else branch, which shows fixed 0/25/50/75/100 steps
-                        // one second apart and then finishes at once.
+                        // selections take the else branch, which shows fixed 0/25/50/75 steps one
+                        // second apart and 100 once SavingFilebyFile has ended.
                         if (Scan.SelectedFilesSize > 1048576)
                         {
                             Application.Current.Dispatcher.Invoke((Action)(() =>
@@ -272,6 +272,12 @@ namespace DalvoVel
                                 }
                             }));
                             Thread.Sleep(1000);
+                            // 100% waits for the thread that writes the files, so a save that takes
+                            // longer than the steps above stays at 75% until its files are written.
+                            SavingFilebyFileThread.Join();
+                            // A save cancelled meanwhile ends through the cancel check below.
+                            if (b_SavingCancel)
+                                break;
                             Application.Current.Dispatcher.Invoke((Action)(() =>
                             {
 
@@ -544,9 +550,7 @@ namespace DalvoVel
             try
             {
                 NODE nodes;
-                // Convert.ToInt16 throws OverflowException for an index above 32767. That
-                // exception is caught and logged, so the size is not added.
-                nodes = (NODE)Marshal.PtrToStructure(Global.SavingNodesList[Convert.ToInt16(i)], typeof(NODE));
+                nodes = (NODE)Marshal.PtrToStructure(Global.SavingNodesList[Convert.ToInt32(i)], typeof(NODE));
                 Scan.ns_totalfilesize = Scan.ns_totalfilesize + nodes.ullSize;
             }
             catch (Exception ex)

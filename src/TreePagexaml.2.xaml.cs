@@ -478,10 +478,9 @@ namespace DalvoVel
                 {
                     if (Global.szDriveLogPhy[i].Contains(Global.PathDriveName))
                     {
-                        // The first character of the matching entry has to be a digit.
-                        // Convert.ToUInt16 throws on anything else, so a disk number of 10 or more
-                        // would be read as its first digit.
-                        string driveName = Global.szDriveLogPhy[i].Substring(0, 1);
+                        // The disk number is the matching entry's text before its first
+                        // space, so "12 D:" gives 12.
+                        string driveName = Global.szDriveLogPhy[i].Split(' ')[0];
                         Scan.SetPhysicalDiskNumber(Convert.ToUInt16(driveName));
                         break;
                     }
@@ -527,6 +526,7 @@ namespace DalvoVel
                             if (!Global.bDeepCompleted)
                             {
                                 Global.TreePagexaml.ChangeText.Interval = TimeSpan.FromMinutes(5);
+                                Global.TreePagexaml.ChangeText.Tick -= Global.TreePagexaml.ChangeProgressText;
                                 Global.TreePagexaml.ChangeText.Tick += Global.TreePagexaml.ChangeProgressText;
                                 Global.TreePagexaml.ChangeText.Start();
 
@@ -735,9 +735,9 @@ namespace DalvoVel
                     else
                         ScannedDriveName = Scan.GetScannedPath();
 
-                    // The name is cut to two characters, for example "D:\\Data" becomes "D:".
-                    // After this cut, the longer-than-two check below can never be true.
-                    if (ScannedDriveName.Length > 2)
+                    // A drive root is cut to two characters, for example "D:\\" becomes "D:".
+                    // A longer path such as a folder or the recycle bin is kept whole.
+                    if (ScannedDriveName.EndsWith(":\\"))
                         ScannedDriveName = ScannedDriveName.Substring(0, 2);
 
                     Application.Current.Dispatcher.Invoke(new System.Action(() =>
@@ -748,7 +748,7 @@ namespace DalvoVel
                         {
                             if (ScannedDriveName.Length > 2)
                             {
-                                if (ScannedDriveName == "$Recycle.Bin")
+                                if (ScannedDriveName.EndsWith("$Recycle.Bin"))
                                     ScannedDriveName = "Recycle Bin";
 
                                 TreeViewD.DriveNameText.Text = ScannedDriveName;
@@ -827,6 +827,7 @@ namespace DalvoVel
                             if (!Global.bDeepCompleted)
                             {
                                 Global.TreePagexaml.ChangeText.Interval = TimeSpan.FromMinutes(5);
+                                Global.TreePagexaml.ChangeText.Tick -= Global.TreePagexaml.ChangeProgressText;
                                 Global.TreePagexaml.ChangeText.Tick += Global.TreePagexaml.ChangeProgressText;
                                 Global.TreePagexaml.ChangeText.Start();
 

@@ -266,8 +266,7 @@ namespace DalvoVel
                                         nodeaddingqs(Temp2, items.dwSelfNum);
                                     }
                                 }
-                                // This branch signals GotNode, not GotNodeQS.
-                                Scan.GotNode(true);
+                                Scan.GotNodeQS(true);
                             });
                             return;
                         }

@@ -628,16 +628,16 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
                 for (int j = 0; j < 100; j++)
                 {
                     // Only the first 100 entries are checked, and the first entry containing the
-                    // drive name wins. Its first character is used as the physical disk number, so
-                    // this handles disks 0 to 9 only. A non-digit makes the conversion throw,
-                    // which is caught and logged below.
+                    // drive name wins. Its text before the first space is used as the physical
+                    // disk number. A non-number makes the conversion throw, which is caught and
+                    // logged below.
                     if (Global.szDriveLogPhy[j].Contains(Global.PathDriveName))
                     {
 
 
                         string _PhysicalDriveCount = "";
                         _PhysicalDriveCount = Global.szDriveLogPhy[j];
-                        _PhysicalDriveCount = _PhysicalDriveCount.Substring(0, 1);
+                        _PhysicalDriveCount = _PhysicalDriveCount.Split(' ')[0];
                         Scan.SetPhysicalDiskNumber(Convert.ToUInt16(_PhysicalDriveCount));
                         break;
                     }

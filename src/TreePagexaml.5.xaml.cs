@@ -137,6 +137,10 @@ namespace DalvoVel
                         Parent.ChildrenDeep.Add(Temp2);
                         Parent._DeepScanNodes._ChildrenDeep.Add(person);  // to maintain the list for copy or paste
                     }));
+                    if ((Temp2.bStatus == 0 || Temp2.bStatus == 1) && (Temp2.Name != "No-DeepScan-DATA" && Temp2.Name != "No-QuickScan-DATA" && Temp2.Name != "REMO-WAIT") && Temp2.ullSize != 0)
+                    {
+                        Scan.DeepScanFilecount = Scan.DeepScanFilecount + 1; Scan.DeepScanFileSize += Temp2.ullSize;
+                    }
                     UpdateChildrenCount(Parent, Temp2);
                     // Copies the view-model count into the model so both report the same number.
                     Parent._DeepScanNodes.Count = Parent.Count;
@@ -765,9 +769,10 @@ namespace DalvoVel
 
 
                             if (!Global.bAbortScan && !Global.bDeepCompleted){
-                                 // Another Tick handler is attached on every rise, so
-                                 // ChangeProgressText runs once for each attachment.
+                                 // The Tick handler is taken off before it is attached, so
+                                 // ChangeProgressText stays attached once however often this runs.
                                  Global.TreePagexaml.ChangeText.Interval = TimeSpan.FromMinutes(5);
+                                Global.TreePagexaml.ChangeText.Tick -= Global.TreePagexaml.ChangeProgressText;
                                 Global.TreePagexaml.ChangeText.Tick += Global.TreePagexaml.ChangeProgressText;
                                 Global.TreePagexaml.ChangeText.Start();
                              
@@ -987,7 +992,8 @@ namespace DalvoVel
         /// <summary>
         /// Once more than 500 sectors are done, it sets bCurSecequal each time a scaled progress
         /// value rises by at least 1. Below 10,000 sectors the raw count is used; from 10,000 on it
-        /// is divided by 200,000. For example, 400,000 sectors gives 2.
+        /// is divided by 200,000. For example, 400,000 sectors gives 2. The first scaled value
+        /// also sets it and replaces the raw count stored before.
         /// </summary>
         public void CalculationRemaining()
         {
@@ -999,7 +1005,9 @@ namespace DalvoVel
                             Global.nTempCalculate = Convert.ToDouble(Scan.b_CurrentSecotrsize);
                         else
                             Global.nTempCalculate = Convert.ToDouble(Scan.b_CurrentSecotrsize) / 200000;
-                        if (Global.nTempOldCalculate + 1 <= Global.nTempCalculate)
+                        // A stored value above the current one is a raw count from below 10,000,
+                        // so the first scaled value replaces it.
+                        if (Global.nTempOldCalculate + 1 <= Global.nTempCalculate || Global.nTempOldCalculate > Global.nTempCalculate)
                         {
 
                             Global.nTempOldCalculate = Global.nTempCalculate;

@@ -344,9 +344,8 @@ namespace DalvoVel
         }
         /// <summary>
         /// Looks for a physical disk whose caption, DeviceID, formatted size and derived media type
-        /// all equal those stored in Global.findDrive.dr. The first disk that differs in caption,
-        /// DeviceID or size ends the whole loop with false, so the match must come before any such
-        /// disk.
+        /// all equal those stored in Global.findDrive.dr. A disk that differs in caption, DeviceID
+        /// or size is skipped and the next disk is checked.
         /// </summary>
         public bool FindPhysical()
         {
@@ -374,7 +373,7 @@ namespace DalvoVel
                         Drivename = wmi_HD.Properties["Caption"].Value.ToString().ToString();
                         if (Drivename != Global.findDrive.dr.Name)
                         {
-                            break;
+                            continue;
                         }
                     }
                     string DeiviceId = "";
@@ -383,7 +382,7 @@ namespace DalvoVel
                         DeiviceId = wmi_HD.Properties["DeviceID"].Value.ToString();
                         if (DeiviceId != Global.findDrive.dr.DeiviceId)
                         {
-                            break;
+                            continue;
                         }
                     }
                     UInt64 Drivespaceint = 0;
@@ -397,7 +396,7 @@ namespace DalvoVel
                         Drivespace = FormatBytes(Drivespaceint);
                         if (Drivespace != Global.findDrive.dr.Drivespace)
                         {
-                            break;
+                            continue;
                         }
                     }
                     string Drivetype = "";
@@ -1003,6 +1002,7 @@ namespace DalvoVel
             // Ticks come every second on the dispatcher. SavestartTime is set right after Start,
             // before the first tick can arrive.
             SavingElapsedTimer.Interval = TimeSpan.FromSeconds(1);
+            SavingElapsedTimer.Tick -= SavingElapsedTimerTicker;
             SavingElapsedTimer.Tick += SavingElapsedTimerTicker;
             SavingElapsedTimer.Start();
             SavestartTime = DateTime.Now;

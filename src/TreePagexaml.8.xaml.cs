@@ -548,20 +548,30 @@ namespace DalvoVel
                                 string filename = dlg.FileName;
                                 Global.szRSCurrentFile = filename;
                                 // bSavingRS is true only while the save runs, and is cleared even
-                                // if the save throws, because the exception is caught just above.
+                                // if the save throws, because the exception is caught just below.
                                 Global.bSavingRS = true;
+                                bool bSessionSaved = false;
                                 try
                                 {
                                     await Task.Run(() =>
                                     {
-                                        Scan.SaveRecoverySession(dlg.FileName);
+                                        bSessionSaved = Scan.SaveRecoverySession(dlg.FileName);
                                     });
                                 }
                                 catch (Exception ex)
                                 {
-
+                                    Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "Back_Click");
                                 }
                                 Global.bSavingRS = false;
+                                // A failed save that the user did not cancel is reported, and the
+                                // results page stays so the scan is not lost.
+                                if (!bSessionSaved && !Global.bSRSCancelled)
+                                {
+                                    if (Global.BorderLogoDB != null)
+                                        Global.BorderLogoDB.Close();
+                                    MessageBox.Show("The recovery session could not be saved to " + filename + ".", "Alert", MessageBoxButton.OK, MessageBoxImage.Warning);
+                                    return;
+                                }
                             }
                             // Stopping happens only after the save has finished, so the tree is
                             // not released while the session is still being written.
@@ -749,7 +759,7 @@ namespace DalvoVel
                         // cleanup and does not reach the drive list reload below.
                         if (Global.CloseApplication)
                         {
-                            int WM_CLOSE = 0x8000;
+                            int WM_CLOSE = 0x0010;
                             IntPtr hWindow = FindWindow(null, "RennoVo Error Report");
 
                             // The named processes are closed, and killed if still running, only

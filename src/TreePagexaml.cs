@@ -11,102 +11,105 @@ namespace DalvoVel
         {
             try
             {
-                System.Threading.Thread.Sleep(10);
-
-                if (Scan.b_TotalSectorSize != 0)
+                for (;;)
                 {
-                    SectorStarttime = DateTime.Now;
+                    System.Threading.Thread.Sleep(10);
 
-                    // Global.bCurSecequal is set from outside this method when an interval ends.
-                    // The flag is polled once per second, so an interval is measured to about one
-                    // second.
-                    while (!Global.bCurSecequal)
+                    if (Scan.b_TotalSectorSize != 0)
                     {
-                        CalculationRemaining();
+                        SectorStarttime = DateTime.Now;
 
-                        if (Global.bCurSecequal)
-                            break;
-
-                        if (Global.bAbortScan || Global.bDeepCompleted)
-                            break;
-
-                        // The scan counts as finished when the current sector equals the total or
-                        // is one short of it. The same test at 73 then shows 00:00:00 and stops
-                        // the loop.
-                        if ((Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize || Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize + 1) && Scan.b_TotalSectorSize != 0)
-                            break;
-
-                        System.Threading.Thread.Sleep(1000);
-                    }
-
-                    // The flag is reset before the next interval, so the next call waits for a
-                    // fresh signal.
-                    Global.bCurSecequal = false;
-                    SectorEndtime = DateTime.Now;
-                    Sectortimegap = SectorEndtime - SectorStarttime;
-
-                    // TimeSpan.Seconds is only the 0–59 seconds part of the gap. A gap under one
-                    // second, or one more than a second longer than the last accepted gap, is
-                    // replaced by the last accepted gap. This keeps a single slow or empty
-                    // interval from making the estimate jump.
-                    if (Sectortimegap.Seconds < 1 || (OldSectortimegap.Seconds != 0 && Sectortimegap.Seconds > OldSectortimegap.Seconds + 1))
-                    {
-                        temprtRemain = OldSectortimegap;
-
-                        Sectortimegap = OldSectortimegap;
-                    }
-
-                    if (Scan.b_CurrentSecotrsize != 0)
-                    {
-                        // The gap is taken as the time per 200000 sectors. For example, total
-                        // 1,000,000, current 600,000 and a 3 s gap give 400000 / 200000 * 3 = 6 s,
-                        // shown as 00:00:06.
-                        if (Sectortimegap.Seconds != 0)
-                            totSecRemain = (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize)) / 200000 * Sectortimegap.Seconds;
-                        else
+                        // Global.bCurSecequal is set from outside this method when an interval ends.
+                        // The flag is polled once per second, so an interval is measured to about one
+                        // second.
+                        while (!Global.bCurSecequal)
                         {
-                            // With no usable gap, one second per 200000 sectors is assumed.
-                            // temprtRemain is then carried forward as the gap for the next round.
-                            totSecRemain = (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize)) / 200000 * 1;
+                            CalculationRemaining();
 
-                            Sectortimegap = temprtRemain;
+                            if (Global.bCurSecequal)
+                                break;
+
+                            if (Global.bAbortScan || Global.bDeepCompleted)
+                                break;
+
+                            // The scan counts as finished when the current sector equals the total or
+                            // is one short of it. The same test below then shows 00:00:00 and ends
+                            // the method.
+                            if ((Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize || Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize + 1) && Scan.b_TotalSectorSize != 0)
+                                break;
+
+                            System.Threading.Thread.Sleep(1000);
                         }
-                        OldSectortimegap = Sectortimegap;
+
+                        // The flag is reset before the next interval, so the next pass waits for a
+                        // fresh signal.
+                        Global.bCurSecequal = false;
+                        SectorEndtime = DateTime.Now;
+                        Sectortimegap = SectorEndtime - SectorStarttime;
+
+                        // The gap is counted in whole seconds from TotalSeconds, so a gap of a minute
+                        // or more keeps its minutes. A gap under one second, or one more than a
+                        // second longer than the last accepted gap, is replaced by the last accepted
+                        // gap. This keeps a single slow or empty interval from making the estimate
+                        // jump.
+                        if ((int)Sectortimegap.TotalSeconds < 1 || ((int)OldSectortimegap.TotalSeconds != 0 && (int)Sectortimegap.TotalSeconds > (int)OldSectortimegap.TotalSeconds + 1))
+                        {
+                            temprtRemain = OldSectortimegap;
+
+                            Sectortimegap = OldSectortimegap;
+                        }
+
+                        if (Scan.b_CurrentSecotrsize != 0)
+                        {
+                            // The gap is taken as the time per 200000 sectors. For example, total
+                            // 1,000,000, current 600,000 and a 3 s gap give 400000 / 200000 * 3 = 6 s,
+                            // shown as 00:00:06.
+                            if ((int)Sectortimegap.TotalSeconds != 0)
+                                totSecRemain = (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize)) / 200000 * (int)Sectortimegap.TotalSeconds;
+                            else
+                            {
+                                // With no usable gap, one second per 200000 sectors is assumed.
+                                // temprtRemain is then carried forward as the gap for the next round.
+                                totSecRemain = (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize)) / 200000 * 1;
+
+                                Sectortimegap = temprtRemain;
+                            }
+                            OldSectortimegap = Sectortimegap;
+                        }
+
+                        timertRemain = TimeSpan.FromSeconds(totSecRemain);
+
+                        // The labels belong to the UI thread. This method runs on a worker thread, so
+                        // the text is set through the dispatcher.
+                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        {
+                            RemainingTime.Text = timertRemain.ToString(@"hh\:mm\:ss");
+                            if (Global.ScanningPageObj != null) Global.ScanningPageObj.ScanningRemainingTime.Text = timertRemain.ToString(@"hh\:mm\:ss");
+                        }));
                     }
 
-                    timertRemain = TimeSpan.FromSeconds(totSecRemain);
-
-                    // The labels belong to the UI thread. This method runs on a worker thread, so
-                    // the text is set through the dispatcher.
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    if ((Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize || Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize + 1) && Scan.b_TotalSectorSize != 0)
                     {
-                        RemainingTime.Text = timertRemain.ToString(@"hh\:mm\:ss");
-                        if (Global.ScanningPageObj != null) Global.ScanningPageObj.ScanningRemainingTime.Text = timertRemain.ToString(@"hh\:mm\:ss");
-                    }));
-                }
+                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        {
+                            RemainingTime.Text = "00:00:00";
+                            if (Global.ScanningPageObj != null) Global.ScanningPageObj.ScanningRemainingTime.Text = "00:00:00";
+                        }));
+                        return;
+                    }
 
-                if ((Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize || Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize + 1) && Scan.b_TotalSectorSize != 0)
-                {
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    if (Global.bAbortScan || Global.bDeepCompleted)
                     {
-                        RemainingTime.Text = "00:00:00";
-                        if (Global.ScanningPageObj != null) Global.ScanningPageObj.ScanningRemainingTime.Text = "00:00:00";
-                    }));
-                    return;
+                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        {
+                            RemainingTime.Text = "00:00:00";
+                            if (Global.ScanningPageObj != null) Global.ScanningPageObj.ScanningRemainingTime.Text = "00:00:00";
+                        }));
+                        return;
+                    }
+                    // Each pass measures one progress interval, and the loop starts the next one. It
+                    // ends only through the two finish checks above or through an exception.
                 }
-
-                if (Global.bAbortScan || Global.bDeepCompleted)
-                {
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
-                    {
-                        RemainingTime.Text = "00:00:00";
-                        if (Global.ScanningPageObj != null) Global.ScanningPageObj.ScanningRemainingTime.Text = "00:00:00";
-                    }));
-                    return;
-                }
-                // Each call measures one progress interval, and this call starts the next one. It
-                // returns only through the two finish checks above or through an exception.
-                TimeshowingRemaining();
             }
             catch (Exception ex)
             {
