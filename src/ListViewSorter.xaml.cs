@@ -100,8 +100,9 @@ namespace DalvoVel
         private void Sort(GridViewColumnHeader columnHeader)
         {
             // Only columns with a DisplayMemberBinding sort. Its path, such as "Size", becomes the
-            // property name. Columns that only have a CellTemplate are skipped.
-            Binding columnBinding = columnHeader.Column.DisplayMemberBinding as Binding;
+            // property name. Columns that only have a CellTemplate are skipped, and so is the
+            // padding header right of the last column, which has no column.
+            Binding columnBinding = columnHeader.Column?.DisplayMemberBinding as Binding;
             if (columnBinding != null)
             {
                 ICollectionView dataView = CollectionViewSource.GetDefaultView(this.ItemsSource);

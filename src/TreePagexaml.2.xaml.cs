@@ -33,8 +33,8 @@ namespace DalvoVel
         /// </summary>
         public void fileUpdate(string FileType, string extension, IntPtr CurrentAddress, string Filename, ulong nBytesize)
         {
-            // Any exception anywhere in the preview is swallowed by the outer catch, and the busy
-            // flag further down is then left as it was.
+            // Any exception anywhere in the preview reaches the outer catch, which logs it and
+            // clears the busy flag as the normal end does.
             try
             {
                 if (Global.Preview_Window != null)
@@ -131,9 +131,10 @@ namespace DalvoVel
                     case "OfficeFiles":
                         if (Global.Preview_Window != null)
                         {
-                            // Replace strips every occurrence of the extension, not only the
-                            // trailing one. For example, "a.doc.doc" with ".doc" becomes "a".
-                            Filename = Filename.Replace(extension, "");
+                            // Only the trailing extension is stripped. For example, "a.doc.doc"
+                            // with ".doc" becomes "a.doc".
+                            if (Filename.EndsWith(extension, StringComparison.Ordinal))
+                                Filename = Filename.Substring(0, Filename.Length - extension.Length);
                             // The comparisons are exact and case-sensitive, so ".DOCX" matches no
                             // branch. In that case no renderer runs, but the panel switch below
                             // still happens.
@@ -400,7 +401,8 @@ namespace DalvoVel
             }
             catch (Exception ex)
             {
-
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "fileUpdate");
+                Global.bSavingPreviewing = false;
             }
         }
         #endregion

@@ -42,7 +42,7 @@ namespace DalvoVel
                 Persons.identity = (int)WTypes.QuickScan;
                 Persons.CurrentAddress = CurrentAddress;
                 // A deleted entry with no size takes its dates from wCT. Every other entry takes
-                // them from wAT, but still tests wCT for zero before choosing today's date.
+                // them from wAT, and gets today's date when wAT is zero.
                 if (Persons.ullSize == 0 && (Persons.bStatus == (byte)DriverStatus.AllocatedDeleted || Persons.bStatus == (byte)DriverStatus.NotAllocatedDeleted))
                 {
                     if (_DynamicNode.wCT == 0)
@@ -58,7 +58,7 @@ namespace DalvoVel
                 }
                 else
                 {
-                    if (_DynamicNode.wCT == 0)
+                    if (_DynamicNode.wAT == 0)
                     {
                         Persons.ModifiedDate = System.DateTime.Now.ToString("dd-MM-yyyy");
                     }

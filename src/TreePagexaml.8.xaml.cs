@@ -78,9 +78,8 @@ namespace DalvoVel
                     }
 
                     PreviewName.Text = NodeDetails.Name;
-                    // The size is converted to UInt32 for display. Convert.ToUInt32 throws above 4
-                    // GB, which ends up in the catch and leaves the preview partly updated.
-                    PreviewSize.Content = Scan.SizeSuffix(Convert.ToUInt32(NodeDetails.ullSize), 2);
+                    // The size is shown as a long, so files of 4 GB and more are shown too.
+                    PreviewSize.Content = Scan.SizeSuffix((long)NodeDetails.ullSize, 2);
                     PreviewDM.Content = NodeDetails.ModifiedDate;
                     PreviewTextSize.Visibility = Visibility.Visible;
                     PreviewDMText.Visibility = Visibility.Visible;
@@ -122,12 +121,14 @@ namespace DalvoVel
 
         /// <summary>
         /// This mirrors PreviewUpdateQuick for deep-scan nodes, and keeps the selection in
-        /// _PreviewDeepscanNodes instead of _previewPerson.
+        /// _PreviewDeepscanNodes instead of _previewPerson, which it clears so that Preview/Open
+        /// acts on this node.
         /// </summary>
         public void PreviewUpdateDeep(DeepScanNodes NodeDetails)
         {
             try
             {
+                _previewPerson = null;
                 if (NodeDetails.bStatus == 0 || NodeDetails.bStatus == 1)
                 {
                     _PreviewDeepscanNodes = NodeDetails;
@@ -164,7 +165,7 @@ namespace DalvoVel
                     }
 
                     PreviewName.Text = NodeDetails.Name;
-                    PreviewSize.Content = Scan.SizeSuffix(Convert.ToUInt32(NodeDetails.ullSize), 2);
+                    PreviewSize.Content = Scan.SizeSuffix((long)NodeDetails.ullSize, 2);
                     PreviewDM.Content = NodeDetails.ModifiedDate;
                     PreviewTextSize.Visibility = Visibility.Visible;
                     PreviewDMText.Visibility = Visibility.Visible;
@@ -255,9 +256,9 @@ namespace DalvoVel
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "PreviewButton_Click");
             }
         }
 

@@ -819,12 +819,12 @@ namespace DalvoVel
                 }
                 else
                 {
-                    // Wildcard input drops its first character and keeps the text up to the next
-                    // '*'. For example, "*.jpg" becomes ".jpg" and "*abc*def" becomes "abc".
+                    // Wildcard input drops its leading '*' and keeps the text up to the next '*'.
+                    // For example, "*.jpg" becomes ".jpg", "*abc*def" and "abc*" become "abc".
                     // Matching is by substring, so this acts as a contains search.
                     if (searchtext.Contains("*"))
                     {
-                        searchtext = searchtext.Substring(1);
+                        searchtext = searchtext.TrimStart('*');
                         searchtext = searchtext.Split('*').First();
                     }                   
                     TreeGrid.Visibility = Visibility.Hidden;
@@ -884,7 +884,10 @@ namespace DalvoVel
             try
             {
                 SearchtextBox.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom("#000000");
-                SearchtextBox.Text = "";
+                // Only the placeholder is cleared, so a typed query stays when the box regains
+                // focus.
+                if (SearchtextBox.Text == " Search files or folders")
+                    SearchtextBox.Text = "";
             }
             catch (Exception ex)
             {
@@ -898,11 +901,12 @@ namespace DalvoVel
             try
             {
                 // This waits until the previous search clears Global.SearchStatus, so two walks do
-                // not fill the same result list.
+                // not fill the same result list. The status is raised here for the whole walk.
                 while (Global.SearchStatus)
                 {
                     System.Threading.Thread.Sleep(10);
                 }
+                Global.SearchStatus = true;
                 
                 if(Global._SearchViewModel.ChildrenList.Count > 0)
                 {
@@ -1003,8 +1007,8 @@ namespace DalvoVel
                             if (people.Name.CaseInsensitiveContains(searchtext, StringComparison.CurrentCultureIgnoreCase))
                             {
                                 System.Threading.Thread.Sleep(5);
-                                // SearchStatus is raised on the first match and stays set until
-                                // ResetSearch finishes. A new search waits for it.
+                                // SearchStatus is already raised by ResetSearch and stays set
+                                // until it finishes. A new search waits for it.
                                 Global.SearchStatus = true;
                                 SearchNodes search = new SearchNodes();
                                 search.Name = people.Name;

@@ -14,6 +14,7 @@ using DalvoVel.Dialogs;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Runtime;
+using System.Globalization;
 
 namespace DalvoVel
 {
@@ -417,11 +418,10 @@ namespace DalvoVel
                 {
                     DateTime lastMonth = DateTime.Today.AddMonths(-1);
                     DateTime now = DateTime.Now;
-                    // Convert.ToDateTime parses with the current culture, so the day and month
-                    // order in ModifiedDate has to agree with it, or the parse throws or yields
-                    // another date. The window runs from midnight one month ago up to the present
-                    // moment, both ends inclusive.
-                    DateTime result = Convert.ToDateTime(person.ModifiedDate);
+                    // ModifiedDate is parsed in its own dd-MM-yyyy form, whatever the culture.
+                    // The window runs from midnight one month ago up to the present moment, both
+                    // ends inclusive.
+                    DateTime result = DateTime.ParseExact(person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     if ((result <= now) && (result >= lastMonth))
                     {
                         return dateCompare = true;
@@ -433,7 +433,7 @@ namespace DalvoVel
                     // Same window shape, starting at midnight seven days before today.
                     DateTime lastSevenDays = DateTime.Today.AddDays(-7);
                     DateTime now = DateTime.Now;
-                    DateTime result = Convert.ToDateTime(person.ModifiedDate);
+                    DateTime result = DateTime.ParseExact(person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     if ((result <= now) && (result >= lastSevenDays))
                     {
                         return dateCompare = true;
@@ -442,7 +442,7 @@ namespace DalvoVel
                 }
                 if (Global.advancefiltertab.b_CustomDays_checked)
                 {
-                    DateTime result = Convert.ToDateTime(person.ModifiedDate);
+                    DateTime result = DateTime.ParseExact(person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     // Both bounds are inclusive; a date-only ModifiedDate parses to midnight of
                     // that day.
                     if ((Global.advancefiltertab.FromDays <= result) && (Global.advancefiltertab.ToDays >= result))
@@ -626,7 +626,10 @@ namespace DalvoVel
                                 }
                             }
                         }
-                        catch (Exception) { }
+                        catch (Exception ex)
+                        {
+                            Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "IsSelected");
+                        }
                     }
                 }
             }
