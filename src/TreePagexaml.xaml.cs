@@ -273,11 +273,11 @@ namespace DalvoVel
             {
                 int from = Global.advancefiltertab.FromSize.SelectedIndex;
                 int to = Global.advancefiltertab.ToSize.SelectedIndex;
-                // Convert.ToUInt64 throws FormatException on non-numeric text and
-                // OverflowException on a negative number; FiltersCheck catches these and shows the
-                // row, AllfilesChecked lets them propagate.
-                ulong a = Convert.ToUInt64(Global.advancefiltertab.SizeTextF.Text);
-                ulong b = Convert.ToUInt64(Global.advancefiltertab.SizeTextT.Text);
+                // A box left empty or not holding a whole number leaves the range out, so the
+                // preset result stands.
+                ulong a, b;
+                if (!ulong.TryParse(Global.advancefiltertab.SizeTextF.Text, out a) || !ulong.TryParse(Global.advancefiltertab.SizeTextT.Text, out b))
+                    return temp_isContained;
                 ulong c = person.ullSize;
                 // An index outside 0 to 3 leaves the earlier result unchanged. The products use
                 // unchecked ulong arithmetic, so with GB units a value of 17179869184 or more
