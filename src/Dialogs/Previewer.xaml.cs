@@ -459,11 +459,10 @@ namespace DalvoVel.Dialogs
                 Global.Preview_Window.TooLargePreview.Visibility = Visibility.Hidden;
             }));
             // Removes the files left by the previous preview: the source copy and the same name
-            // with the extension stripped. Replace strips every occurrence, so "a.ppt.ppt" with
-            // ".ppt" becomes "a".
+            // with the trailing extension stripped, so "a.ppt.ppt" with ".ppt" becomes "a.ppt".
             if (CommonFileName != "")
             {
-                var pptfilename = CommonFileName.Replace(extension, "");
+                var pptfilename = CommonFileName.EndsWith(extension, StringComparison.Ordinal) ? CommonFileName.Substring(0, CommonFileName.Length - extension.Length) : CommonFileName;
                 if (File.Exists(CommonFileName))
                 {
                     GC.Collect();
