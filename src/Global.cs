@@ -130,7 +130,7 @@ namespace DalvoVel
         public static bool QS_PreviewLaunched;
         public static bool DS_PreviewLaunched;
         public static bool LoadThumbnail;
-        public static bool bThreadWaittoDone;
+        public static volatile bool bThreadWaittoDone;
         public static bool bClickPreviewcheck;
         public static bool bCorruptedfile;
         public static bool bPDFError;

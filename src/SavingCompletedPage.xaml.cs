@@ -159,9 +159,8 @@ namespace DalvoVel
                         return;
                     }
                 }
-            }
-            if (Global.SavingPath != "")
                 Process.Start(Global.SavingPath);     //to open the destination folder
+            }
         }
     }
 }

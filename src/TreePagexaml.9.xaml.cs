@@ -879,7 +879,7 @@ namespace DalvoVel
                         Global.LoadThumbnail = false; //to make forthread variable stop extracting thumbnail
                         if (ImageThread != null)
                         {
-                            while (!Volatile.Read(ref Global.bThreadWaittoDone))
+                            while (!Global.bThreadWaittoDone)
                             { //This portion waits for the current Thread to complete its thumbnail generation. Once it completes the generation, then it goes to 'Stop' state.
                             }
                             if (!ImageThread.IsAlive)
@@ -944,7 +944,7 @@ namespace DalvoVel
                         Global.LoadThumbnail = false; //to make forthread variable stop extracting thumbnail
                         if (ImageThread != null)
                         {
-                            while (!Volatile.Read(ref Global.bThreadWaittoDone))
+                            while (!Global.bThreadWaittoDone)
                             { //This portion waits for the current Thread to complete its thumbnail generation. Once it completes the generation, then it goes to 'Stop' state.
                             }
                             ImageThread.Abort(); //kills the thumbnail thread if thread suspended.

@@ -1025,14 +1025,14 @@ namespace DalvoVel.Dialogs
                     {
                         // Clearing LoadThumbnail tells a running loader to stop at its next item
                         // check. The loop below then spins until that loader sets
-                        // bThreadWaittoDone; the volatile read makes each pass see the loader's
+                        // bThreadWaittoDone, which is volatile so each pass sees the loader's
                         // write.
                         Global.LoadThumbnail = false;
                         if (ImageThread != null)
                         {
                             while (true)
                             {
-                                if (Volatile.Read(ref Global.bThreadWaittoDone))
+                                if (Global.bThreadWaittoDone)
                                 {
                                     break;
                                 }
@@ -1082,7 +1082,7 @@ namespace DalvoVel.Dialogs
                         {
                             while (true)
                             {
-                                if (Volatile.Read(ref Global.bThreadWaittoDone))
+                                if (Global.bThreadWaittoDone)
                                 {
                                     break;
                                 }
@@ -1129,7 +1129,7 @@ namespace DalvoVel.Dialogs
                         {
                             while (true)
                             {
-                                if (Volatile.Read(ref Global.bThreadWaittoDone))
+                                if (Global.bThreadWaittoDone)
                                 {
                                     break;
                                 }
