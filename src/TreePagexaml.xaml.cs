@@ -1,1024 +1,771 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Markup;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
-using System.Linq;
-using System.Windows.Input;
-using System.IO;
-using System.Management;
-using System.Windows.Shell;
-using DalvoVel.Dialogs;
-using System.ComponentModel;
-using System.Windows.Forms;
-using System.Runtime;
-using System.Globalization;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using Microsoft.Win32;
+using WpfAnimatedGif;
 
 namespace DalvoVel
 {
     /// <summary>
-    /// View-model for one row of the deep-scan result list: exposes DeepScanNodes fields for
-    /// binding and computes each row's visibility from global filter state.
+    /// Interaction logic for TreePagexaml.xaml
     /// </summary>
-    public class ViewModelDeep : INotifyPropertyChanged
+    public partial class TreePagexaml : System.Windows.Controls.Page, IComponentConnector, IStyleConnector
     {
-        public ObservableCollection<ViewModelDeep> _ChildrenDeepList;
-        private readonly ViewModelDeep _parent;
-        public DeepScanNodes _DeepScanNodes;
-        public System.Windows.Media.ImageSource TempSysIcon;
-        private ICommand _SubmitCommand;
-        public IntPtr CurrentAddress
-        {
-            get { return _DeepScanNodes.CurrentAddress; }
-        }
-        public bool? IsChecked
-        {
-            get { return _DeepScanNodes.IsChecked; }
-            set
-            {
-                _DeepScanNodes.IsChecked = value;
-                NotifyPropertyChanged("IsChecked");
 
-                // True and false both walk the tree from the changed node; a null value skips the
-                // walk and only updates the header box.
-                if (_DeepScanNodes.IsChecked == true)
-                {
-                    // GotNode is reset before every walk so DeepScanCheckBox starts its search
-                    // fresh.
-                    Global.TreePagexaml.GotNode = false;
-                    Global.TreePagexaml.DeepScanCheckBox(Global.TreePagexaml._ChildrenDeep, _DeepScanNodes);
-                }
-                else if (_DeepScanNodes.IsChecked == false)
-                {
-                    Global.TreePagexaml.GotNode = false;
-                    Global.TreePagexaml.DeepScanCheckBox(Global.TreePagexaml._ChildrenDeep, _DeepScanNodes);
-                }
+        #region "Global Objects and Variables"
 
-                System.Windows.Controls.CheckBox HeaderCheckBox = (System.Windows.Controls.CheckBox)Global.TreePagexaml.HeaderNameGridViewDS.Template.FindName("CheckallName", Global.TreePagexaml.HeaderNameGridViewDS);
-                // The header "select all" box mirrors the check state of the parent of the first
-                // deep-scan row, so _ChildrenDeep must hold at least one row whenever a row's
-                // check state is set.
-                if (HeaderCheckBox.IsChecked != Global.TreePagexaml._ChildrenDeep[0].Parent.IsChecked)
-                    HeaderCheckBox.IsChecked = Global.TreePagexaml._ChildrenDeep[0].Parent.IsChecked;
+        #region "Objects"
+        public FamilyTreeViewModel _familyTree;
+        public BackgroundWorker SearchWrk;
+        public DeepScanFamilyModel _familyTreeDeepSCan;
+        public ViewModel _familyTreeList;
+        public ViewModelDeep _dsfamilyTreeList;
+        public Person tempperson = new Person();
+        public DriveSelectionViewModel _driveSelectionViewModel;
+        public bool onetime = false;
+        public Person rootPerson;
+        public DeepScanNodes ds_TemprootPerson;
+        public Person _previewPerson;
+        public DeepScanNodes _PreviewDeepscanNodes;
+        public DeepScanNodes DeepScanNodes;
+        public DeepScanViewModel parent;
+        public ObservableCollection<DeepScanViewModel> _ChildrenDeep;
+        public Person q_DeepScanNodes;
+        public PersonViewModel q_parent;
+        public ObservableCollection<PersonViewModel> q_ChildrenDeep;
+        public PathViewModel pathViewModel;
+        [DllImport("user32.dll", EntryPoint = "FindWindow", SetLastError = true)]
+        private static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
+        [DllImport("user32", EntryPoint = "SendMessage")]
+        private static extern IntPtr SendMessage(IntPtr handle, int Msg, IntPtr wParam, IntPtr lParam);
+        #endregion
 
-            }
-        }
-        
+        #region "Global Variables"
+        public bool b_SavingCancel = false;
+        private double percentageVdeep = 0;
+        private short perdeep = 0;
+        private short oldPerdeep = 0;
+        public int tempperdeep = 0;
+        public DispatcherTimer PercentageDeepTimer = new DispatcherTimer();
+        private DispatcherTimer SavingElapsedTimer = new DispatcherTimer();
+        public string gTotalfile;
+        #endregion
+
+        #region "Thread Variables"
+        public Thread SavingThread;
+        public Thread SavingThreadUIUpdate;
+        public Thread SavingFilebyFileThread;
+        public Thread ThreadForFilePreviwe;
+        public Thread ImageThread;
+        public Thread LoadSessionThread;
+        public Thread StopScanThread;
+        #endregion
+
+        #region "Size Variables"
+        private System.Drawing.SizeF Lastsize;
+        private System.Drawing.SizeF NewSize;
+        private System.Drawing.SizeF OldBigsize;
+
+        #endregion
+
+        #endregion
+
+        #region "Section Variables"
+        public string searchtext = "";
+        private Database db = new Database();
+        BindingListCollectionView blcv;
+
+        public int Identity = 0;
+        public bool GotNode = false;
+        public bool seearchnodechild = false;
+        public int LostPartitioncount = 0;
+        private GridViewColumnHeader listViewSortCol = null;
+        private SortAdorner listViewSortAdorner = null;
+        private GridViewColumnHeader _lastHeaderClicked = null;
+        private ListSortDirection _lastDirection = ListSortDirection.Ascending;
+
+        #region  Time Calculation Variables
         /// <summary>
-        /// Without advanced filters applied, every row is visible under all files; with them, files
-        /// go through AllfilesChecked and folders stay visible.
+        /// Local variables for recording the time values
         /// </summary>
-        public System.Windows.Visibility IsVisibility
+        private DateTime startTime = new DateTime();
+        private DateTime pausetime = new DateTime();
+        private DateTime SavestartTime = new DateTime();
+        private DateTime emptytime = new DateTime();
+        private DateTime SectorStarttime = new DateTime();
+        private DateTime SectorEndtime = new DateTime();
+        private TimeSpan Sectortimegap = new TimeSpan(0, 0, 0);
+        private TimeSpan OldSectortimegap = new TimeSpan(0, 0, 0);
+        private TimeSpan SectortimegapSave = new TimeSpan(0, 0, 0);
+        private TimeSpan OldSectortimegapSave = new TimeSpan(0, 0, 0);
+        private TimeSpan elapsedTime = new TimeSpan(0, 0, 0);
+        private TimeSpan pauseElapsedTime = new TimeSpan(0, 0, 0);
+        private TimeSpan temppauseElapsedTime = new TimeSpan(0, 0, 0);
+        /// <summary>
+        /// Timer for updating elapsed time text block in Scanning
+        /// </summary>
+        public DispatcherTimer dt = new DispatcherTimer();
+        /// <summary>
+        /// Timer for update remaining time in left side panel
+        /// </summary>
+        public DispatcherTimer dtRemaining = new DispatcherTimer();
+        public DispatcherTimer DynamicAlignTimer = new DispatcherTimer();
+        /// <summary>
+        /// Timer to call collecting GC in another thread
+        /// </summary>
+        public DispatcherTimer CollectingGCTimer = new DispatcherTimer();
+        public DispatcherTimer ChangeText = new DispatcherTimer();
+        #endregion
+        public bool searchstop = false;
+        public bool quickscanstart = false;
+        public bool quickscanGotFullNode = false;
+        public bool quickscanGotFullTree = false;
+        private int i = 0;
+        private TimeSpan temprtRemain = new TimeSpan(0, 0, 0);
+        private string strrtRemain = "";
+        System.Drawing.Graphics graphicsK = System.Drawing.Graphics.FromImage(new System.Drawing.Bitmap(1, 1));
+        System.Drawing.FontFamily ff = new System.Drawing.FontFamily("Verdana");
+        public bool updateGiff = false;
+        private string tmpcheck = "";
+        #endregion
+
+        public bool bStopDAT = false;
+        public TreePagexaml()
         {
-            get
+            InitializeComponent();
+        }
+        public void StartTreepage()
+        {
+
+            if (Global.PhysicalDriveScan)
             {
-                if (Global.TreePagexaml.AllFiles.IsChecked)
+                // A drive root such as "C:\" is three characters, so a longer name is shown with
+                // the selected special folder text instead of a disk label.
+                if (Global.PathDriveName.Length > 3)
                 {
-                    if (Global.nAdvanceApply == false)
+                    TreeViewD.DriveNameText.Text = Global.SelectedSpecialFolder;
+                }
+                else
+                {
+                    TreeViewD.DriveNameText.Text = "Physical Disk (" + Global.PathDriveName + ")";
+                }
+            }
+            PathPerson _rootfolder = new PathPerson();
+            pathViewModel = new PathViewModel(_rootfolder);
+            // Binding is assigned through the dispatcher so the list gets its source on the UI
+            // thread even when this method is called from another thread.
+            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send,
+            (Action)delegate ()
+            {
+                ListviewPath.ItemsSource = pathViewModel.ChildrenList;
+            });
+            b_SavingCancel = false;
+            updateGiff = false;
+            // When a saved session is loaded, the old contexts are cleared and the counters reset
+            // before the load thread starts, so stale results from a previous scan are not shown
+            // alongside the session.
+            if (Global.LoadRecoverySession)
+            {
+                ListViewDriveSelection.DataContext = null;
+                ListViewQuick.DataContext = null;
+                ListViewDeep.DataContext = null;
+                resetQuickscanPercentage();
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
+                (Action)delegate ()
+                {
+                    FilesFoundStack.Visibility = Visibility.Collapsed;
+                });
+                LoadSessionThread = new Thread(() => LoadSessionTreePage());
+                LoadSessionThread.Start();
+
+                GiffStackPanel.Visibility = Visibility.Hidden;
+                ScanningButtonStack.Visibility = Visibility.Hidden;
+                ScanName.Visibility = Visibility.Collapsed;
+                TimePanel.Visibility = Visibility.Hidden;
+                Global.TreeViewPageVisible = true;
+                RecoverSaveOriginal.IsEnabled = false;
+            }
+            else
+            {
+                if (Global.PhysicalDriveScan)
+                {
+                    resetQuickscanPercentage();
+                    Global.ChangeDriveSelected = false;
+                    GiffStackPanel.Visibility = Visibility.Visible;
+                    ScanningButtonStack.Visibility = Visibility.Visible;
+                    ScanName.Visibility = Visibility.Visible;
+                    TimePanel.Visibility = Visibility.Visible;
+                    TreeViewD.FirstTree.Visibility = Visibility.Collapsed;
+                    string drive = "";
+                    Global.StopClick = false;
+                    drive = "Physical Disk (" + Global.PathDriveName + ")";
+                    PathDriveName.Text = drive;
+                    Global.mainWindow.TaskBarProgress.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
+
+                    ScanName.Text = "Deep Scan in progress...";
+                    Tree_Tooltip.Visibility = Visibility.Visible;
+                    TreeViewD.Secondtree.Visibility = Visibility.Visible;
+                }
+                else
+                {
+                    resetQuickscanPercentage();
+                    Global.ChangeDriveSelected = false;
+                    GiffStackPanel.Visibility = Visibility.Visible;
+                    ScanningButtonStack.Visibility = Visibility.Visible;
+                    ScanName.Visibility = Visibility.Visible;
+                    TimePanel.Visibility = Visibility.Visible;
+                    string drive = "";
+                    Global.StopClick = false;
+                    if (Global.SelectedSpecialFolder == "")
                     {
-                        return System.Windows.Visibility.Visible;
+                        drive = "Local Disk (" + Global.PathDriveName + ")";
+                        PathDriveName.Text = drive;
                     }
                     else
                     {
-                        if (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1)
+                        drive = Global.SelectedSpecialFolder;
+                        PathDriveName.Text = Global.SelectedSpecialFolder;
+                    }
+                    Global.mainWindow.TaskBarProgress.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
+                    Thread t1 = new Thread(() => ImageTimeUpdate());
+                    t1.Start();
+                    TreeViewD.Secondtree.Visibility = Visibility.Collapsed;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Clears the abort and close flags and every file count and size, so each scan or session
+        /// load starts counting from zero.
+        /// </summary>
+        public void resetQuickscanPercentage()
+        {
+            Scan.g_bCloseWindow = false;
+            Global.bAbortScan = false;
+            Scan.TotalScanFilecount = 0;
+            Scan.QuickScanFilecount = 0;
+            Scan.DeepScanFilecount = 0;
+            Scan.DeepScanFileSize = 0;
+            Scan.QuickScanFileSize = 0;
+        }
+
+
+        public void ImageTimeUpdate()
+        {
+            dispatcherTimer_Tick();
+        }
+        /// <summary>
+        /// Shows the first scanning tooltip, then the second one two seconds later, only once per
+        /// scan because the flag is cleared first. Afterwards it raises the quick scan percentage
+        /// by one every ten seconds, for at most 18 steps (about three minutes, up to 18 points),
+        /// and stops early once the full node or full tree has arrived.
+        /// </summary>
+        public void TimerforPercentage()
+        {
+            if (Global.bShowTooltip)
+            {
+                Global.bShowTooltip = false;
+                if (Global.ScanningPageObj != null)
+                {
+                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
+                     (Action)delegate ()
+                     {
+                         Global.ScanningPageObj.Scan_Tooltip_1.Visibility = Visibility.Visible;
+                     });
+
+                }
+                Thread.Sleep(2000);
+                if (Global.ScanningPageObj != null)
+                {
+                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
+                     (Action)delegate ()
+                     {
+                         Global.ScanningPageObj.Scan_Tooltip_2.Visibility = Visibility.Visible;
+                         Global.ScanningPageObj.Scan_Tooltip_2_Triangle.Visibility = Visibility.Visible;
+                     });
+                }
+            }
+            for (int i = 0; i < 18; i++)
+            {
+                // The completion flags are checked before and after each sleep, so a scan that
+                // finishes during the wait does not get one more percentage step.
+                if (quickscanGotFullNode || quickscanGotFullTree)
+                {
+                    return;
+                }
+                Thread.Sleep(10000);
+                if (quickscanGotFullNode || quickscanGotFullTree)
+                {
+                    return;
+                }
+                Global.QuickScanper++;
+                if (quickscanstart)
+                {
+                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
+                    (Action)delegate ()
+                    {
+                        if (Global.ScanningPageObj != null)
                         {
-                            Visibility temp_isContained = AllfilesChecked(_DeepScanNodes);
-                            return temp_isContained;
+                            // The arc spans 360 degrees for 100 percent, so each point is 3.6
+                            // degrees; for example 25 percent gives an end angle of 90.
+                            Global.ScanningPageObj.ScanningPageProgress.EndAngle = Global.QuickScanper * 3.6;
+                        }
+                        TreePageProgress.EndAngle = Global.QuickScanper * 3.6;
+                        // The taskbar progress value ranges from 0 to 1, so the percentage is
+                        // divided by 100.
+                        Global.mainWindow.TaskBarProgress.ProgressValue = ((double)Global.QuickScanper / 100);
+                        percentage.Text = Global.QuickScanper.ToString() + "%";
+                        Thickness tick = percentageTB.Margin;
+                        Thickness tick1 = percentageTB1.Margin;
+                        percentageTB.Margin = new Thickness(10, 0, 0, 0);
+                        percentageTB1.Margin = new Thickness(10, 0, 0, 0);
+                        if (Global.ScanningPageObj != null)
+                        {
+                            Global.ScanningPageObj.Scanpercentage.Text = Global.QuickScanper.ToString();
+                            Global.ScanningPageObj.Scanpercentage.FontWeight = FontWeights.Regular;
+                            Global.ScanningPageObj.Scanpercentage.FontSize = 20;
+                            Global.ScanningPageObj.Scanpercentage.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#c6c6c6");
+
+                        }
+                        // Values below 10 have one digit and keep the wider left margin; two digit
+                        // values use a smaller margin so the text stays centred.
+                        if (Global.QuickScanper < 10)
+                        {
+                            percentageTB.Margin = new Thickness(10, 0, 0, 0);
+                            percentageTB1.Margin = new Thickness(10, 0, 0, 0);
+                            if (Global.ScanningPageObj != null)
+                                Global.ScanningPageObj.ScanpercentageTB.Margin = new Thickness(10, 0, 0, 0);
                         }
                         else
                         {
-                            return System.Windows.Visibility.Visible;
+                            percentageTB.Margin = new Thickness(5, 0, 0, 0);
+                            percentageTB1.Margin = new Thickness(16, 0, 0, 0);
+                            if (Global.ScanningPageObj != null)
+                            {
+                                Global.ScanningPageObj.ScanpercentageTB.Margin = new Thickness(5, 0, 0, 0);
+                                Global.ScanningPageObj.ScanpercentageTB1.Margin = new Thickness(8, 0, 0, 0);
+                            }
                         }
-                    }
+                    });
                 }
-                else
+                if (quickscanGotFullNode || quickscanGotFullTree)
                 {
-                    Visibility temp_isContained = FiltersCheck(_DeepScanNodes);
-                    return temp_isContained;
+                    return;
                 }
-                
-            }                  
+            }
         }
 
         /// <summary>
-        /// Size is tested first, and the date test only counts if size passed.
+        /// Binds the tree, list and drive selection views, then starts the quick scan worker for a
+        /// volume or the deep scan worker for a physical disk. The percentage timer thread runs
+        /// only for the quick scan.
         /// </summary>
-        public Visibility AllfilesChecked(DeepScanNodes person)
+        public void ProcessStart()
         {
-            bool temp_isContained = true;
-            temp_isContained = SizeUpdate(person);
-
-            temp_isContained = DateboolUpdate(person, temp_isContained);
-            
-
-            if (person.bStatus == 2 || person.bStatus == 3)
-                return Visibility.Visible;
-
-
-            if (temp_isContained == true)
+            Global.DetailView = true;
+            AllFiles.IsChecked = true;
+            TreeViewD.DataContext = _familyTree;
+            if (Global.PathDriveName.Length > 3)
             {
-                // Deleted/existing switch: both on shows the file, only existing shows bStatus 1,
-                // only deleted shows bStatus 0, neither hides it.
-                if ((Global.ShowDeletedFiles) && (Global.ShowExistingFiles))
-                {
-                    return System.Windows.Visibility.Visible;
-                }
-                else if ((!Global.ShowDeletedFiles) && (Global.ShowExistingFiles))
-                {
-                    if (person.bStatus == 1)
-                        return System.Windows.Visibility.Visible;
-                    else
-                        return System.Windows.Visibility.Collapsed;
-                }
-                else if ((Global.ShowDeletedFiles) && (!Global.ShowExistingFiles))
-                {
-                    if (person.bStatus == 0)
-                        return System.Windows.Visibility.Visible;
-                    else
-                        return System.Windows.Visibility.Collapsed;
-                }
-                else
-                    return System.Windows.Visibility.Collapsed;
+                TreeViewD.DriveNameText.Text = Global.SelectedSpecialFolder;
             }
             else
-                return System.Windows.Visibility.Collapsed;
+            {
+                if (Global.PhysicalDriveScan)
+                {
+                    TreeViewD.DriveNameText.Text = "Physical Disk (" + Global.PathDriveName + ")";
+                }
+                else
+                {
+                    TreeViewD.DriveNameText.Text = "Local Disk (" + Global.PathDriveName + ")";
+                }
+            }
+
+            ListViewQuick.DataContext = _familyTreeList;
+            DriveSelectionNodes Driveselectionnodes = new DriveSelectionNodes();
+            _driveSelectionViewModel = new DriveSelectionViewModel(Driveselectionnodes);
+            ListViewDriveSelection.DataContext = _driveSelectionViewModel;
+
+            if (!Global.PhysicalDriveScan)
+            {
+                Global.TreeViewPageVisible = false;
+                BackgroundWorker worker = new BackgroundWorker();
+                worker.WorkerReportsProgress = true;
+                worker.DoWork += QuickScanWorker_DoWork;
+                worker.RunWorkerCompleted += QuickScanWorker_RunWorkerCompleted;
+                worker.RunWorkerAsync();
+                updateGiff = true;
+                Thread t2 = new Thread(() => TimerforPercentage());
+                t2.Start();
+            }
+            else
+            {
+                Global.TreeViewPageVisible = false;
+                BackgroundWorker worker = new BackgroundWorker();
+                worker.WorkerReportsProgress = true;
+                worker.DoWork += DeepScanWorker_DoWork;
+                worker.RunWorkerCompleted += DeepScanWorker_RunWorkerCompleted;
+                worker.RunWorkerAsync();
+            }
         }
+
+
         /// <summary>
-        /// Used when the all-files option is off. A file is shown only if its extension belongs to
-        /// a checked category and it passes the size and date tests; folders are always shown. With
-        /// no category flags at all every row is shown, and any exception shows the row rather than
-        /// hiding it.
+        /// The total shown is the common tree plus existing plus deleted files, and the size total
+        /// is built the same way; both labels are updated on the UI thread.
         /// </summary>
-        public Visibility FiltersCheck(DeepScanNodes person)
+        public void CallFileCalculation()
+        {
+            Global.nTotCalculateCount = Global.Commontree.ullFilesCount + Global.nExistingCount + Global.nDeletedCount;
+            Global.nTotCalculateSize = Global.Commontree.ullSize + Global.nExistingSize + Global.nDeletedSize;
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
+                     (Action)delegate ()
+                     {
+                         if (Global.ScanningPageObj != null)
+                             Global.ScanningPageObj.ScanningFoundFiles.Content = Global.nTotCalculateCount.ToString() + "(" + FormatBytes(Global.nTotCalculateSize) + ")";
+                         TreeViewD.TotalFileCount.Text = "(" + Global.nTotCalculateCount.ToString() + ")";
+                         FilesSize.Text = Global.nTotCalculateCount.ToString() + " files (" + FormatBytes(Global.nTotCalculateSize) + ")";
+                     });
+        }
+        public void dispatcherTimer_Tick()
+        {
+        }
+
+        /// <summary>
+        /// Runs the animation, forces a full collection, starts the one second elapsed time ticker
+        /// on the UI thread and records the start time, then waits two seconds before starting the
+        /// scan.
+        /// </summary>
+        public void Animationcall(Grid GridUI, string GridName)
+        {
+            Animation(GridUI, GridName);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
+            (Action)delegate ()
+            {
+                dt.Interval = TimeSpan.FromSeconds(1);
+                // Each call adds another Tick handler to the same timer, so repeated calls make
+                // the elapsed time handler run more than once per tick.
+                dt.Tick += new EventHandler(dtTicker);
+                dt.Start();
+                startTime = System.DateTime.Now;
+            });
+            Thread.Sleep(2000);
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
+            (Action)delegate ()
+            {
+                ProcessStart();
+            });
+        }
+
+        #region Quick Scan Background Thread Functions
+        /// <summary>
+        /// Exceptions are logged here because an exception left in the worker would reach the
+        /// completed handler instead of the log.
+        /// </summary>
+        private void QuickScanWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             try
             {
-                int size = Global.FilterLists.Count();
-
-                int boolSize = Global.FilterBoolValue.Count();
-
-                if (boolSize > 0)
-                {
-                    string nameString = person.Name;
-                    // Lowercased before taking the extension so upper-case names compare like
-                    // lower-case ones against the filter lists.
-                    string sExtension = System.IO.Path.GetExtension(nameString.ToLower());
-                    bool temp_isContained = false;
-
-                    // FilterBoolValue[i] tells whether category FilterLists[i] is checked, so it
-                    // needs at least as many entries as FilterLists. The loop stops at the first
-                    // checked category that accepts the file.
-                    for (int i = 0; i < size; i++)
-                    {
-                        if (Global.FilterBoolValue[i])
-                        {
-                            // Matching is by substring, so a list entry ".doc" also matches
-                            // ".docx".
-                            temp_isContained = Global.FilterLists[i].Any(x => sExtension.Contains(x));
-                            if (temp_isContained)
-                            {
-                                temp_isContained = SizeUpdate(person);
-                                temp_isContained = DateboolUpdate(person, temp_isContained);
-                            }
-                        }
-                        if (temp_isContained)
-                        {
-                            break;
-                        }
-                    }
-                    // Folders (bStatus 2 or 3) are shown regardless of filters, but only after the
-                    // loop has run.
-                    if (person.bStatus == 2 || person.bStatus == 3)
-                        return Visibility.Visible;
-
-
-                    if (temp_isContained == true)
-                    {
-                        if ((Global.ShowDeletedFiles) && (Global.ShowExistingFiles))
-                        {
-                            return System.Windows.Visibility.Visible;
-                        }
-                        else if ((!Global.ShowDeletedFiles) && (Global.ShowExistingFiles))
-                        {
-                            if (person.bStatus == 1)
-                                return System.Windows.Visibility.Visible;
-                            else
-                                return System.Windows.Visibility.Collapsed;
-                        }
-                        else if ((Global.ShowDeletedFiles) && (!Global.ShowExistingFiles))
-                        {
-                            if (person.bStatus == 0)
-                                return System.Windows.Visibility.Visible;
-                            else
-                                return System.Windows.Visibility.Collapsed;
-                        }
-                        else
-                            return System.Windows.Visibility.Collapsed;
-                    }
-                    else
-                        return System.Windows.Visibility.Collapsed;
-                }
-                else
-                    return Visibility.Visible;
-            }
-            catch (Exception)
-            {
-                return Visibility.Visible;
-            }
-        }
-
-        /// <summary>
-        /// Size options combine as OR. A checked preset that the file is under returns true at
-        /// once, while a checked preset it exceeds only sets false, so a later checked option can
-        /// still accept it. Preset limits are exclusive: 1048576 bytes (1 MB), 104857600 (100 MB),
-        /// 1073741824 (1 GB).
-        /// </summary>
-        public bool SizeUpdate(DeepScanNodes person)
-        {
-            bool temp_isContained = true;
-            if (Global.advancefiltertab.b_Onemb_checked)
-            {
-                if (person.ullSize < 1048576)
-                {
-                    return temp_isContained = true;
-                }
-                temp_isContained = false;
-            }
-
-            if (Global.advancefiltertab.b_HundrMb_checked)
-            {
-                if (person.ullSize < 104857600)
-                {
-                    return temp_isContained = true;
-                }
-                temp_isContained = false;
-            }
-
-            if (Global.advancefiltertab.b_OneGb_checked)
-            {
-                if (person.ullSize < 1073741824)
-                {
-                    return temp_isContained = true;
-                }
-                temp_isContained = false;
-            }
-
-            // The custom range is reached only when no checked preset has already accepted the
-            // file, and its result replaces any false left by a preset. Unit index 0 to 3 means
-            // bytes, KB, MB, GB in powers of 1024; e.g. From 5 with index 2 gives 5 * 1024 * 1024
-            // = 5242880 bytes. Both ends are inclusive.
-            if (Global.advancefiltertab.b_Range_checked)
-            {
-                int from = Global.advancefiltertab.FromSize.SelectedIndex;
-                int to = Global.advancefiltertab.ToSize.SelectedIndex;
-                // A box left empty or not holding a whole number leaves the range out, so the
-                // preset result stands.
-                ulong a, b;
-                if (!ulong.TryParse(Global.advancefiltertab.SizeTextF.Text, out a) || !ulong.TryParse(Global.advancefiltertab.SizeTextT.Text, out b))
-                    return temp_isContained;
-                ulong c = person.ullSize;
-                // An index outside 0 to 3 leaves the earlier result unchanged. The products use
-                // unchecked ulong arithmetic, so with GB units a value of 17179869184 or more
-                // wraps around.
-                switch (from)
-                {
-                    case 0:
-                        {
-                            if (c >= a)
-                            {
-                                temp_isContained = true;
-                            }
-                            else
-                                temp_isContained = false;
-                        }
-                        break;
-
-                    case 1:
-                        {
-                            if (c >= (a * 1024))
-                            {
-                                temp_isContained = true;
-                            }
-                            else
-                                temp_isContained = false;
-                        }
-                        break;
-
-                    case 2:
-                        {
-                            if (c >= (a * 1024 * 1024))
-                            {
-                                temp_isContained = true;
-                            }
-                            else
-                                temp_isContained = false;
-                        }
-                        break;
-
-                    case 3:
-                        {
-                            if (c >= (a * 1024 * 1024 * 1024))
-                            {
-                                temp_isContained = true;
-                            }
-                            else
-                                temp_isContained = false;
-                        }
-                        break;
-                }
-                // The upper bound is tested only when the lower bound passed.
-                if (temp_isContained)
-                {                    
-                    switch (to)
-                    {
-                        case 0:
-                            {
-                                if (c <= b)
-                                {
-                                    return temp_isContained = true;
-                                }
-                                temp_isContained = false;
-                            }
-                            break;
-
-                        case 1:
-                            {
-                                if (c <= (b * 1024))
-                                {
-                                    return temp_isContained = true;
-                                }
-                                temp_isContained = false;
-                            }
-                            break;
-
-                        case 2:
-                            {
-                                if (c <= (b * 1024 * 1024))
-                                {
-                                    return temp_isContained = true;
-                                }
-                                temp_isContained = false;
-                            }
-                            break;
-
-                        case 3:
-                            {
-                                if (c <= (b * 1024 * 1024 * 1024))
-                                {
-                                    return temp_isContained = true;
-                                }
-                                temp_isContained = false;
-                            }
-                            break;
-                    }
-                }
-            }
-            return temp_isContained;
-        }
-
-        public Visibility FolderVisibilty
-        {
-            get
-            {
-                return _DeepScanNodes.FolderVisibilty;
-            }
-        }
-
-        /// <summary>
-        /// Date options also combine as OR and are tested only when the size test passed; a false
-        /// input is returned unchanged.
-        /// </summary>
-        public bool DateboolUpdate(DeepScanNodes person, bool temp_isContained)
-        {
-            bool dateCompare = temp_isContained;
-            if (dateCompare)
-            {
-                if (Global.advancefiltertab.b_Today_checked)
-                {
-                    // Today and Yesterday compare text, so ModifiedDate must be formatted exactly
-                    // as "dd-MM-yyyy" to match.
-                    if (DateTime.Now.ToString("dd-MM-yyyy") == person.ModifiedDate)
-                    {
-                        return dateCompare = true;
-                    }
-                    dateCompare = false;
-                }
-                if (Global.advancefiltertab.b_Yesterday_checked)
-                {
-                    DateTime yesterday = DateTime.Today.AddDays(-1);
-                    if (yesterday.ToString("dd-MM-yyyy") == person.ModifiedDate)
-                    {
-                        return dateCompare = true;
-                    }
-                    dateCompare = false;
-                }
-                if (Global.advancefiltertab.b_Onemnth_checked)
-                {
-                    DateTime lastMonth = DateTime.Today.AddMonths(-1);
-                    DateTime now = DateTime.Now;
-                    // ModifiedDate is parsed in its own dd-MM-yyyy form, whatever the culture.
-                    // The window runs from midnight one month ago up to the present moment, both
-                    // ends inclusive.
-                    DateTime result = DateTime.ParseExact(person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
-                    if ((result <= now) && (result >= lastMonth))
-                    {
-                        return dateCompare = true;
-                    }
-                    dateCompare = false;
-                }
-                if (Global.advancefiltertab.b_LastSvnDays_checked)
-                {
-                    // Same window shape, starting at midnight seven days before today.
-                    DateTime lastSevenDays = DateTime.Today.AddDays(-7);
-                    DateTime now = DateTime.Now;
-                    DateTime result = DateTime.ParseExact(person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
-                    if ((result <= now) && (result >= lastSevenDays))
-                    {
-                        return dateCompare = true;
-                    }
-                    dateCompare = false;
-                }
-                if (Global.advancefiltertab.b_CustomDays_checked)
-                {
-                    DateTime result = DateTime.ParseExact(person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
-                    // Both bounds are inclusive; a date-only ModifiedDate parses to midnight of
-                    // that day.
-                    if ((Global.advancefiltertab.FromDays <= result) && (Global.advancefiltertab.ToDays >= result))
-                    {
-                        return dateCompare = true;
-                    }
-                    dateCompare = false;
-                }
-            }
-            return dateCompare;
-        }
-
-
-        public string ModifiedDate
-        {
-            get
-            {
-                return _DeepScanNodes.ModifiedDate;
-            }
-        }
-
-        public DateTime ActualDate
-        {
-            get { return _DeepScanNodes.ActualDate; }
-        }
-
-        /// <summary>
-        /// Every set clears _previewPerson; the in-page preview is refreshed only when the
-        /// previewer window is not open and PreviewView is on. While the window is open, selecting
-        /// a file retargets it instead.
-        /// </summary>
-        public bool IsSelected
-        {
-            get { return _DeepScanNodes.IsSelected; }
-            set
-            {
-                if (value != _DeepScanNodes.IsSelected)
-                {
-                    _DeepScanNodes.IsSelected = value;
-                    NotifyPropertyChanged("IsSelected");
-                }
-                if (value == _DeepScanNodes.IsSelected)
-                {
-                    Global.TreePagexaml._previewPerson = null;
-                    if (!Global.PreviewLaunched && Global.PreviewView == true)
-                        Global.TreePagexaml.PreviewUpdateDeep(_DeepScanNodes);
-                }
-
-                if (_DeepScanNodes.IsSelected)
-                {
-                    if (Global.PreviewLaunched)
-                    {
-                        try
-                        {
-                            Global.DS_PreviewLaunched = true;
-                            Global.QS_PreviewLaunched = false;
-                            Global.Preview_Window.CurrentFileName.Content = _DeepScanNodes.Name;
-                            bool temp_isContained = false;
-                            string sExtension = System.IO.Path.GetExtension(_DeepScanNodes.Name.ToLower());
-
-                            // .arw is kept out of image preview even when the image list matches
-                            // it.
-                            temp_isContained = Global.ImagesFilterSupported.Any(x => sExtension.Contains(x)) && (sExtension != ".arw");
-                            if (temp_isContained)
-                            {
-                                Global.TreePagexaml.ImageUpdate("Images", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                            }
-                            else
-                            {
-                                bool chk = false;
-                                // Audio and video go to the media player only up to 31457280 bytes
-                                // (30 MB); larger ones fall through to the unsupported panel.
-                                // Matching here is by substring on the lowercased extension.
-                                if ((_DeepScanNodes.ullSize <= 31457280) && ((temp_isContained = Global.VideoFilter.Any(x => sExtension.Contains(x))) == true || (temp_isContained = Global.AudioFilter.Any(x => sExtension.Contains(x))) == true))
-                                {
-                                    chk = true;
-                                }
-                                else
-                                    chk = false;
-                                if (chk)
-                                {
-                                    Global.TreePagexaml.ImageUpdate("Media", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                                }
-                                else
-                                {
-                                    // .dbf is kept out of document preview. Word, PowerPoint,
-                                    // Excel and CSV go to the Office viewer, PDF to its own
-                                    // viewer, other documents to the plain document view.
-                                    temp_isContained = (Global.DocumentFilter.Any(x => sExtension.Contains(x)) == true) && (!sExtension.Equals(".dbf"));
-                                    if (temp_isContained)
-                                    {
-                                        if ((sExtension.Equals(".doc") || sExtension.Equals(".docx")) || sExtension.Equals(".rtf"))
-                                        {
-                                            Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                                        }
-                                        else if (sExtension.Equals(".ppt") || sExtension.Equals(".pptx"))
-                                        {
-                                            Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                                        }
-                                        else if ((sExtension.Equals(".xls") || sExtension.Equals(".xlsx")) || sExtension.Equals(".csv"))
-                                        {
-                                            Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                                        }
-                                        else if (sExtension.Equals(".pdf"))
-                                        {
-                                            Global.TreePagexaml.ImageUpdate("PDF", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                                        }
-                                        else
-                                        {
-                                            Global.TreePagexaml.ImageUpdate("Documents", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        // Playback is stopped by raising Click on Stop_Media while
-                                        // the media stack is still visible, before every preview
-                                        // pane is hidden.
-                                        if (Global.Preview_Window.MediaElement_Stack.Visibility == System.Windows.Visibility.Visible)
-                                        {
-                                            Global.Preview_Window.Stop_Media.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
-                                        }
-
-                                        Global.Preview_Window.MediaElement_Stack.Visibility = System.Windows.Visibility.Hidden;
-                                        Global.Preview_Window.UnsuportedStack.Visibility = System.Windows.Visibility.Hidden;
-                                        Global.Preview_Window.CorruptedStack.Visibility = System.Windows.Visibility.Hidden;
-                                        Global.Preview_Window.SelectedImage.Visibility = System.Windows.Visibility.Hidden;
-                                        Global.Preview_Window.TextPreviewScroll.Visibility = System.Windows.Visibility.Hidden;
-                                        Global.Preview_Window.DocumentPreview.Visibility = System.Windows.Visibility.Hidden;
-                                        Global.Preview_Window.PDFPreviewer.Visibility = System.Windows.Visibility.Hidden;
-                                        Global.Preview_Window.PreviewerGif.Visibility = System.Windows.Visibility.Hidden;
-                                        Global.Preview_Window.UnsuportedStack1.Visibility = System.Windows.Visibility.Hidden;
-                                        Global.Preview_Window.TooLargePreview.Visibility = System.Windows.Visibility.Hidden;
-                                        bool chkImgExtn;
-                                        // Audio or video reaching this point is already over
-                                        // 31457280 bytes, so it always gets the too-large panel;
-                                        // any other file gets the unsupported panel.
-                                        if ((_DeepScanNodes.ullSize >= 20971520) && ((temp_isContained = Global.VideoFilter.Any(x => sExtension == x)) == true || (temp_isContained = Global.AudioFilter.Any(x => sExtension == x)) == true))
-                                        {
-                                            // 20MB
-
-                                            chkImgExtn = true;
-                                        }
-                                        else
-                                            chkImgExtn = false;
-                                        if (chkImgExtn)
-                                        {
-                                            Global.Preview_Window.UnsuportedStack1.Visibility = System.Windows.Visibility.Hidden;
-                                            Global.Preview_Window.TooLargePreview.Visibility = System.Windows.Visibility.Visible;
-                                        }
-                                        else
-                                        {
-                                            Global.Preview_Window.UnsuportedStack1.Visibility = System.Windows.Visibility.Visible;
-                                            Global.Preview_Window.TooLargePreview.Visibility = System.Windows.Visibility.Hidden;
-                                        }
-
-                                        System.Windows.Media.ImageSource hImage = null;
-
-                                        ulong filesize = Convert.ToUInt64(_DeepScanNodes.ullSize);
-                                        // Files (bStatus 0 or 1) get their shell icon, folders the
-                                        // shared folder image.
-                                        if (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1)
-                                            hImage = IconManager.GetLargeIcon(_DeepScanNodes.Name, false, false);
-                                        else
-                                            hImage = Global.CommonFolderImage;
-                                        Global.Preview_Window.UnsupImage.Source = hImage;
-                                        Global.Preview_Window.UnsupName.Content = _DeepScanNodes.Name;
-                                        Global.Preview_Window.UnsupSize.Content = Scan.SizeSuffix((long)_DeepScanNodes.ullSize, 2);
-                                        Global.Preview_Window.UnsupDM.Content = _DeepScanNodes.ModifiedDate;
-                                        // The type label uses the extension in its original case
-                                        // without the dot, e.g. "photo.RAW" gives "RAW"; a name
-                                        // without an extension is labelled "Folder".
-                                        sExtension = System.IO.Path.GetExtension(_DeepScanNodes.Name);
-                                        if (sExtension != "")
-                                        {
-                                            sExtension = sExtension.Remove(0, 1);
-                                        }
-                                        else
-                                            sExtension = "Folder";
-                                        Global.Preview_Window.UnsupType.Content = sExtension;
-                                    }
-                                }
-                            }
-                        }
-                        catch (Exception ex)
-                        {
-                            Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "IsSelected");
-                        }
-                    }
-                }
-            }
-        }
-
-        public string Name
-        {
-            get
-            {
-                return _DeepScanNodes.Name;
-            }
-        }
-
-        public uint SelfNum
-        {
-            get
-            {
-                return _DeepScanNodes.dwSelfNum;
-            }
-        }
-
-        public string Size
-        {
-            get
-            {
-                long sizeBytes = (long)_DeepScanNodes.ullSize;
-                // Folders with size 0 show a blank size instead of a formatted zero.
-                if (_DeepScanNodes.ullSize == 0 && (_DeepScanNodes.bStatus == 2 || _DeepScanNodes.bStatus == 3))
-                    return "";
-                else
-                    return Scan.SizeSuffix(sizeBytes, 2);
-            }
-        }
-        
-        public ushort DateModified
-        {
-            get
-            {
-                return _DeepScanNodes.wAT;
-            }
-        }
-        /// <summary>
-        /// Reading Type has a side effect: for folders (bStatus other than 0 or 1) it sets ullSize
-        /// to 0, which makes Size blank from then on. For files it returns the extension without
-        /// the dot in its original case, e.g. "report.PDF" gives "PDF", or an empty string when the
-        /// name has no dot.
-        /// </summary>
-        public string Type
-        {
-            get
-            {
-                string sType = "";
-                if (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1)
-                {
-                    try
-                    {
-                        if (_DeepScanNodes.Name.Contains("."))
-                            sType = System.IO.Path.GetExtension(_DeepScanNodes.Name);
-                        if (sType.Length > 1)
-                            if (sType != "" || sType!=null)
-                                sType = sType.Remove(0, 1);
-                    }
-                    catch (Exception ex)
-                    {
-                        Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "TypeinDSRV");
-                    }
-                }
-                else
-                {
-                    _DeepScanNodes.ullSize = 0;
-                    sType = "Folder";
-                }
-                return sType;
-            }
-        }
-        public string Path
-        {
-            get
-            {
-                return _DeepScanNodes.path;
-            }
-        }
-        public System.Windows.Media.ImageSource ListIconTemp
-        {
-            get { return _DeepScanNodes.SystemIcon; }
-            set
-            {
-                if (value != _DeepScanNodes.SystemIcon)
-                {
-                    _DeepScanNodes.SystemIcon = value;
-                    NotifyPropertyChanged("ListIconTemp");
-                }
-            }
-        }
-
-        /// <summary>
-        /// Size 0 gets the folder image from the Images directory next to the executable, otherwise
-        /// the shell icon for the name. Both are frozen, so they are read-only and usable from
-        /// threads other than the one that made them.
-        /// </summary>
-        public System.Windows.Media.ImageSource ListImage(ulong TullSize, string Tname)
-        {
-            System.Windows.Media.ImageSource ImageSource = null;
-            if (TullSize == 0)
-            {
-
-                string currentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                string localDirectory = @"Images";
-                string folder_Location = System.IO.Path.Combine(currentDirectory, localDirectory);
-                ImageSource = new BitmapImage(new Uri(folder_Location + "//Folder_87x87.png"));
-                ImageSource.Freeze();
-            }
-            else
-            {
-                ImageSource = IconManagerTemp.FindIconForFilename(Tname, false);
-                ImageSource.Freeze();
-            }
-            return ImageSource;
-        }
-
-        public ObservableCollection<ViewModelDeep> ChildrenList
-        {
-            get { return _ChildrenDeepList; }
-        }
-
-        public ViewModelDeep(DeepScanNodes DeepScanNodes)
-            : this(DeepScanNodes, null)
-        {
-        }
-        /// <summary>
-        /// Wraps the whole DeepScanNodes subtree at once, recursively, each child getting this
-        /// instance as its parent, so a large tree costs one view-model per node up front.
-        /// </summary>
-        private ViewModelDeep(DeepScanNodes DeepScanNodes, ViewModelDeep parent)
-        {
-            _DeepScanNodes = DeepScanNodes;
-            _parent = parent;
-            _ChildrenDeepList = new ObservableCollection<ViewModelDeep>(
-                (from child in _DeepScanNodes.ChildrenDeep
-                 select new ViewModelDeep(child, this))
-                .ToList<ViewModelDeep>());
-        }
-
-
-        public void Students_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
-        {
-            NotifyPropertyChanged("Students");
-        }
-
-        /// <summary>
-        /// bSkipDoubleClick swallows exactly one double-click and is cleared by it. Folders
-        /// (bStatus 2 or 3) open in the tree, everything else opens the previewer.
-        /// </summary>
-        public void DoubleClickMethod()
-        {
-            if (Global.bSkipDoubleClick)
-            {
-                Global.bSkipDoubleClick = false;
-            }
-            else
-            {
-                switch (_DeepScanNodes.bStatus)
-                {
-                    case 2:
-                        {
-                            FolderTraverse(_DeepScanNodes);
-                            break;
-                        }
-                    case 3:
-                        {
-                            FolderTraverse(_DeepScanNodes);
-                            break;
-                        }
-                    default:
-                        {
-                            LaunchPreviewer(_DeepScanNodes);
-                            break;
-                        }
-                }
-            }
-        }
-
-        /// <summary>
-        /// The parameter hides the field of the same name. The search starts from the first root's
-        /// children, so _quickscan needs at least one entry; ds_GnodeDetails and GotNode are reset
-        /// so an earlier search does not carry over.
-        /// </summary>
-        public void FolderTraverse(DeepScanNodes _DeepScanNodes)
-        {
-            Global.ds_GnodeDetails.Clear();
-            Global.TreePagexaml.GotNode = false;
-            Global.TreePagexaml.IsselectedFromIndexDeep(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, _DeepScanNodes);
-        }
-
-        /// <summary>
-        /// The launched flags are set before the window exists, so selection changes made while the
-        /// dialog is open are routed to it through the IsSelected setter.
-        /// </summary>
-        public void LaunchPreviewer(DeepScanNodes _DeepScanNodes)
-        {
-            try
-            {
-                Global.PreviewLaunched = true;
-                Global.DS_PreviewLaunched = true;
-                Global.QS_PreviewLaunched = false;
-                Global.Preview_Window = new DalvoVel.Dialogs.Previewer();
-                Global.Preview_Window.Owner = Global.mainWindow;
-                Global.Preview_Window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-
-                // The window fits the primary screen minus 37 pixels when that is under 731,
-                // otherwise it is 630 high; e.g. a 720-pixel screen gives 683, a 1080-pixel screen
-                // gives 630.
-                if ((SystemParameters.PrimaryScreenHeight - 37) < 731)
-                {
-                    Global.Preview_Window.Height = (SystemParameters.PrimaryScreenHeight - 37);
-                }
-                else
-                {
-                    Global.Preview_Window.Height = 630;
-                }
-
-                Global.Preview_Window.PreviewerGif.Visibility = System.Windows.Visibility.Visible;
-         
-                bool temp_isContained = false;
-                string sExtension = System.IO.Path.GetExtension(_DeepScanNodes.Name.ToLower());
-                temp_isContained = Global.ImagesFilterSupported.Any(x => sExtension.Contains(x)) && (sExtension != ".arw");
-                if (temp_isContained)
-                {
-                    Global.TreePagexaml.ImageUpdate("Images", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                }
-                else
-                {
-                    bool chk = false;
-                    // Same routing as the IsSelected setter, except audio and video extensions
-                    // must match a list entry exactly.
-                    if ((_DeepScanNodes.ullSize <= 31457280) && ((temp_isContained = Global.VideoFilter.Any(x => sExtension == x)) == true || (temp_isContained = Global.AudioFilter.Any(x => sExtension == x)) == true))
-                    {
-                        chk = true;
-                    }
-                    else
-                        chk = false;
-                    if (chk)
-                    {
-                        Global.TreePagexaml.ImageUpdate("Media", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                    }
-                    else
-                    {
-                        temp_isContained = (Global.DocumentFilter.Any(x => sExtension.Contains(x)) == true) && (!sExtension.Equals(".dbf"));
-                        if (temp_isContained)
-                        {
-                            if ((sExtension.Equals(".doc") || sExtension.Equals(".docx")) || sExtension.Equals(".rtf"))
-                            {
-                                Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                            }
-                            else if (sExtension.Equals(".ppt") || sExtension.Equals(".pptx"))
-                            {
-                                Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                            }
-                            else if ((sExtension.Equals(".xls") || sExtension.Equals(".xlsx")) || sExtension.Equals(".csv"))
-                            {
-                                Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                            }
-                            else if (sExtension.Equals(".pdf"))
-                            {
-                                Global.TreePagexaml.ImageUpdate("PDF", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                            }
-                            else
-                            {
-                                Global.TreePagexaml.ImageUpdate("Documents", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
-                            }
-                        }
-                        else
-                        {
-                            if (Global.Preview_Window.MediaElement_Stack.Visibility == System.Windows.Visibility.Visible)
-                            {
-                                Global.Preview_Window.Stop_Media.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
-                            }
-                            Global.Preview_Window.UnsuportedStack.Visibility = System.Windows.Visibility.Hidden;
-                            Global.Preview_Window.CorruptedStack.Visibility = System.Windows.Visibility.Hidden;
-                            Global.Preview_Window.SelectedImage.Visibility = System.Windows.Visibility.Hidden;
-                            Global.Preview_Window.TextPreviewScroll.Visibility = System.Windows.Visibility.Hidden;
-                            Global.Preview_Window.DocumentPreview.Visibility = System.Windows.Visibility.Hidden;
-                            Global.Preview_Window.PDFPreviewer.Visibility = System.Windows.Visibility.Hidden;
-                            Global.Preview_Window.PreviewerGif.Visibility = System.Windows.Visibility.Hidden;
-                            Global.Preview_Window.MediaElement_Stack.Visibility = System.Windows.Visibility.Hidden;
-                            bool chkImgExtn;
-                            if ((_DeepScanNodes.ullSize >= 20971520) && ((temp_isContained = Global.VideoFilter.Any(x => sExtension == x)) == true || (temp_isContained = Global.AudioFilter.Any(x => sExtension == x)) == true))
-                            {
-                                // 20MB
-
-                                chkImgExtn = true;
-                            }
-                            else
-                                chkImgExtn = false;
-                            if (chkImgExtn)
-                            {
-                                Global.Preview_Window.UnsuportedStack1.Visibility = System.Windows.Visibility.Hidden;
-                                Global.Preview_Window.TooLargePreview.Visibility = System.Windows.Visibility.Visible;
-                            }
-                            else
-                            {
-                                Global.Preview_Window.UnsuportedStack1.Visibility = System.Windows.Visibility.Visible;
-                                Global.Preview_Window.TooLargePreview.Visibility = System.Windows.Visibility.Hidden;
-                            }
-
-                            System.Windows.Media.ImageSource hImage = null;
-
-                            ulong filesize = Convert.ToUInt64(_DeepScanNodes.ullSize);
-                            if (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1)
-                                hImage = IconManager.GetLargeIcon(_DeepScanNodes.Name, false, false);
-                            else
-                                hImage = Global.CommonFolderImage;
-                            Global.Preview_Window.UnsupImage.Source = hImage;
-                            Global.Preview_Window.UnsupName.Content = _DeepScanNodes.Name;
-                            Global.Preview_Window.UnsupSize.Content = Scan.SizeSuffix((long)_DeepScanNodes.ullSize, 2);
-                            Global.Preview_Window.UnsupDM.Content = _DeepScanNodes.ModifiedDate;
-                            sExtension = System.IO.Path.GetExtension(_DeepScanNodes.Name);
-                            if (sExtension != "")
-                            {
-                                sExtension = sExtension.Remove(0, 1);
-                            }
-                            else
-                                sExtension = "Folder";
-                            Global.Preview_Window.UnsupType.Content = sExtension;
-                        }
-                    }
-                }
-                Global.Preview_Window.CurrentFileName.Content = _DeepScanNodes.Name;
-
-                // Called after the category is chosen and before ShowDialog, which blocks until
-                // the previewer closes.
-                Global.TreePagexaml.PreviewUpdate(_DeepScanNodes.CurrentAddress);
-
-                Global.Preview_Window.ShowDialog();
-
+                scanDone();
             }
             catch (Exception ex)
             {
-                // A failure during setup is logged, and the dialog is not shown if it happens
-                // before ShowDialog.
-                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "LaunchPreviewer");
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "QuickScanWorker_DoWork");
             }
         }
 
-        public void Submit()
+        public void scanDone()
         {
-            DoubleClickMethod();
-        }
-        public ICommand SubmitCommand
-        {
-            get
+            try
             {
-                // The command is created on first read and the same instance is returned
-                // afterwards.
-                if (_SubmitCommand == null)
+                QUickScanProcess();
+            }
+            catch (Exception ex)
+            {
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "scanDone");
+            }
+        }
+        #endregion
+
+
+        /// <summary>
+        /// Image Viewer Function to view selected files from the tree view control
+        /// </summary>
+        public void ImageUpdate(string FileType, string extension, IntPtr CurrentAddress, string Filename, ulong nBytesize)
+        {
+            try
+            {
+                // Any preview still being prepared is aborted first, so only the most recently
+                // selected file is prepared and shown.
+                if (ThreadForFilePreviwe != null)
                 {
-                    _SubmitCommand = new RelayCommand(param => this.Submit());
+                    if (ThreadForFilePreviwe.IsAlive)
+                    {
+                        ThreadForFilePreviwe.Abort();
+                    }
                 }
-                return _SubmitCommand;
+                ThreadForFilePreviwe = new Thread(() => fileUpdate(FileType, extension, CurrentAddress, Filename, nBytesize));
+                ThreadForFilePreviwe.Start();
             }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void NotifyPropertyChanged(String propertyName)
-        {
-            if (PropertyChanged != null)
+            catch (Exception ex)
             {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "ImageUpdate");
             }
         }
-    }
 
-    /// <summary>
-    /// Holds the single root view-model in a collection so it can serve as a tree's item source.
-    /// </summary>
-    public class FamilyTreeViewModelDeepList
-    {
-        private readonly ObservableCollection<ViewModelDeep> _quickscanList;
-        private readonly ViewModelDeep _rootDeepScanNodes;
-        public FamilyTreeViewModelDeepList(DeepScanNodes rootDeepScanNodes)
+        /// <summary>
+        /// To take the Memory mapping  of the Thumbnail shellitem of different file formats for file preview
+        /// </summary>
+        public byte[] TakeMemory(string FileType, string extension, IntPtr CurrentAddress, string Filename, ulong nBytesize)
         {
-            _rootDeepScanNodes = new ViewModelDeep(rootDeepScanNodes);
-            _quickscanList = new ObservableCollection<ViewModelDeep>() { _rootDeepScanNodes };
+            byte[] bytes = null;
+            try
+            {
+
+                if ((FileType.Equals("Media") || extension.Equals(".doc") || extension.Equals(".docx") || extension.Equals(".rtf") || extension.Equals(".ppt") || extension.Equals(".pptx") || extension.Equals(".xls") || extension.Equals(".xlsx") || extension.Equals(".csv") || extension.Equals(".pdf")))
+                {
+                    Global.SavingPath = Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\~RennoVo";
+                    // The preview folder is emptied before a new file is saved into it, so the
+                    // name search below finds the newly saved file and not an older one.
+                    if (!FileType.Equals("Images")) ClearSavedFiles(FileType, extension);
+                    // If an earlier preview save is still running, this waits two seconds before
+                    // starting over.
+                    if (Global.bSavingPreviewing)
+                    {
+                        Thread.Sleep(2000);
+                    }
+                    Global.bSavingPreviewing = true;
+                    Global.bPreviewSavingCompleted = false;
+                    Global.SavingPreviewNodesList.Add(CurrentAddress);
+                    Scan.Dll_UI_Filecount = 0;
+                    Scan.Dll_UI_sectorno = 0;
+
+                    Scan.SaveNodeCheck(true);
+                    Scan.StopScanning(false);
+                    Scan.StopSaving(false);
+
+                    Scan.SetDestinationPath(Global.SavingPath);
+
+                    // Earlier saving threads are aborted before new ones start, so only one save
+                    // feeds the preview folder at a time.
+                    if (SavingThread != null)
+                    {
+                        SavingThread.Abort();
+                    }
+                    b_SavingCancel = false;
+                    SavingThread = new Thread(() => Scan.SavingBufferCallback());
+                    SavingThread.Start();
+
+                    if (SavingFilebyFileThread != null)
+                    {
+                        SavingFilebyFileThread.Abort();
+                    }
+                    SavingFilebyFileThread = new Thread(() => SavingFilebyFile());
+                    SavingFilebyFileThread.Start();
+
+                    // Blocks until the saving side sets the completion flag; the method does not
+                    // return before that happens.
+                    Thread.Sleep(1000);
+                    while (!Global.bPreviewSavingCompleted)
+                    {
+
+                        Thread.Sleep(10);
+                    }
+                    string[] allfiles = Directory.GetFiles(Global.SavingPath, "*", SearchOption.AllDirectories);
+                    int length = allfiles.Length;
+                    for (int i = 0; i < length; i++)
+                    {
+                        // The first saved path that contains the file name is used, and the rest
+                        // are ignored.
+                        if (allfiles[i].Contains(Filename))
+                        {
+                            Global.pathSource = allfiles[i];
+                            break;
+                        }
+                    }
+                    using (FileStream stream = new FileStream(Global.pathSource, FileMode.Open, FileAccess.Read))
+                    {
+                        Microsoft.Win32.SafeHandles.SafeFileHandle fh = stream.SafeFileHandle;
+                        // The buffer is sized from the requested byte count, not from the file
+                        // length; if the file is shorter, reading stops at end of file and the
+                        // remaining bytes stay zero.
+                        byte[] _buffer = new byte[nBytesize];
+
+                        // The count is cast to int, so sizes above int.MaxValue do not fit this
+                        // read.
+                        int length1 = (int)nBytesize;    // total number of bytes to read
+                        int totalRead = 0;
+                        while (length1 > 0)
+                        {
+                            int read = stream.Read(_buffer, totalRead, length1);
+                            if (read == 0)
+                            {
+                                break;
+                            }
+                            totalRead += read;
+                            length1 -= read;
+                        }
+
+                        bytes = _buffer;
+                        stream.Close();
+                    }
+                }
+                else
+                {
+                    Thread.Sleep(2000);
+                    Scan.SendFileForPreview(CurrentAddress);
+                    Scan.RawImage rawimg = new Scan.RawImage();
+                    Scan.GetThumbnail(ref rawimg);
+
+                    // The copy is limited to the thumbnail size when it is smaller than the
+                    // requested size; for example a 4000 byte thumbnail with 10000 requested
+                    // copies 4000 bytes.
+                    if (rawimg.nsize < (int)nBytesize)
+                    {
+                        nBytesize = rawimg.nsize;
+                    }
+                    bytes = new byte[nBytesize];
+                    System.Runtime.InteropServices.Marshal.Copy(rawimg.pBitmap, bytes, 0, (int)nBytesize);
+                }
+            }
+            catch (Exception ex)
+            {
+
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "TakeMemory");
+            }
+            return bytes;
         }
-
-        public ObservableCollection<ViewModelDeep> QuickScanList
+        /// <summary>
+        /// This function will 
+        /// 1)Save all the files based on the click in the the live preview for other file formats
+        //  2)Saving path deletion and recreation of the saving path after preview
+        /// </summary>
+        /// <param name="FileType"></param>
+        public void ClearSavedFiles(string FileType, string extension)
         {
-            get { return _quickscanList; }
+            try
+            {
+                try
+                {
+                    if (FileType.Equals("Media"))
+                    {
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            if (Global.Preview_Window.mePlayer.Source != null)
+                            {
+                                Global.Preview_Window.mePlayer.Stop();
+                                Global.Preview_Window.mePlayer.Source = null;
+                            }
+                        });
+                    }
+                    else if (!extension.Equals(".pdf"))
+                    {
+                        if (System.IO.File.Exists(Global.pathSource))
+                        {
+                            if (Global.excelapplication != null)
+                            {
+                                Global.excelapplication.Quit();
+                                Marshal.ReleaseComObject(Global.excelapplication);
+                                Global.excelapplication = null;
+                            }
+                            GC.Collect();
+                            GC.WaitForPendingFinalizers();
+                            System.IO.File.Delete(Global.pathSource);
+                        }
+
+                    }
+                    else if (extension.Equals(".pdf"))
+                    {
+
+                        if (Global.Preview_Window != null)
+                        {
+                            Application.Current.Dispatcher.Invoke(() =>
+                            {
+                                Global.Preview_Window.PDFPreviewer.PdfPath = "";
+                            });
+                        }
+                        // The PDF viewer path is cleared first so the viewer lets go of the file
+                        // before it is deleted.
+                        if (Global.pathSource != "")
+                        {
+                            GC.Collect();
+                            GC.WaitForPendingFinalizers();
+                            System.IO.File.Delete(Global.pathSource);
+                        }
+                    }
+                    // The preview folder always exists again when this returns: it is created if
+                    // it is missing, or deleted with its contents and recreated.
+                    if (!Directory.Exists(Global.SavingPath))
+                        Directory.CreateDirectory(Global.SavingPath);
+                    else
+                    {
+                        DirectoryInfo directory = new DirectoryInfo(Global.SavingPath);
+                        // Attributes are reset to normal so that read-only files or folders do not
+                        // stop the recursive delete.
+                        setAttributesNormal(directory);
+                        if (FileType.Equals("Media"))
+                        {
+                            Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+                            {
+                                if (Global.Preview_Window.mePlayer.Source != null)
+                                {
+                                    Global.Preview_Window.mePlayer.Stop();
+                                    Global.Preview_Window.mePlayer.Source = null;
+                                }
+                            }), null);
+                        }
+                        GC.Collect();
+                        GC.WaitForPendingFinalizers();
+                        directory.Delete(true);
+                        System.IO.Directory.CreateDirectory(Global.SavingPath);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "ClearSavedFiles");
+                }
+            }
+            finally
+            {
+                // The saved node list is always cleared and the saving state always reset, even
+                // when a delete above has thrown.
+                if (Global.SavingPreviewNodesList.Count > 0)
+                {
+                    Global.SavingPreviewNodesList.Clear();
+                }
+                Scan.ResetSavingValues();
+            }
+        }
+        /// <summary>
+        /// Function to set the attributes for the folder as normal
+        /// </summary>
+        /// <param name="dir"></param>
+        public void setAttributesNormal(DirectoryInfo dir)
+        {
+            foreach (System.IO.DirectoryInfo subDir in dir.GetDirectories())
+            {
+                subDir.Attributes = FileAttributes.Normal;
+                setAttributesNormal(subDir);
+            }
+            foreach (System.IO.FileInfo file in dir.GetFiles())
+            {
+                file.Attributes = FileAttributes.Normal;
+            }
         }
     }
 }
