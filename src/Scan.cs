@@ -638,7 +638,7 @@ namespace DalvoVel
 
         public static void check()
         {
-            Global.TreePagexaml.stopgiff();
+            Global.TreePagexaml.ShowDeepScanEndState();
         }
 
         public static void QuicKScan(string tempdriveName)

@@ -129,7 +129,7 @@ namespace DalvoVel
         /// Only the first selected child receives CheckValue. The loop stops there, and other
         /// children are left unchanged.
         /// </summary>
-        public  void DeepAllcheckList(DeepScanViewModel CurrentNodeParent, bool CheckValue)
+        public  void CheckFirstSelectedDeepChild(DeepScanViewModel CurrentNodeParent, bool CheckValue)
         {
             int childrenCount = CurrentNodeParent.ChildrenDeep.Count();
             for (int i = 0; i < childrenCount; i++)
@@ -142,10 +142,10 @@ namespace DalvoVel
             }
         }
         /// <summary>
-        /// Same rule as DeepAllcheckList: only the first selected child is changed. A null parent
+        /// Same rule as CheckFirstSelectedDeepChild: only the first selected child is changed. A null parent
         /// is ignored.
         /// </summary>
-        public void QuickAllcheckList(PersonViewModel CurrentNodeParent, bool CheckValue)
+        public void CheckFirstSelectedQuickChild(PersonViewModel CurrentNodeParent, bool CheckValue)
         {
             if (CurrentNodeParent != null)
             {
@@ -525,11 +525,11 @@ namespace DalvoVel
                 CheckBox quickName = (CheckBox)HeaderNameGridView.Template.FindName("CheckallName", HeaderNameGridView);
                 if (quickName.IsChecked == true)
                 {
-                    QuickAllcheckList(q_parent, true);
+                    CheckFirstSelectedQuickChild(q_parent, true);
                 }
                 else
                 {
-                    QuickAllcheckList(q_parent, false);
+                    CheckFirstSelectedQuickChild(q_parent, false);
                 }
             }
             else if (ListViewDeep.Visibility == Visibility.Visible)
@@ -537,11 +537,11 @@ namespace DalvoVel
                 CheckBox quickScanName = (CheckBox)HeaderNameGridViewDS.Template.FindName("CheckallName", HeaderNameGridViewDS);
                 if (quickScanName.IsChecked == true)
                 {
-                    DeepAllcheckList(parent, true);
+                    CheckFirstSelectedDeepChild(parent, true);
                 }
                 else
                 {
-                    DeepAllcheckList(parent, false);
+                    CheckFirstSelectedDeepChild(parent, false);
                 }
             }
             else if (ListViewDriveSelection.Visibility == Visibility.Visible)

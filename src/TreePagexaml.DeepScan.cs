@@ -73,7 +73,7 @@ namespace DalvoVel
                     TreeViewD.Secondtree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
                     Tree_Tooltip.Visibility = Visibility.Visible;
                 }));
-                // The worker runs callback at the same time as Scan.DeepScan below. It picks the
+                // The worker runs StartDeepScanCallbacks at the same time as Scan.DeepScan below. It picks the
                 // physical disk and starts the progress updates while the scan itself blocks this
                 // thread.
                 BackgroundWorker worker = new BackgroundWorker();
@@ -608,7 +608,7 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
         {
             try
             {
-                callback();
+                StartDeepScanCallbacks();
             }
             catch (Exception ex)
             {
@@ -618,7 +618,7 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
         /// <summary>
         /// Initializes the scanner for the selected drive and starts the deep scan callback updates
         /// </summary>
-        public void callback()//#1445 15*
+        public void StartDeepScanCallbacks()//#1445 15*
         {
             try
             {
@@ -687,7 +687,7 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
                     // Copy the node details into the shared details before resetting the deep scan
                     // list, so the reset works on the current selection.
                     Global.ds_GnodeDetails = Global.ds_nodeDetails;
-                    Global.TreePagexaml.resetDeepScan();
+                    Global.TreePagexaml.RefreshDeepScanList();
                 }));
             }
             catch (Exception ex)

@@ -32,7 +32,7 @@ namespace DalvoVel
             while (Parent != null)
             {
                 // Only bStatus 0 and 1 are counted here; the same two values decide file count and
-                // size in ParentAdding and function. Statuses 2 and 3 instead make the parent
+                // size in ParentAdding and AddToParentFolder. Statuses 2 and 3 instead make the parent
                 // visible, so they are treated as folder-like.
                 if (Children.bStatus == 0 || Children.bStatus == 1)
                 { Parent.Count += 1;
@@ -204,7 +204,7 @@ namespace DalvoVel
 
 
 
-                            // Reports that this node was placed. function reports the same thing
+                            // Reports that this node was placed. AddToParentFolder reports the same thing
                             // whenever it finds the parent, even if the node turned out to be a
                             // duplicate.
                             Scan.GotNode(true);
@@ -219,13 +219,13 @@ namespace DalvoVel
                         {
                             // The cached folder does not match, so fall back to a full search from
                             // Parent.
-                            function(Parent._ChildrenDeep, Temp2, person);
+                            AddToParentFolder(Parent._ChildrenDeep, Temp2, person);
                         }
                     }
                     else
                     {
 
-                        function(Parent._ChildrenDeep, Temp2, person);
+                        AddToParentFolder(Parent._ChildrenDeep, Temp2, person);
                     }
 
                 }
@@ -251,7 +251,7 @@ namespace DalvoVel
         /// so a repeated report of the same node is not added twice. That folder is then cached as
         /// Global.TempLastInsterted for the fast path in ParentAdding.
         /// </summary>
-        private void function(ObservableCollection<DeepScanViewModel> Temp, DeepScanViewModel Temp2, DeepScanNodes person)
+        private void AddToParentFolder(ObservableCollection<DeepScanViewModel> Temp, DeepScanViewModel Temp2, DeepScanNodes person)
         {
 
             try
@@ -354,14 +354,14 @@ namespace DalvoVel
                             // Recurses into every item that is not the match, so the whole tree is
                             // searched and each level is locked.
                             if (items._ChildrenDeep != null)
-                                function(items._ChildrenDeep, Temp2, person);
+                                AddToParentFolder(items._ChildrenDeep, Temp2, person);
                         }
                     }
 
                 }
             }
             catch (Exception ddelegateParentfolder)
-            { Global.LogFile(ddelegateParentfolder.Message, ExceptionHelper.LineNumber(ddelegateParentfolder), "function " + Temp2.Name); }
+            { Global.LogFile(ddelegateParentfolder.Message, ExceptionHelper.LineNumber(ddelegateParentfolder), "AddToParentFolder " + Temp2.Name); }
         }
 
         public void ResetDeepFileCountadndSize()

@@ -159,7 +159,7 @@ namespace DalvoVel
         /// This rebuilds the deep-scan list from Global.ds_GnodeDetails, applies the active date or
         /// size sort, and restores the preview selection.
         /// </summary>
-        public void resetDeepScan()
+        public void RefreshDeepScanList()
         {
             try
             {
@@ -233,7 +233,7 @@ namespace DalvoVel
             }
             catch (Exception e)
             {
-                Global.LogFile(e.Message, ExceptionHelper.LineNumber(e), "resetDeepScan");
+                Global.LogFile(e.Message, ExceptionHelper.LineNumber(e), "RefreshDeepScanList");
             }
         }
         

@@ -230,7 +230,7 @@ namespace DalvoVel
                             Global.GnodeDetails.Clear();
                             Global.TreePagexaml.GotNode = false;
                             Global.TreePagexaml.IsselectedFromIndex(Global.TreePagexaml._familyTree._quickscan[0]._children, _previewPerson);
-                            Global.TreePagexaml.resetQUickSCan();
+                            Global.TreePagexaml.RefreshQuickScanList();
                         }
                     }
                     
@@ -251,7 +251,7 @@ namespace DalvoVel
                             Global.ds_GnodeDetails.Clear();
                             Global.TreePagexaml.GotNode = false;
                             Global.TreePagexaml.IsselectedFromIndexDeep(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, _PreviewDeepscanNodes);
-                            Global.TreePagexaml.resetDeepScan();
+                            Global.TreePagexaml.RefreshDeepScanList();
                         }
                     }
                 }

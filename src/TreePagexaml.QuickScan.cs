@@ -31,7 +31,7 @@ namespace DalvoVel
         /// <summary>
         /// Funcion to update preview window when a file is selected
         /// </summary>
-        public void fileUpdate(string FileType, string extension, IntPtr CurrentAddress, string Filename, ulong nBytesize)
+        public void ShowFilePreview(string FileType, string extension, IntPtr CurrentAddress, string Filename, ulong nBytesize)
         {
             // Any exception anywhere in the preview reaches the outer catch, which logs it and
             // clears the busy flag as the normal end does.
@@ -401,7 +401,7 @@ namespace DalvoVel
             }
             catch (Exception ex)
             {
-                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "fileUpdate");
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "ShowFilePreview");
                 Global.bSavingPreviewing = false;
             }
         }

@@ -176,7 +176,7 @@ namespace DalvoVel
                     });
                 }
                 else if (Parent.Children != null)
-                    functionQuickScan(Parent.Children, Temp2);
+                    AddToParentFolderQuickScan(Parent.Children, Temp2);
             }
             catch (Exception e)
             {
@@ -189,7 +189,7 @@ namespace DalvoVel
              * Arguments
              * 1.ObservableCollection<PersonViewModel> Temp  - collection of nodes 
              * 2.PersonViewModel Temp2                       - entire folderpath of SelfAddress  file/pointedObject */
-        private void functionQuickScan(ObservableCollection<PersonViewModel> Temp, PersonViewModel Temp2)
+        private void AddToParentFolderQuickScan(ObservableCollection<PersonViewModel> Temp, PersonViewModel Temp2)
         {
             try
             {
@@ -270,14 +270,14 @@ namespace DalvoVel
                             });
                             return;
                         }
-                        else if (items._children != null) functionQuickScan(items._children, Temp2);
+                        else if (items._children != null) AddToParentFolderQuickScan(items._children, Temp2);
 
                     }
                 }
             }
             catch (Exception e)
             {
-                Global.LogFile(e.Message, ExceptionHelper.LineNumber(e), "functionQuickScan " + Temp2.Name);
+                Global.LogFile(e.Message, ExceptionHelper.LineNumber(e), "AddToParentFolderQuickScan " + Temp2.Name);
             }
         }
         /*
@@ -356,7 +356,7 @@ namespace DalvoVel
                     }
                     // The quick scan details become the active set before the view is reset.
                     Global.GnodeDetails = Global.qs_nodeDetails;
-                    Global.TreePagexaml.resetQUickSCan();
+                    Global.TreePagexaml.RefreshQuickScanList();
                 }
                 catch (Exception ex)
                 {

@@ -682,7 +682,7 @@ namespace DalvoVel
         }
         #endregion
         #region TreeViewModel_Person_For_QuickScanResult_And_DeepScanResults
-        public void resetQUickSCan()
+        public void RefreshQuickScanList()
         {
             try
             {
@@ -869,7 +869,7 @@ namespace DalvoVel
         #endregion
 
         #region PerformBackgroundTask()
-        public void call()
+        public void StartLoadThumbnails()
         {
             BackgroundWorker qs_LoadThumbnailsThread = new BackgroundWorker();
             qs_LoadThumbnailsThread.WorkerReportsProgress = true;
@@ -878,9 +878,9 @@ namespace DalvoVel
         }
         void qs_LoadThumbnailsThread_DoWork(object sender, DoWorkEventArgs e)
         {
-            update();
+            LoadThumbnails();
         }
-        public void update()
+        public void LoadThumbnails()
         {
         }
         public void ForTesting(ViewModel ThumbnailsNode)

@@ -752,10 +752,10 @@ namespace DalvoVel
                         DriveSelectionview();
                     else if (ListViewQuick.Visibility == Visibility.Visible)
                     {
-                        resetQUickSCan();
+                        RefreshQuickScanList();
                     }
                     else if (ListViewDeep.Visibility == Visibility.Visible)
-                        resetDeepScan();
+                        RefreshDeepScanList();
                 }
                 else if (mnuitem.Name == "LargeView" && mnuitem.IsChecked == true)
                 {

@@ -219,7 +219,7 @@ namespace DalvoVel
         }
 
         //if deep scan completed show scan completed
-        public void stopgiff()
+        public void ShowDeepScanEndState()
         {
             try
             {
@@ -288,7 +288,7 @@ namespace DalvoVel
             }
             catch (Exception ex)
             {
-                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "stopgiff");
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "ShowDeepScanEndState");
             }
         }
 
@@ -870,7 +870,7 @@ namespace DalvoVel
         {
             try
             {
-                ResetSearch();
+                RunSearch();
             }
             catch (Exception ex)
             {
@@ -896,7 +896,7 @@ namespace DalvoVel
 
         }
 
-        public void ResetSearch()
+        public void RunSearch()
         {
             try
             {
@@ -929,7 +929,7 @@ namespace DalvoVel
                     SearchinDeepScan(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep);
                 
                 // SearchStatus is cleared here, after both walks, and this releases the wait in
-                // the next ResetSearch.
+                // the next RunSearch.
                 Global.SearchStatus = false;               
                 if(Global._SearchViewModel != null)
                 {
@@ -951,7 +951,7 @@ namespace DalvoVel
             }
             catch (Exception ex)
             {
-                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "ResetSearch");
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "RunSearch");
             }
         }
 
@@ -1007,7 +1007,7 @@ namespace DalvoVel
                             if (people.Name.CaseInsensitiveContains(searchtext, StringComparison.CurrentCultureIgnoreCase))
                             {
                                 System.Threading.Thread.Sleep(5);
-                                // SearchStatus is already raised by ResetSearch and stays set
+                                // SearchStatus is already raised by RunSearch and stays set
                                 // until it finishes. A new search waits for it.
                                 Global.SearchStatus = true;
                                 SearchNodes search = new SearchNodes();

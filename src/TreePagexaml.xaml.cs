@@ -481,7 +481,7 @@ namespace DalvoVel
         {
             try
             {
-                scanDone();
+                RunQuickScan();
             }
             catch (Exception ex)
             {
@@ -489,7 +489,7 @@ namespace DalvoVel
             }
         }
 
-        public void scanDone()
+        public void RunQuickScan()
         {
             try
             {
@@ -497,7 +497,7 @@ namespace DalvoVel
             }
             catch (Exception ex)
             {
-                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "scanDone");
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "RunQuickScan");
             }
         }
         #endregion
@@ -519,7 +519,7 @@ namespace DalvoVel
                         ThreadForFilePreviwe.Abort();
                     }
                 }
-                ThreadForFilePreviwe = new Thread(() => fileUpdate(FileType, extension, CurrentAddress, Filename, nBytesize));
+                ThreadForFilePreviwe = new Thread(() => ShowFilePreview(FileType, extension, CurrentAddress, Filename, nBytesize));
                 ThreadForFilePreviwe.Start();
             }
             catch (Exception ex)

@@ -772,7 +772,7 @@ namespace DalvoVel
                 string ext1 = System.IO.Path.GetExtension(_person.Name.ToLower());
                 if (bool_t = Global.ImagesFilterSupported.Any(x => ext1.Contains(x)) && ext1 != ".arw")
                 {
-                    Global.TreePagexaml.call();
+                    Global.TreePagexaml.StartLoadThumbnails();
                     Global.TreePagexaml.ImageUpdate("Images", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                 }
                 else if (_person.ullSize <= 31457280 && (bool_t = Global.VideoFilter.Any(x => ext1 == x) || Global.AudioFilter.Any(x => ext1 == x)))
