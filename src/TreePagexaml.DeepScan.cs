@@ -550,7 +550,7 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
         /// </summary>
         /// <param name="sender">sender if dtTicker</param>
         /// <param name="e">EventArgs of DateTime</param>
-        double j = -1;
+        double elapsedTicks = -1;
         double totSecRemain;
         TimeSpan timertRemain;
         public  void dtTickerRemaining(object sender, EventArgs e)
@@ -559,10 +559,10 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
             // total means no progress is known yet, so the tick is skipped without counting.
             if (Scan.b_CurrentSecotrsize == 0 || Scan.b_TotalSectorSize == 0)
                 return;
-            // j starts at -1, so the first counted tick gives zero elapsed time.
-            j++;
+            // elapsedTicks starts at -1, so the first counted tick gives zero elapsed time.
+            elapsedTicks++;
             //calculate the sec * disk size *remain sec/part 1 sec * (complete disk size - part 1 sector size)
-            totSecRemain = (j * 10) / Convert.ToDouble(Scan.b_CurrentSecotrsize) * (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize));
+            totSecRemain = (elapsedTicks * 10) / Convert.ToDouble(Scan.b_CurrentSecotrsize) * (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize));
             timertRemain = TimeSpan.FromSeconds(totSecRemain);
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {

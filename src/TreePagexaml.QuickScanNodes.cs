@@ -135,7 +135,7 @@ namespace DalvoVel
                 string nameparent = Marshal.PtrToStringAuto(Dparent.pwcName);
                 Persons.Name = nameparent;
                 Persons.identity = (int)WTypes.QuickScan;
-                Persons.ullSize = (ulong)Dparent.ullSize;
+                Persons.ullSize = Dparent.ullSize;
                 Persons.IsChecked = false;
                 PersonViewModel TCMTemp2 = new PersonViewModel(Persons);
                 string name = Marshal.PtrToStringAuto(Dparent.pwcName);
@@ -208,7 +208,7 @@ namespace DalvoVel
                         string nameparent = Marshal.PtrToStringAuto(Dparent.pwcName);
                         Persons.Name = nameparent;
                         Persons.identity = (int)WTypes.QuickScan;
-                        Persons.ullSize = (ulong)Dparent.ullSize;
+                        Persons.ullSize = Dparent.ullSize;
                         Persons.IsChecked = false;
                         PersonViewModel TCMTemp2 = new PersonViewModel(Persons);
                         string name = Marshal.PtrToStringAuto(Dparent.pwcName);

@@ -370,7 +370,7 @@ namespace DalvoVel
                     string Drivename = "";
                     if (wmi_HD.Properties["Caption"].Value != null)
                     {
-                        Drivename = wmi_HD.Properties["Caption"].Value.ToString().ToString();
+                        Drivename = wmi_HD.Properties["Caption"].Value.ToString();
                         if (Drivename != Global.findDrive.dr.Name)
                         {
                             continue;
@@ -507,7 +507,7 @@ namespace DalvoVel
                             if (!CheckSource(szScanPath.Substring(0, SourceLen)))
                             {
                                 Global.BorderLogoDB = new Dialogs.BorderLogo("Not_Accessible_Source");
-                                Global.BorderLogoDB.Owner = (Window)Global.mainWindow;
+                                Global.BorderLogoDB.Owner = Global.mainWindow;
                                 Global.BorderLogoDB.ShowDialog();
                                 return;
                             }
@@ -534,7 +534,7 @@ namespace DalvoVel
                                 if (Global.szDriveLogPhy[k] == TempScan)
                                 {
                                     Global.BorderLogoDB = new Dialogs.BorderLogo("Save_Same_Drive");
-                                    Global.BorderLogoDB.Owner = (Window)Global.mainWindow;
+                                    Global.BorderLogoDB.Owner = Global.mainWindow;
                                     Global.BorderLogoDB.ShowDialog();
                                     // A false bSaveConfirm means the user declined to save onto
                                     // the source drive. The flag is set back to true so the next
@@ -564,7 +564,7 @@ namespace DalvoVel
                                 if (Global.SavingPath.Contains(Global.szScanDriveName))
                                 {
                                     Global.BorderLogoDB = new Dialogs.BorderLogo("Save_Same_Drive");
-                                    Global.BorderLogoDB.Owner = (Window)Global.mainWindow;
+                                    Global.BorderLogoDB.Owner = Global.mainWindow;
                                     Global.BorderLogoDB.ShowDialog();
                                     if (!Global.bSaveConfirm)
                                     {
@@ -580,15 +580,15 @@ namespace DalvoVel
                         // characters and is not checked.
                         if (Global.SavingPath.Substring(0, 2).Contains(":"))
                         {
-                            double FreeSpaceinBytes = Global.mainWindow.GetTotalFreeSpace(Global.SavingPath.Substring(0, 2) + "\\");
+                            double FreeSpaceinGB = Global.mainWindow.GetTotalFreeSpace(Global.SavingPath.Substring(0, 2) + "\\");
 
                             // The selection size in bytes is divided by 1024³ before the
                             // comparison, so the free space value is treated as GiB. For example,
                             // 5368709120 selected bytes compare as 5.0.
-                            if ((double)FreeSpaceinBytes < (Scan.SelectedFilesSize / (1024.0 * 1024 * 1024)))   // Memory insufficient
+                            if (FreeSpaceinGB < (Scan.SelectedFilesSize / (1024.0 * 1024 * 1024)))   // Memory insufficient
                             {
                                 Global.BorderLogoDB = new Dialogs.BorderLogo("Insufficient_Memory_Save");
-                                Global.BorderLogoDB.Owner = (Window)Global.mainWindow;
+                                Global.BorderLogoDB.Owner = Global.mainWindow;
                                 Global.BorderLogoDB.ShowDialog();
                                 return;
                             }
@@ -973,7 +973,7 @@ namespace DalvoVel
                 Global.bSaveDialogRunning = true;
 
                 Global.BorderLogoDBSaving = new Dialogs.BorderLogo("Saving_Recovery_Files");
-                Global.BorderLogoDBSaving.Owner = (Window)Global.mainWindow;
+                Global.BorderLogoDBSaving.Owner = Global.mainWindow;
                 Global.BorderLogoDBSaving.ShowDialog();
             }));
         }
@@ -987,7 +987,7 @@ namespace DalvoVel
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 Global.BorderLogoDB = new Dialogs.BorderLogo("Saving_Recovery_Files_Completed");
-                Global.BorderLogoDB.Owner = (Window)Global.mainWindow;
+                Global.BorderLogoDB.Owner = Global.mainWindow;
                 SavingElapsedTimer.Stop();
                 Global.BorderLogoDB.SaveElapsedTextChange(Global.szlastElapsed);
 

@@ -449,10 +449,10 @@ namespace DalvoVel
                     }
                     Scan.SetTotalFileCount(1);
                     Scan.StopScanning(false);
-                    // Convert.ToInt16(0) is simply index 0, the only preview node that gets saved.
-                    Scan.CurrentFileSizetoSave = ((NODE)Marshal.PtrToStructure(Global.SavingPreviewNodesList[Convert.ToInt16(0)], typeof(NODE))).ullSize;
+                    // Index 0 is the only preview node that gets saved.
+                    Scan.CurrentFileSizetoSave = ((NODE)Marshal.PtrToStructure(Global.SavingPreviewNodesList[0], typeof(NODE))).ullSize;
                     Scan.eachnodesaved = false;
-                    Scan.SavingNodePath(Global.SavingPreviewNodesList[Convert.ToInt16(0)], 1);
+                    Scan.SavingNodePath(Global.SavingPreviewNodesList[0], 1);
                     Global.SavingPreviewNodesList.Clear();
                     Scan.SetDestinationPath(Global.SavingPath);
                     Scan.StopSaving(true);
@@ -768,7 +768,7 @@ namespace DalvoVel
                 }
                 ObservableCollection<ViewModel> SortedSize = null;
                 // This culture object is created but the size sort does not use it.
-                CultureInfo usCulture = new CultureInfo("en-IN");
+                CultureInfo indianCulture = new CultureInfo("en-IN");
                 if (listViewSortAdorner.Direction == ListSortDirection.Ascending)
                 {
                     SortedSize = new ObservableCollection<ViewModel>(size.OrderBy(V => V._person.ullSize));
@@ -799,16 +799,16 @@ namespace DalvoVel
                     date.Add(node.ChildrenList[i]);
                 }
                 ObservableCollection<ViewModel> SortedDate = null;
-                CultureInfo usCulture = new CultureInfo("en-IN");
+                CultureInfo indianCulture = new CultureInfo("en-IN");
                 if (listViewSortAdorner.Direction == ListSortDirection.Ascending)
                 {
                     // Dates are parsed with en-IN rules, which read day before month. A string
                     // that does not parse throws here.
-                    SortedDate = new ObservableCollection<ViewModel>(date.OrderBy(V => Convert.ToDateTime(V._person.ModifiedDate, usCulture)));
+                    SortedDate = new ObservableCollection<ViewModel>(date.OrderBy(V => Convert.ToDateTime(V._person.ModifiedDate, indianCulture)));
                 }
                 else
                 {
-                    SortedDate = new ObservableCollection<ViewModel>(date.OrderByDescending(V => Convert.ToDateTime(V._person.ModifiedDate, usCulture)));
+                    SortedDate = new ObservableCollection<ViewModel>(date.OrderByDescending(V => Convert.ToDateTime(V._person.ModifiedDate, indianCulture)));
                 }
                 _familyTreeList.ChildrenList.Clear();
                 for (int i = 0; i < SortedDate.Count; i++)

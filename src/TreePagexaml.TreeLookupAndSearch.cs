@@ -809,7 +809,7 @@ namespace DalvoVel
                         }
                     }
                 }
-                searchtext = SearchtextBox.Text.ToString();
+                searchtext = SearchtextBox.Text;
                 // An empty box or the placeholder text counts as no search. The placeholder is put
                 // back and nothing starts.
                 if (searchtext == "" || searchtext == " Search files or folders")

@@ -512,17 +512,17 @@ namespace DalvoVel
                             }
                             else
                             {
-                                bool chk = false;
+                                bool isPlayableMedia = false;
                                 // Audio and video go to the media player only up to 31457280 bytes
                                 // (30 MB); larger ones fall through to the unsupported panel.
                                 // Matching here is by substring on the lowercased extension.
                                 if ((_DeepScanNodes.ullSize <= 31457280) && ((temp_isContained = Global.VideoFilter.Any(x => sExtension.Contains(x))) == true || (temp_isContained = Global.AudioFilter.Any(x => sExtension.Contains(x))) == true))
                                 {
-                                    chk = true;
+                                    isPlayableMedia = true;
                                 }
                                 else
-                                    chk = false;
-                                if (chk)
+                                    isPlayableMedia = false;
+                                if (isPlayableMedia)
                                 {
                                     Global.TreePagexaml.ImageUpdate("Media", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                                 }
@@ -575,7 +575,7 @@ namespace DalvoVel
                                         Global.Preview_Window.PreviewerGif.Visibility = System.Windows.Visibility.Hidden;
                                         Global.Preview_Window.UnsuportedStack1.Visibility = System.Windows.Visibility.Hidden;
                                         Global.Preview_Window.TooLargePreview.Visibility = System.Windows.Visibility.Hidden;
-                                        bool chkImgExtn;
+                                        bool isTooLargeMedia;
                                         // Audio or video reaching this point is already over
                                         // 31457280 bytes, so it always gets the too-large panel;
                                         // any other file gets the unsupported panel.
@@ -583,11 +583,11 @@ namespace DalvoVel
                                         {
                                             // 20MB
 
-                                            chkImgExtn = true;
+                                            isTooLargeMedia = true;
                                         }
                                         else
-                                            chkImgExtn = false;
-                                        if (chkImgExtn)
+                                            isTooLargeMedia = false;
+                                        if (isTooLargeMedia)
                                         {
                                             Global.Preview_Window.UnsuportedStack1.Visibility = System.Windows.Visibility.Hidden;
                                             Global.Preview_Window.TooLargePreview.Visibility = System.Windows.Visibility.Visible;
@@ -862,16 +862,16 @@ namespace DalvoVel
                 }
                 else
                 {
-                    bool chk = false;
+                    bool isPlayableMedia = false;
                     // Same routing as the IsSelected setter, except audio and video extensions
                     // must match a list entry exactly.
                     if ((_DeepScanNodes.ullSize <= 31457280) && ((temp_isContained = Global.VideoFilter.Any(x => sExtension == x)) == true || (temp_isContained = Global.AudioFilter.Any(x => sExtension == x)) == true))
                     {
-                        chk = true;
+                        isPlayableMedia = true;
                     }
                     else
-                        chk = false;
-                    if (chk)
+                        isPlayableMedia = false;
+                    if (isPlayableMedia)
                     {
                         Global.TreePagexaml.ImageUpdate("Media", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                     }
@@ -915,16 +915,16 @@ namespace DalvoVel
                             Global.Preview_Window.PDFPreviewer.Visibility = System.Windows.Visibility.Hidden;
                             Global.Preview_Window.PreviewerGif.Visibility = System.Windows.Visibility.Hidden;
                             Global.Preview_Window.MediaElement_Stack.Visibility = System.Windows.Visibility.Hidden;
-                            bool chkImgExtn;
+                            bool isTooLargeMedia;
                             if ((_DeepScanNodes.ullSize >= 20971520) && ((temp_isContained = Global.VideoFilter.Any(x => sExtension == x)) == true || (temp_isContained = Global.AudioFilter.Any(x => sExtension == x)) == true))
                             {
                                 // 20MB
 
-                                chkImgExtn = true;
+                                isTooLargeMedia = true;
                             }
                             else
-                                chkImgExtn = false;
-                            if (chkImgExtn)
+                                isTooLargeMedia = false;
+                            if (isTooLargeMedia)
                             {
                                 Global.Preview_Window.UnsuportedStack1.Visibility = System.Windows.Visibility.Hidden;
                                 Global.Preview_Window.TooLargePreview.Visibility = System.Windows.Visibility.Visible;
