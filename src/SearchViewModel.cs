@@ -123,39 +123,39 @@ namespace DalvoVel
                                 if (Global.ImagesFilterSupported.Any(x => extension.Contains(x)) && extension != ".arw")
                                 {
                                     test = true;
-                                    Global.TreePagexaml.ImageUpdate("Images", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                                    Global.TreePagexaml.StartFilePreview("Images", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
                                 }
                                 else if (_SearchNodes.ullSize <= 31457280 && ((test = Global.VideoFilter.Any(x => extension.Contains(x))) || Global.AudioFilter.Any(x => extension.Contains(x))))
                                 {
-                                    Global.TreePagexaml.ImageUpdate("Media", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                                    Global.TreePagexaml.StartFilePreview("Media", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
                                 }
                                 else if ((test = Global.DocumentFilter.Any(x => extension.Contains(x))) && !extension.Equals(".dbf"))
                                 {
                                     if (extension.Equals(".doc") || extension.Equals(".docx") || extension.Equals(".rtf"))
                                     {
 
-                                        Global.TreePagexaml.ImageUpdate("OfficeFiles", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                                        Global.TreePagexaml.StartFilePreview("OfficeFiles", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
                                     }
                                     else if (extension.Equals(".ppt") || extension.Equals(".pptx"))
                                     {
-                                        Global.TreePagexaml.ImageUpdate("OfficeFiles", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                                        Global.TreePagexaml.StartFilePreview("OfficeFiles", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
                                        
 
                                     }
                                     else if (extension.Equals(".xls") || extension.Equals(".xlsx") || extension.Equals(".csv"))
                                     {
-                                        Global.TreePagexaml.ImageUpdate("OfficeFiles", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                                        Global.TreePagexaml.StartFilePreview("OfficeFiles", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
                                        
 
                                     }
                                     else if (extension.Equals(".pdf"))
                                     {
-                                        Global.TreePagexaml.ImageUpdate("PDF", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                                        Global.TreePagexaml.StartFilePreview("PDF", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
 
                                     }
                                     else
                                     {
-                                        Global.TreePagexaml.ImageUpdate("Documents", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                                        Global.TreePagexaml.StartFilePreview("Documents", extension, _SearchNodes.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
                                     }
                                 }
                                 else
@@ -469,38 +469,38 @@ namespace DalvoVel
                 if (Global.ImagesFilterSupported.Any(x => extension.Contains(x)) && extension != ".arw")
                 {
                     test = true;
-                    Global.TreePagexaml.ImageUpdate("Images", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                    Global.TreePagexaml.StartFilePreview("Images", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
                 }
                 else if (_person.ullSize <= 31457280 && ((test = Global.VideoFilter.Any(x => extension == x)) || Global.AudioFilter.Any(x => extension == x)))
                 {
-                    Global.TreePagexaml.ImageUpdate("Media", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                    Global.TreePagexaml.StartFilePreview("Media", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
                 }
                 else if ((test = Global.DocumentFilter.Any(x => extension.Contains(x))) && !extension.Equals(".dbf"))
                 {
                     if (extension.Equals(".doc") || extension.Equals(".docx") || extension.Equals(".rtf"))
                     {
                         //Document Type
-                        Global.TreePagexaml.ImageUpdate("OfficeFiles", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                        Global.TreePagexaml.StartFilePreview("OfficeFiles", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
                     }
                     else if (extension.Equals(".ppt") || extension.Equals(".pptx"))
                     {
-                        Global.TreePagexaml.ImageUpdate("OfficeFiles", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                        Global.TreePagexaml.StartFilePreview("OfficeFiles", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
 
                     }
                     else if (extension.Equals(".xls") || extension.Equals(".xlsx") || extension.Equals(".csv"))
                     {
-                        Global.TreePagexaml.ImageUpdate("OfficeFiles", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                        Global.TreePagexaml.StartFilePreview("OfficeFiles", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
 
                     }
                     else if (extension.Equals(".pdf"))
                     {
-                        Global.TreePagexaml.ImageUpdate("PDF", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                        Global.TreePagexaml.StartFilePreview("PDF", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
 
 
                     }
                     else
                     {
-                        Global.TreePagexaml.ImageUpdate("Documents", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
+                        Global.TreePagexaml.StartFilePreview("Documents", extension, _person.CurrentAddress, _SearchNodes.Name, _SearchNodes.ullSize);
                     }
                 }
                 else

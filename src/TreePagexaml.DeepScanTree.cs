@@ -378,9 +378,8 @@ namespace DalvoVel
         /// </summary>
         public void DeepScanLostPartitionStatic(NODE LostPartion)
         {
-            DeepScanNodes node = null;
             ResetDeepFileCountadndSize();
-            DeepScanNodes f = db.GetDeepScanTree(LostPartion, node);
+            DeepScanNodes f = db.GetDeepScanTree(LostPartion, null);
             // The database is closed once the tree is read. Any later db call needs it opened
             // again.
             db.Deinitialize();

@@ -34,8 +34,7 @@ namespace DalvoVel
                     if (item[i].Name.Contains(".arw") || item[i].Name.ToLower().Contains(".tif") || item[i].Name.ToLower().Contains(".tiff"))
                         continue;
 						Thread.Sleep(100);
-						var buffer = item[i].CurrentAddress;
-						Scan.SendFileForPreview(buffer);
+						Scan.SendFileForPreview(item[i].CurrentAddress);
 						var _rawImage = new Scan.RawImage();
 						Scan.GetThumbnail(ref _rawImage);
 						ImageSource imagesource = null;

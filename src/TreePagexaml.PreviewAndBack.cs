@@ -927,9 +927,7 @@ namespace DalvoVel
                 biImg.StreamSource = ms;
                 biImg.EndInit();
 
-                ImageSource imgSrc = biImg as ImageSource;
-
-                return imgSrc;
+                return biImg;
             }
             catch (Exception)
             {

@@ -506,7 +506,7 @@ namespace DalvoVel
         /// <summary>
         /// Image Viewer Function to view selected files from the tree view control
         /// </summary>
-        public void ImageUpdate(string FileType, string extension, IntPtr CurrentAddress, string Filename, ulong nBytesize)
+        public void StartFilePreview(string FileType, string extension, IntPtr CurrentAddress, string Filename, ulong nBytesize)
         {
             try
             {
@@ -524,7 +524,7 @@ namespace DalvoVel
             }
             catch (Exception ex)
             {
-                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "ImageUpdate");
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "StartFilePreview");
             }
         }
 

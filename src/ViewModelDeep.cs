@@ -508,7 +508,7 @@ namespace DalvoVel
                             temp_isContained = Global.ImagesFilterSupported.Any(x => sExtension.Contains(x)) && (sExtension != ".arw");
                             if (temp_isContained)
                             {
-                                Global.TreePagexaml.ImageUpdate("Images", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                Global.TreePagexaml.StartFilePreview("Images", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                             }
                             else
                             {
@@ -524,7 +524,7 @@ namespace DalvoVel
                                     isPlayableMedia = false;
                                 if (isPlayableMedia)
                                 {
-                                    Global.TreePagexaml.ImageUpdate("Media", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                    Global.TreePagexaml.StartFilePreview("Media", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                                 }
                                 else
                                 {
@@ -536,23 +536,23 @@ namespace DalvoVel
                                     {
                                         if ((sExtension.Equals(".doc") || sExtension.Equals(".docx")) || sExtension.Equals(".rtf"))
                                         {
-                                            Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                            Global.TreePagexaml.StartFilePreview("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                                         }
                                         else if (sExtension.Equals(".ppt") || sExtension.Equals(".pptx"))
                                         {
-                                            Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                            Global.TreePagexaml.StartFilePreview("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                                         }
                                         else if ((sExtension.Equals(".xls") || sExtension.Equals(".xlsx")) || sExtension.Equals(".csv"))
                                         {
-                                            Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                            Global.TreePagexaml.StartFilePreview("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                                         }
                                         else if (sExtension.Equals(".pdf"))
                                         {
-                                            Global.TreePagexaml.ImageUpdate("PDF", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                            Global.TreePagexaml.StartFilePreview("PDF", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                                         }
                                         else
                                         {
-                                            Global.TreePagexaml.ImageUpdate("Documents", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                            Global.TreePagexaml.StartFilePreview("Documents", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                                         }
                                     }
                                     else
@@ -858,7 +858,7 @@ namespace DalvoVel
                 temp_isContained = Global.ImagesFilterSupported.Any(x => sExtension.Contains(x)) && (sExtension != ".arw");
                 if (temp_isContained)
                 {
-                    Global.TreePagexaml.ImageUpdate("Images", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                    Global.TreePagexaml.StartFilePreview("Images", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                 }
                 else
                 {
@@ -873,7 +873,7 @@ namespace DalvoVel
                         isPlayableMedia = false;
                     if (isPlayableMedia)
                     {
-                        Global.TreePagexaml.ImageUpdate("Media", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                        Global.TreePagexaml.StartFilePreview("Media", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                     }
                     else
                     {
@@ -882,23 +882,23 @@ namespace DalvoVel
                         {
                             if ((sExtension.Equals(".doc") || sExtension.Equals(".docx")) || sExtension.Equals(".rtf"))
                             {
-                                Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                Global.TreePagexaml.StartFilePreview("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                             }
                             else if (sExtension.Equals(".ppt") || sExtension.Equals(".pptx"))
                             {
-                                Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                Global.TreePagexaml.StartFilePreview("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                             }
                             else if ((sExtension.Equals(".xls") || sExtension.Equals(".xlsx")) || sExtension.Equals(".csv"))
                             {
-                                Global.TreePagexaml.ImageUpdate("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                Global.TreePagexaml.StartFilePreview("OfficeFiles", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                             }
                             else if (sExtension.Equals(".pdf"))
                             {
-                                Global.TreePagexaml.ImageUpdate("PDF", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                Global.TreePagexaml.StartFilePreview("PDF", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                             }
                             else
                             {
-                                Global.TreePagexaml.ImageUpdate("Documents", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
+                                Global.TreePagexaml.StartFilePreview("Documents", sExtension, _DeepScanNodes.CurrentAddress, _DeepScanNodes.Name, _DeepScanNodes.ullSize);
                             }
                         }
                         else

@@ -101,33 +101,33 @@ namespace DalvoVel
                         // matches it, so it falls to the branches below.
                         if (bool_t = Global.ImagesFilterSupported.Any(x => ext1.Contains(x)) && ext1 != ".arw")                        
                         {
-                            Global.TreePagexaml.ImageUpdate("Images", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                            Global.TreePagexaml.StartFilePreview("Images", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                         }
                         else if (_person.ullSize <= 20971520 && (bool_t = Global.VideoFilter.Any(x => ext1 == x) || Global.AudioFilter.Any(x => ext1 == x)))
                         {
-                            Global.TreePagexaml.ImageUpdate("Media", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                            Global.TreePagexaml.StartFilePreview("Media", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                         }
                         else if(bool_t = Global.DocumentFilter.Any(x => ext1.Contains(x)) && !ext1.Equals(".dbf"))
                         {
                             if (ext1.Equals(".doc") || ext1.Equals(".docx") || ext1.Equals(".rtf"))
                             {
-                                Global.TreePagexaml.ImageUpdate("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                                Global.TreePagexaml.StartFilePreview("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                             }
                             else if (ext1.Equals(".ppt") || ext1.Equals(".pptx"))
                             {
-                                Global.TreePagexaml.ImageUpdate("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                                Global.TreePagexaml.StartFilePreview("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                             }
                             else if (ext1.Equals(".xls") || ext1.Equals(".xlsx") || ext1.Equals(".csv"))
                             {
-                                Global.TreePagexaml.ImageUpdate("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                                Global.TreePagexaml.StartFilePreview("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                             }
                             else if (ext1.Equals(".pdf"))
                             {
-                                Global.TreePagexaml.ImageUpdate("PDF", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                                Global.TreePagexaml.StartFilePreview("PDF", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                             }
                             else
                             {
-                                Global.TreePagexaml.ImageUpdate("Documents", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                                Global.TreePagexaml.StartFilePreview("Documents", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                             }
                         }
                         else
@@ -773,33 +773,33 @@ namespace DalvoVel
                 if (bool_t = Global.ImagesFilterSupported.Any(x => ext1.Contains(x)) && ext1 != ".arw")
                 {
                     Global.TreePagexaml.StartLoadThumbnails();
-                    Global.TreePagexaml.ImageUpdate("Images", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                    Global.TreePagexaml.StartFilePreview("Images", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                 }
                 else if (_person.ullSize <= 31457280 && (bool_t = Global.VideoFilter.Any(x => ext1 == x) || Global.AudioFilter.Any(x => ext1 == x)))
                 {
-                    Global.TreePagexaml.ImageUpdate("Media", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                    Global.TreePagexaml.StartFilePreview("Media", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                 }
                 else if(bool_t = Global.DocumentFilter.Any(x => ext1.Contains(x)) && !ext1.Equals(".dbf"))
                 {
                     if (ext1.Equals(".doc") || ext1.Equals(".docx") || ext1.Equals(".rtf"))
                     {
-                        Global.TreePagexaml.ImageUpdate("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                        Global.TreePagexaml.StartFilePreview("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                     }
                     else if (ext1.Equals(".ppt") || ext1.Equals(".pptx"))
                     {
-                        Global.TreePagexaml.ImageUpdate("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                        Global.TreePagexaml.StartFilePreview("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                     }
                     else if (ext1.Equals(".xls") || ext1.Equals(".xlsx") || ext1.Equals(".csv"))
                     {
-                        Global.TreePagexaml.ImageUpdate("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                        Global.TreePagexaml.StartFilePreview("OfficeFiles", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                     }
                     else if (ext1.Equals(".pdf"))
                     {
-                        Global.TreePagexaml.ImageUpdate("PDF", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                        Global.TreePagexaml.StartFilePreview("PDF", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                     }
                     else
                     {
-                        Global.TreePagexaml.ImageUpdate("Documents", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
+                        Global.TreePagexaml.StartFilePreview("Documents", ext1, _person.CurrentAddress, _person.Name, _person.ullSize);
                     }
                 }
                 else
