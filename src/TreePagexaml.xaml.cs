@@ -21,7 +21,7 @@ namespace DalvoVel
     /// <summary>
     /// Interaction logic for TreePagexaml.xaml
     /// </summary>
-    public partial class TreePagexaml : System.Windows.Controls.Page, IComponentConnector, IStyleConnector
+    public partial class TreePagexaml : Page
     {
 
         #region "Global Objects and Variables"
