@@ -778,7 +778,7 @@ namespace DalvoVel
 
             }
             else
-                iconImage = IconManagerTemp.FindIconForFilename(tempname, false);
+                iconImage = IconManager.FindIconForFilename(tempname, false);
             return iconImage;
         }
 

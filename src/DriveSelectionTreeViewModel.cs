@@ -294,7 +294,7 @@ namespace DalvoVel
                 // gets the folder image from the Images folder beside the executable.
                 if (Tname.bStatus == (byte)NodeType.Ok || Tname.bStatus == (byte)NodeType.Deleted)
                 {
-                    ListIconTemp = IconManagerTemp.FindIconForFilename(Tname.Name, false);
+                    ListIconTemp = IconManager.FindIconForFilename(Tname.Name, false);
                 }
                 else
                 {

@@ -84,17 +84,14 @@ namespace DalvoVel
                 return icon;
             }
         }
-    }
 
-    /// <summary>
-    /// Shell icon for the file's extension, small (16 x 16) or large (32 x 32), from the same
-    /// cache as IconManager.
-    /// </summary>
-    public static class IconManagerTemp
-    {
+        /// <summary>
+        /// Shell icon for the file's extension, small (16 x 16) or large (32 x 32), from the same
+        /// cache.
+        /// </summary>
         public static ImageSource FindIconForFilename(string fileName, bool large)
         {
-            return IconManager.GetIcon(fileName, large ? IconManager.SHGFI_LARGEICON : IconManager.SHGFI_SMALLICON);
+            return GetIcon(fileName, large ? SHGFI_LARGEICON : SHGFI_SMALLICON);
         }
     }
 }

@@ -372,7 +372,7 @@ namespace DalvoVel
             }
             else
             {
-                source = IconManagerTemp.FindIconForFilename(Tname, false);
+                source = IconManager.FindIconForFilename(Tname, false);
                 source.Freeze();
             }
 

@@ -819,7 +819,7 @@ namespace DalvoVel
                     index = new BitmapImage(new Uri(path + "//Folder_87x87.png"));
                 }
                 else
-                    index = IconManagerTemp.FindIconForFilename(Tname, false);
+                    index = IconManager.FindIconForFilename(Tname, false);
 
 
             }

@@ -744,7 +744,7 @@ namespace DalvoVel
             }
             else
             {
-                ImageSource = IconManagerTemp.FindIconForFilename(Tname, false);
+                ImageSource = IconManager.FindIconForFilename(Tname, false);
                 ImageSource.Freeze();
             }
             return ImageSource;

@@ -303,7 +303,7 @@ namespace DalvoVel
                     _person.SystemIcon = path1;
                 }
                 else {
-                    ImageSource path = IconManagerTemp.FindIconForFilename(_person.Name, false);
+                    ImageSource path = IconManager.FindIconForFilename(_person.Name, false);
                     path.Freeze();
                     _person.SystemIcon = path;
                 }
@@ -647,7 +647,7 @@ namespace DalvoVel
                new Uri(FolderformatPath + @"//Folder_87x87.png"));
             }
             else
-                temppath = IconManagerTemp.FindIconForFilename(tempname, false);
+                temppath = IconManager.FindIconForFilename(tempname, false);
 
             return temppath;
         }

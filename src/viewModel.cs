@@ -664,7 +664,7 @@ namespace DalvoVel
                 }
                 else
                 {
-                    ImageSource TempImageSourceSystemIcon = IconManagerTemp.FindIconForFilename(Tname, false);
+                    ImageSource TempImageSourceSystemIcon = IconManager.FindIconForFilename(Tname, false);
 
                     TempImageSourceSystemIcon.Freeze();
                     ListIconTemp1 = TempImageSourceSystemIcon;

@@ -3,7 +3,7 @@ namespace DalvoVel
     /// <summary>
     /// Holds the two tree roots as static fields shared program-wide.
     /// </summary>
-    class Junker
+    class TreeRoots
     {
         /// <summary>
         /// The finalizer resets both roots to default.
@@ -11,9 +11,9 @@ namespace DalvoVel
         public static NODE Commontree;
         public static NODE DeletedTree;
 
-        private Junker()
+        private TreeRoots()
         { }
-        ~Junker()
+        ~TreeRoots()
         {
             Commontree = default(NODE);
             DeletedTree = default(NODE);

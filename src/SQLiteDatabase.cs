@@ -8,12 +8,12 @@ namespace DalvoVel
     /// Runs queries against a per-user SQLite file. This class does not create the file or its
     /// folder.
     /// </summary>
-    public class SqlLiteDataBase
+    public class SQLiteDatabase
     {
         private string dbConnection = "";
         private string popuDBconnection = "";
 
-        public SqlLiteDataBase()
+        public SQLiteDatabase()
         {
             try
             {
