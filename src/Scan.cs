@@ -26,15 +26,15 @@ namespace DalvoVel
         public static bool Dll_UI_renameDLG = false;
         public static UInt64 Dll_UI_Filecount = 0;
         public static UInt64 Dll_UI_sectorno = 0;
-        public static IntPtr tempNode = IntPtr.Zero;
+        public static IntPtr lastNodePtr = IntPtr.Zero;
         public static bool ds_Pipe = false;
         public static string _dynamicnodeName = "";
-        public static UInt64 b_TotalSectorSize = 0, b_CurrentSecotrsize = 0;
+        public static UInt64 TotalSectors = 0, CurrentSector = 0;
         public static UInt64 ns_filecount = 0;
         public static UInt64 n_tempSectorno = 0, ns_totalfilesize = 0;
         public static Int16 n_renamedialog = 1;
         public static string renamedfile = "", settinginFilepath;
-        public static bool reference = false;
+        public static bool bRenameDialogOpen = false;
         public static UInt64 QuickScanFilecount = 0, DeepScanFilecount = 0, TotalScanFilecount=0;
         public static UInt64 QuickScanFileSize = 0, DeepScanFileSize = 0;
         public static bool QuickScanFullCheck = false;
@@ -72,7 +72,7 @@ namespace DalvoVel
             public static extern void SavingNode(IntPtr Currentaddress);
 
             [DllImport("sfdll.dll", CallingConvention = CallingConvention.Cdecl)]
-            public static extern void GotNode(bool tempnode);
+            public static extern void GotNode(bool bSendNext);
 
             [DllImport("sfdll.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern void ScanDrive();
@@ -180,10 +180,10 @@ namespace DalvoVel
             public static extern void SectorCalculationQS([MarshalAs(UnmanagedType.FunctionPtr)]GetScanSectorCallbackQS callbackPointer);
 
             [DllImport("sfdll.dll", CallingConvention = CallingConvention.Cdecl)]
-            public static extern void GotNodeQS(bool tempnode);
+            public static extern void GotNodeQS(bool bSendNext);
 
             [DllImport("sfdll.dll", CallingConvention = CallingConvention.Cdecl)]
-            public static extern void PauseResumeScanning(bool some);
+            public static extern void PauseResumeScanning(bool bPause);
 
 
             [DllImport("sfdll.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
@@ -282,7 +282,7 @@ namespace DalvoVel
         [DllImport("sfdll.dll", EntryPoint = "SetStopSavingCallback", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern void SetStopSavingCallback(bool bstopsavingcallback);
 
-        public static void SavingNodePath(IntPtr TempCurrentAddress, UInt64 n_filecount)
+        public static void SaveNode(IntPtr TempCurrentAddress, UInt64 n_filecount)
         {
             // Count, clash option and the saved flags must all be set before SavingNode starts,
             // because the engine reads them while it saves this node.
@@ -331,12 +331,12 @@ namespace DalvoVel
                         Dll_UI_sectorno = sectorno;
                         eachnodesaved = dll_NodeSaved;
                         Dll_UI_renameDLG = nrenameDialog;
-                        // The reference flag stops a second rename dialog from opening while one
+                        // The bRenameDialogOpen flag stops a second rename dialog from opening while one
                         // is still waiting for an answer; it is cleared only after the answer has
                         // been sent to the engine.
-                        if (nrenameDialog && (!reference))
+                        if (nrenameDialog && (!bRenameDialogOpen))
                         {
-                            reference = true;
+                            bRenameDialogOpen = true;
                             // Invoke (not BeginInvoke) blocks the engine's callback thread until
                             // the dialog closes, so the engine cannot continue until the option
                             // and the renamed file have been set.
@@ -364,7 +364,7 @@ namespace DalvoVel
                                 SavingAlreadyExistFileOption(n_renamedialog);
                                 SetRenamedFile(renamedfile);
                                 n_tempSectorno = sectorno;
-                                reference = false;
+                                bRenameDialogOpen = false;
                             }));
                         }
                     }
@@ -384,7 +384,7 @@ namespace DalvoVel
         {
             scanSectorCallbackDelegate = new GetScanSectorCallback(delegate (UInt64 ullScannedCurrentLocation)
             {
-                b_CurrentSecotrsize = ullScannedCurrentLocation;
+                CurrentSector = ullScannedCurrentLocation;
             });
             SectorCalculation(scanSectorCallbackDelegate);
         }
@@ -396,7 +396,7 @@ namespace DalvoVel
         {
             GetScanSectorCallbackQS callbackDelegate = new GetScanSectorCallbackQS(delegate (UInt64 ullScannedCurrentLocation, UInt64 ullTotalSectors)
             {
-                b_CurrentSecotrsize = ullScannedCurrentLocation; ;
+                CurrentSector = ullScannedCurrentLocation; ;
             });
             SectorCalculationQS(callbackDelegate);
         }
@@ -415,14 +415,14 @@ namespace DalvoVel
                     {
                         // The same pointer can arrive more than once in a row; only a new pointer
                         // is read, so a node is never added to the tree twice in a row.
-                        if (tempNode != strNode)
+                        if (lastNodePtr != strNode)
                         {
-                            tempNode = strNode;
+                            lastNodePtr = strNode;
                             try
                             {
                                 NODE pNode = new NODE();
                                 int sizef = Marshal.SizeOf(typeof(NODE));
-                                pNode = (NODE)Marshal.PtrToStructure(tempNode, typeof(NODE));
+                                pNode = (NODE)Marshal.PtrToStructure(lastNodePtr, typeof(NODE));
                                 string strNodeA = Marshal.PtrToStringAuto(pNode.pwcName);
                                 uint fileAttrib = pNode.dwSelfNum;
                                 // A node named "REMO-WAIT" is a marker from the engine rather than
@@ -522,10 +522,10 @@ namespace DalvoVel
                             Thread.Sleep(50);
                         }
 
-                        if (tempNode != strNode)
+                        if (lastNodePtr != strNode)
                         {
-                            tempNode = strNode;
-                            if (tempNode != IntPtr.Zero)
+                            lastNodePtr = strNode;
+                            if (lastNodePtr != IntPtr.Zero)
                             {
                                 lock (pListOfNodeVectors) pListOfNodeVectors.Add(strNode);
                             }
@@ -701,7 +701,7 @@ namespace DalvoVel
             }
         }
 
-        public static void CallOrgGif()
+        public static void ShowScanEndDialog()
         {
             if (Global.BorderLogoDB != null)
             {
@@ -778,9 +778,9 @@ namespace DalvoVel
                 if (ValidateEldos(tempdriveName.Substring(0, _length)))
                 {
                     Thread.Sleep(10);
-                    b_TotalSectorSize = GetTotalSectors();
+                    TotalSectors = GetTotalSectors();
                     // An earlier progress thread is aborted before a new one is started, so only
-                    // one thread updates b_CurrentSecotrsize.
+                    // one thread updates CurrentSector.
                     if (Global.Scanningbufferthread != null)
                     {
                         Global.Scanningbufferthread.Abort();
@@ -834,7 +834,7 @@ namespace DalvoVel
                         if ((Global.pleasewaitDialog == null) && (Global.bOrgShow == false))
                         {
                             Global.bOrgShow = true;
-                            new Thread(CallOrgGif).Start();
+                            new Thread(ShowScanEndDialog).Start();
                         }
                     }
                     Global.Commontree = deepscanRootNode;

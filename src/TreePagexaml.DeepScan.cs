@@ -557,12 +557,12 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
         {
             // Both sector sizes must be non-zero. The current size is the divisor, and a zero
             // total means no progress is known yet, so the tick is skipped without counting.
-            if (Scan.b_CurrentSecotrsize == 0 || Scan.b_TotalSectorSize == 0)
+            if (Scan.CurrentSector == 0 || Scan.TotalSectors == 0)
                 return;
             // elapsedTicks starts at -1, so the first counted tick gives zero elapsed time.
             elapsedTicks++;
             //calculate the sec * disk size *remain sec/part 1 sec * (complete disk size - part 1 sector size)
-            totSecRemain = (elapsedTicks * 10) / Convert.ToDouble(Scan.b_CurrentSecotrsize) * (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize));
+            totSecRemain = (elapsedTicks * 10) / Convert.ToDouble(Scan.CurrentSector) * (Convert.ToDouble(Scan.TotalSectors) - Convert.ToDouble(Scan.CurrentSector));
             timertRemain = TimeSpan.FromSeconds(totSecRemain);
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {

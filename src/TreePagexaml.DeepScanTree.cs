@@ -714,19 +714,19 @@ namespace DalvoVel
 
                 // The total is fetched lazily until it becomes non-zero. While it is zero the
                 // percentage is not computed.
-                if (Scan.b_TotalSectorSize == 0)
+                if (Scan.TotalSectors == 0)
                 {
 
 
-                    Scan.b_TotalSectorSize = Scan.GetTotalSectors();
+                    Scan.TotalSectors = Scan.GetTotalSectors();
                 }
 
-                if (Scan.b_TotalSectorSize != 0 )
+                if (Scan.TotalSectors != 0 )
                 {
                     
                     // No progress is reported yet, so the buffer thread is restarted. This happens
                     // on every tick until the sector count moves.
-                    if (Scan.b_CurrentSecotrsize == 0)
+                    if (Scan.CurrentSector == 0)
                     {
 
                         if (Global.Scanningbufferthread != null)
@@ -746,7 +746,7 @@ namespace DalvoVel
 
                     // For example, 250,000 of 1,000,000 sectors gives 25.0, and Convert.ToInt16
                     // rounds it to 25.
-                    percentageVdeep = Convert.ToDouble(Scan.b_CurrentSecotrsize) / Convert.ToDouble(Scan.b_TotalSectorSize) * 100;
+                    percentageVdeep = Convert.ToDouble(Scan.CurrentSector) / Convert.ToDouble(Scan.TotalSectors) * 100;
                     perdeep = Convert.ToInt16(percentageVdeep);
 
                 }
@@ -778,7 +778,7 @@ namespace DalvoVel
                             }
                             // With no sector data yet, the display shows 0% for a physical drive
                             // and 20% otherwise. The 20% matches the offset applied below.
-                            if (Scan.b_TotalSectorSize == 0 || Scan.b_CurrentSecotrsize == 0)
+                            if (Scan.TotalSectors == 0 || Scan.CurrentSector == 0)
                             {
                                 oldPerdeep = perdeep;
 
@@ -844,7 +844,7 @@ namespace DalvoVel
 
                                 }
                             }
-                            if (Scan.b_TotalSectorSize != 0)
+                            if (Scan.TotalSectors != 0)
                             {
                                 if (percentageVdeep <= 100)
                                 {
@@ -996,14 +996,14 @@ namespace DalvoVel
         /// </summary>
         public void CalculationRemaining()
         {
-            if (Scan.b_CurrentSecotrsize > 500)
+            if (Scan.CurrentSector > 500)
             {
                 try
                 {
-                        if (Convert.ToDouble(Scan.b_CurrentSecotrsize) < 10000)
-                            Global.nTempCalculate = Convert.ToDouble(Scan.b_CurrentSecotrsize);
+                        if (Convert.ToDouble(Scan.CurrentSector) < 10000)
+                            Global.nTempCalculate = Convert.ToDouble(Scan.CurrentSector);
                         else
-                            Global.nTempCalculate = Convert.ToDouble(Scan.b_CurrentSecotrsize) / 200000;
+                            Global.nTempCalculate = Convert.ToDouble(Scan.CurrentSector) / 200000;
                         // A stored value above the current one is a raw count from below 10,000,
                         // so the first scaled value replaces it.
                         if (Global.nTempOldCalculate + 1 <= Global.nTempCalculate || Global.nTempOldCalculate > Global.nTempCalculate)

@@ -452,7 +452,7 @@ namespace DalvoVel
                     // Index 0 is the only preview node that gets saved.
                     Scan.CurrentFileSizetoSave = ((NODE)Marshal.PtrToStructure(Global.SavingPreviewNodesList[0], typeof(NODE))).ullSize;
                     Scan.eachnodesaved = false;
-                    Scan.SavingNodePath(Global.SavingPreviewNodesList[0], 1);
+                    Scan.SaveNode(Global.SavingPreviewNodesList[0], 1);
                     Global.SavingPreviewNodesList.Clear();
                     Scan.SetDestinationPath(Global.SavingPath);
                     Scan.StopSaving(true);
@@ -491,7 +491,7 @@ namespace DalvoVel
                         nodes = (NODE)Marshal.PtrToStructure(Global.SavingNodesList[Convert.ToInt32(k)], typeof(NODE));
                         Scan.CurrentFileSizetoSave = nodes.ullSize;
                         Scan.eachnodesaved = false;
-                        Scan.SavingNodePath(Global.SavingNodesList[Convert.ToInt32(k)], Scan.SelectedFileCounttoCore);
+                        Scan.SaveNode(Global.SavingNodesList[Convert.ToInt32(k)], Scan.SelectedFileCounttoCore);
                         // Only nodes with status 0 or 1 add to the saved-file count shown in the
                         // progress text.
                         if (((nodes.bStatus == 0)) || ((nodes.bStatus == 1)))
@@ -531,7 +531,7 @@ namespace DalvoVel
                     nodes = (NODE)Marshal.PtrToStructure(Global.SavingNodesList[Convert.ToInt32(k)], typeof(NODE));
                     Scan.CurrentFileSizetoSave = nodes.ullSize;
                     Scan.eachnodesaved = false;
-                    Scan.SavingNodePath(Global.SavingNodesList[Convert.ToInt32(k)], Scan.SelectedFileCounttoCore);
+                    Scan.SaveNode(Global.SavingNodesList[Convert.ToInt32(k)], Scan.SelectedFileCounttoCore);
                 }
                 Scan.SetStopSavingCallback(true);
                 Global.bSaveCompleted = true;

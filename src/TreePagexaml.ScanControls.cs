@@ -519,8 +519,8 @@ namespace DalvoVel
 
                     Global.bOrgShow = true;
 
-                    // CallOrgGif runs on its own thread so the dispatcher stays free.
-                    Thread t = new Thread(Scan.CallOrgGif);
+                    // ShowScanEndDialog runs on its own thread so the dispatcher stays free.
+                    Thread t = new Thread(Scan.ShowScanEndDialog);
                     t.Start();
 
                     Play.Visibility = Visibility.Visible;

@@ -15,7 +15,7 @@ namespace DalvoVel
                 {
                     System.Threading.Thread.Sleep(10);
 
-                    if (Scan.b_TotalSectorSize != 0)
+                    if (Scan.TotalSectors != 0)
                     {
                         SectorStarttime = DateTime.Now;
 
@@ -35,7 +35,7 @@ namespace DalvoVel
                             // The scan counts as finished when the current sector equals the total or
                             // is one short of it. The same test below then shows 00:00:00 and ends
                             // the method.
-                            if ((Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize || Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize + 1) && Scan.b_TotalSectorSize != 0)
+                            if ((Scan.TotalSectors == Scan.CurrentSector || Scan.TotalSectors == Scan.CurrentSector + 1) && Scan.TotalSectors != 0)
                                 break;
 
                             System.Threading.Thread.Sleep(1000);
@@ -59,18 +59,18 @@ namespace DalvoVel
                             Sectortimegap = OldSectortimegap;
                         }
 
-                        if (Scan.b_CurrentSecotrsize != 0)
+                        if (Scan.CurrentSector != 0)
                         {
                             // The gap is taken as the time per 200000 sectors. For example, total
                             // 1,000,000, current 600,000 and a 3 s gap give 400000 / 200000 * 3 = 6 s,
                             // shown as 00:00:06.
                             if ((int)Sectortimegap.TotalSeconds != 0)
-                                totSecRemain = (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize)) / 200000 * (int)Sectortimegap.TotalSeconds;
+                                totSecRemain = (Convert.ToDouble(Scan.TotalSectors) - Convert.ToDouble(Scan.CurrentSector)) / 200000 * (int)Sectortimegap.TotalSeconds;
                             else
                             {
                                 // With no usable gap, one second per 200000 sectors is assumed.
                                 // temprtRemain is then carried forward as the gap for the next round.
-                                totSecRemain = (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize)) / 200000 * 1;
+                                totSecRemain = (Convert.ToDouble(Scan.TotalSectors) - Convert.ToDouble(Scan.CurrentSector)) / 200000 * 1;
 
                                 Sectortimegap = temprtRemain;
                             }
@@ -88,7 +88,7 @@ namespace DalvoVel
                         }));
                     }
 
-                    if ((Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize || Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize + 1) && Scan.b_TotalSectorSize != 0)
+                    if ((Scan.TotalSectors == Scan.CurrentSector || Scan.TotalSectors == Scan.CurrentSector + 1) && Scan.TotalSectors != 0)
                     {
                         Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
