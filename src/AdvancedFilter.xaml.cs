@@ -266,25 +266,25 @@ namespace DalvoVel
                 {
                     Global.OldBoolValue.Add(Global.FilesizeFilter[i]);
                 }
-                // nAdvanceApply is true only when at least one date or size option is on. Type and
+                // bDateOrSizeFilterOn is true only when at least one date or size option is on. Type and
                 // status flags alone leave it false. The size list is scanned only if no date flag
                 // was set.
-                Global.nAdvanceApply = false;
+                Global.bDateOrSizeFilterOn = false;
                 for (int i = 0; i < Global.DateFilters.Count(); i++)
                 {
                     if (Global.DateFilters[i])
                     {
-                        Global.nAdvanceApply = true;
+                        Global.bDateOrSizeFilterOn = true;
                         break;
                     }
                 }
-                if (!Global.nAdvanceApply)
+                if (!Global.bDateOrSizeFilterOn)
                 {
                     for (int i = 0; i < Global.FilesizeFilter.Count(); i++)
                     {
                         if (Global.FilesizeFilter[i])
                         {
-                            Global.nAdvanceApply = true;
+                            Global.bDateOrSizeFilterOn = true;
                             break;
                         }
                     }

@@ -25,19 +25,11 @@ namespace DalvoVel
         public static BorderLogo BorderLogoDB;
         public static BorderLogo BorderLogoDBSaving;
         public static SearchViewModel _SearchViewModel;
-        public static DeepScanViewModel TempLastInsterted;
+        public static DeepScanViewModel LastInsertedDeepFolder;
         public static Microsoft.Office.Interop.Excel.Application excelapplication;
         public static Microsoft.Office.Interop.Excel.Workbook excelWorkbookApp;
         public static Microsoft.Office.Interop.Word.Application wordapplication;
         public static Thread Scanningbufferthread;
-
-        /// <summary>
-        /// The main window holds the drive chosen for the scan in dr.
-        /// </summary>
-        public static MainWindow findDrive
-        {
-            get { return mainWindow; }
-        }
         #endregion
 
         #region "Paths"
@@ -86,8 +78,8 @@ namespace DalvoVel
         public static bool TreeViewPageVisible;
         public static bool CloseApplication;
         public static bool IsProgramRegistered;
-        public static int QuickScanper;
-        public static double TBPer;
+        public static int QuickScanPercent;
+        public static double TaskbarProgressOnPause;
         public static double nTempCalculate;
         public static double nTempOldCalculate;
         public static ulong nQSCount;
@@ -119,7 +111,7 @@ namespace DalvoVel
         public static bool PreviewView;
         public static bool ShowDeletedFiles = true;
         public static bool ShowExistingFiles = true;
-        public static bool nAdvanceApply;
+        public static bool bDateOrSizeFilterOn;
         public static bool GlobalFiles;
         public static bool SearchStatus;
         public static bool DoubleClickedSearch;

@@ -238,10 +238,10 @@ namespace DalvoVel
             Global.HomeButtonClicked = false;
             Global.bScanClicked = true;
             Global.bRetryBorder = true;
-            Global.QuickScanper = 0;
+            Global.QuickScanPercent = 0;
             Global.bOrgShow = false;
             Global.nDSselfnum = 0;
-            Global.TempLastInsterted = null;
+            Global.LastInsertedDeepFolder = null;
             Scan.SelectedFileCount = 0;
             Scan.SelectedFileCounttoCore = 0;
             Scan.SelectedFilesSize = 0;

@@ -291,7 +291,7 @@ namespace DalvoVel
                                 Global.mainWindow.TaskBarProgress.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Normal;
                                 // Puts back the last known percentage on the taskbar, since
                                 // pausing may have left a different state there.
-                                Global.mainWindow.TaskBarProgress.ProgressValue = Global.TBPer;
+                                Global.mainWindow.TaskBarProgress.ProgressValue = Global.TaskbarProgressOnPause;
 
                                 // Keeps the deep or quick label of the scan that was paused; these
                                 // strings must match those set in StartScanning.

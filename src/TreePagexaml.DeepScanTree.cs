@@ -162,23 +162,23 @@ namespace DalvoVel
                 else if (Parent._ChildrenDeep != null)
                 {
 
-                    if (Global.TempLastInsterted != null)
+                    if (Global.LastInsertedDeepFolder != null)
                     {
 
                         // Fast path: the new node belongs to the folder that received the previous
                         // child. That folder itself must not be a file-status (0/1) node. This
                         // avoids the full recursive search when siblings arrive one after another.
-                        if (Global.TempLastInsterted.dwSelfNum == Temp2.dwParentNum && Global.TempLastInsterted.bStatus != 0 && Global.TempLastInsterted.bStatus != 1)
+                        if (Global.LastInsertedDeepFolder.dwSelfNum == Temp2.dwParentNum && Global.LastInsertedDeepFolder.bStatus != 0 && Global.LastInsertedDeepFolder.bStatus != 1)
                         {
                             Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
-                                Temp2._parent = Global.TempLastInsterted;
-                                Temp2.path = Global.TempLastInsterted.path + Global.TempLastInsterted.Name + @"\";
-                                Global.TempLastInsterted.ChildrenDeep.Add(Temp2);
-                                Global.TempLastInsterted._DeepScanNodes._ChildrenDeep.Add(person);
+                                Temp2._parent = Global.LastInsertedDeepFolder;
+                                Temp2.path = Global.LastInsertedDeepFolder.path + Global.LastInsertedDeepFolder.Name + @"\";
+                                Global.LastInsertedDeepFolder.ChildrenDeep.Add(Temp2);
+                                Global.LastInsertedDeepFolder._DeepScanNodes._ChildrenDeep.Add(person);
                                 if (Temp2.bStatus == 2 || Temp2.bStatus == 3)
-                                    Global.TempLastInsterted.IsVisibility = Visibility.Visible;
-                                Global.nLastInstertedFolder = Global.TempLastInsterted.dwParentNum;
+                                    Global.LastInsertedDeepFolder.IsVisibility = Visibility.Visible;
+                                Global.nLastInstertedFolder = Global.LastInsertedDeepFolder.dwParentNum;
                             }));
 
 
@@ -191,13 +191,13 @@ namespace DalvoVel
                                 Scan.DeepScanFilecount = Scan.DeepScanFilecount + 1; Scan.DeepScanFileSize += Temp2.ullSize;
                             }
 
-                            UpdateChildrenCount(Global.TempLastInsterted, Temp2);
-                            Global.TempLastInsterted._DeepScanNodes.Count = Global.TempLastInsterted.Count;
-                            if (Global.TempLastInsterted.Count > 0)
+                            UpdateChildrenCount(Global.LastInsertedDeepFolder, Temp2);
+                            Global.LastInsertedDeepFolder._DeepScanNodes.Count = Global.LastInsertedDeepFolder.Count;
+                            if (Global.LastInsertedDeepFolder.Count > 0)
                             {
-                                if (Global.TempLastInsterted.IsSelected && Global.TempLastInsterted.dwSelfNum == Temp2.dwParentNum)
+                                if (Global.LastInsertedDeepFolder.IsSelected && Global.LastInsertedDeepFolder.dwSelfNum == Temp2.dwParentNum)
                                 {
-                                    nodeadding(Temp2, Global.TempLastInsterted.dwSelfNum);
+                                    nodeadding(Temp2, Global.LastInsertedDeepFolder.dwSelfNum);
                                 }
 
                             }
@@ -249,7 +249,7 @@ namespace DalvoVel
         /// Depth-first search of Temp for the folder whose dwSelfNum equals that of Temp2's native
         /// parent. Temp2 is added there unless a child with the same CurrentAddress already exists,
         /// so a repeated report of the same node is not added twice. That folder is then cached as
-        /// Global.TempLastInsterted for the fast path in ParentAdding.
+        /// Global.LastInsertedDeepFolder for the fast path in ParentAdding.
         /// </summary>
         private void AddToParentFolder(ObservableCollection<DeepScanViewModel> Temp, DeepScanViewModel Temp2, DeepScanNodes person)
         {
@@ -310,7 +310,7 @@ namespace DalvoVel
                                                 items.IsVisibility = Visibility.Visible;
                                             // This folder becomes the candidate for the fast path
                                             // in ParentAdding when the next sibling arrives.
-                                            Global.TempLastInsterted = items;
+                                            Global.LastInsertedDeepFolder = items;
                                             if ((Temp2.bStatus == 0 || Temp2.bStatus == 1) && (Temp2.Name != "No-DeepScan-DATA" && Temp2.Name != "No-QuickScan-DATA" && Temp2.Name != "REMO-WAIT") && Temp2.ullSize != 0)
                                             {
                                                 Scan.DeepScanFilecount = Scan.DeepScanFilecount + 1;

@@ -280,7 +280,7 @@ namespace DalvoVel
                 Pause.Visibility = Visibility.Visible;
                 //Taskbar progress
                 Global.mainWindow.TaskBarProgress.ProgressState = TaskbarItemProgressState.Normal;
-                Global.mainWindow.TaskBarProgress.ProgressValue = Global.TBPer;
+                Global.mainWindow.TaskBarProgress.ProgressValue = Global.TaskbarProgressOnPause;
                 //progress bar color also set to default
                 TreePageProgress.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom("#3bc475");
                 // The status text is the only thing that tells the deep scan apart from the quick

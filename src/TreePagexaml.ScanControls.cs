@@ -416,7 +416,7 @@ namespace DalvoVel
                 Pause.Visibility = Visibility.Hidden;
                 Play.Visibility = Visibility.Visible;
                 // The taskbar progress value is saved here so that a resume can restore it.
-                Global.TBPer = Global.mainWindow.TaskBarProgress.ProgressValue;
+                Global.TaskbarProgressOnPause = Global.mainWindow.TaskBarProgress.ProgressValue;
                 Global.mainWindow.TaskBarProgress.ProgressState = TaskbarItemProgressState.Paused;
                 // ChangeText is stopped so the "still scanning" notice cannot appear while paused.
                 ChangeText.Stop();
@@ -465,7 +465,7 @@ namespace DalvoVel
                 Pause.Visibility = Visibility.Hidden;
                 Stop.Visibility = Visibility.Visible;
                 // Saved like Pause does, so a declined abort restores the current value.
-                Global.TBPer = Global.mainWindow.TaskBarProgress.ProgressValue;
+                Global.TaskbarProgressOnPause = Global.mainWindow.TaskBarProgress.ProgressValue;
                 Global.mainWindow.TaskBarProgress.ProgressState = TaskbarItemProgressState.Paused;
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
@@ -608,8 +608,8 @@ namespace DalvoVel
                         Play.Visibility = Visibility.Hidden;
                         Stop.Visibility = Visibility.Visible;
                         Global.mainWindow.TaskBarProgress.ProgressState = TaskbarItemProgressState.Normal;
-                        // This restores the progress value stored in TBPer above.
-                        Global.mainWindow.TaskBarProgress.ProgressValue = Global.TBPer;
+                        // This restores the progress value stored in TaskbarProgressOnPause above.
+                        Global.mainWindow.TaskBarProgress.ProgressValue = Global.TaskbarProgressOnPause;
                         if (ScanName.Text.Equals("Deep Scan paused") || ScanName.Text.Equals("Deep Scan in progress..."))
                         {
                             ScanName.Text = "Deep Scan in progress...";

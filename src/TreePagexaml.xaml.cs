@@ -310,7 +310,7 @@ namespace DalvoVel
                 {
                     return;
                 }
-                Global.QuickScanper++;
+                Global.QuickScanPercent++;
                 if (quickscanstart)
                 {
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
@@ -320,20 +320,20 @@ namespace DalvoVel
                         {
                             // The arc spans 360 degrees for 100 percent, so each point is 3.6
                             // degrees; for example 25 percent gives an end angle of 90.
-                            Global.ScanningPageObj.ScanningPageProgress.EndAngle = Global.QuickScanper * 3.6;
+                            Global.ScanningPageObj.ScanningPageProgress.EndAngle = Global.QuickScanPercent * 3.6;
                         }
-                        TreePageProgress.EndAngle = Global.QuickScanper * 3.6;
+                        TreePageProgress.EndAngle = Global.QuickScanPercent * 3.6;
                         // The taskbar progress value ranges from 0 to 1, so the percentage is
                         // divided by 100.
-                        Global.mainWindow.TaskBarProgress.ProgressValue = ((double)Global.QuickScanper / 100);
-                        percentage.Text = Global.QuickScanper.ToString() + "%";
+                        Global.mainWindow.TaskBarProgress.ProgressValue = ((double)Global.QuickScanPercent / 100);
+                        percentage.Text = Global.QuickScanPercent.ToString() + "%";
                         Thickness tick = percentageTB.Margin;
                         Thickness tick1 = percentageTB1.Margin;
                         percentageTB.Margin = new Thickness(10, 0, 0, 0);
                         percentageTB1.Margin = new Thickness(10, 0, 0, 0);
                         if (Global.ScanningPageObj != null)
                         {
-                            Global.ScanningPageObj.Scanpercentage.Text = Global.QuickScanper.ToString();
+                            Global.ScanningPageObj.Scanpercentage.Text = Global.QuickScanPercent.ToString();
                             Global.ScanningPageObj.Scanpercentage.FontWeight = FontWeights.Regular;
                             Global.ScanningPageObj.Scanpercentage.FontSize = 20;
                             Global.ScanningPageObj.Scanpercentage.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#c6c6c6");
@@ -341,7 +341,7 @@ namespace DalvoVel
                         }
                         // Values below 10 have one digit and keep the wider left margin; two digit
                         // values use a smaller margin so the text stays centred.
-                        if (Global.QuickScanper < 10)
+                        if (Global.QuickScanPercent < 10)
                         {
                             percentageTB.Margin = new Thickness(10, 0, 0, 0);
                             percentageTB1.Margin = new Thickness(10, 0, 0, 0);

@@ -76,7 +76,7 @@ namespace DalvoVel
             {
                 if (Global.TreePagexaml.AllFiles.IsChecked)
                 {
-                    if (Global.nAdvanceApply == false)
+                    if (Global.bDateOrSizeFilterOn == false)
                     {
                         return System.Windows.Visibility.Visible;
                     }

@@ -303,7 +303,7 @@ namespace DalvoVel
                 if (Global.TreePagexaml.AllFiles.IsChecked)
                 {
                     
-                    if (!Global.nAdvanceApply)
+                    if (!Global.bDateOrSizeFilterOn)
                         return Visibility.Visible;
                     else
                     {
