@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using static DalvoVel.Database;
 using System.Data.SQLite;
 
 
@@ -64,27 +63,19 @@ namespace DalvoVel
         /// Loads the folder picture from the Images directory beside the executable. Freeze makes
         /// the WPF image usable from threads other than the one that created it.
         /// </summary>
-        public static ImageSource ListImage()
+        public static ImageSource FolderImage()
         {
-            string targetPath = AppDomain.CurrentDomain.BaseDirectory;
-            string sourcePath = @"Images";
-            string pathExcel = System.IO.Path.Combine(targetPath, sourcePath);
-
-            ImageSource i = new BitmapImage(new Uri(pathExcel + @"//Folder_87x87.png"));
+            ImageSource i = new BitmapImage(new Uri(Global.imagePath + @"//Folder_87x87.png"));
             i.Freeze();
             return i;
         }
         /// <summary>
-        /// Same pattern as ListImage for the lost partition picture. The file must exist under
+        /// Same pattern as FolderImage for the lost partition picture. The file must exist under
         /// Images at run time, or BitmapImage throws.
         /// </summary>
-        public static ImageSource LostPartiton()
+        public static ImageSource LostPartitionImage()
         {
-            string targetPath = AppDomain.CurrentDomain.BaseDirectory;
-            string sourcePath = @"Images";
-            string pathExcel = System.IO.Path.Combine(targetPath, sourcePath);
-
-            ImageSource i = new BitmapImage(new Uri(pathExcel + @"//Small_Lost Partition Disk.png"));
+            ImageSource i = new BitmapImage(new Uri(Global.imagePath + @"//Small_Lost Partition Disk.png"));
             i.Freeze();
             return i;
         }
@@ -128,12 +119,11 @@ namespace DalvoVel
         /// Formats a 16-bit DOS date as "dd-MM-yyyy". On any failure it logs and returns an empty
         /// string instead of throwing, so callers may receive "".
         /// </summary>
-        public static string setdatetime(ushort ct) {
+        public static string DosDateToText(ushort ct) {
 
             string outValue="";
             try {
                 Scan.UFILETIME fileTime;
-                fileTime = new Scan.UFILETIME();
                 // The value goes in as the DOS date word, and the time word is 0, so the result is
                 // always midnight of that day.
                 Scan.DosDateTimeToFileTime(ct, 0, out fileTime);
@@ -144,24 +134,22 @@ namespace DalvoVel
         }
             catch (Exception ex)
             {
-                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "setdatetime");
+                Global.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "DosDateToText");
             }
             return outValue ;
         }
 
         /// <summary>
-        /// Same conversion as setdatetime but returns the DateTime and has no try/catch. A failure
+        /// Same conversion as DosDateToText but returns the DateTime and has no try/catch. A failure
         /// here goes to the caller's catch, which ends the walk of the current sibling list.
         /// </summary>
-        public static DateTime setActualdatetime(ushort ct)
+        public static DateTime DosDateToDateTime(ushort ct)
         {
 
             Scan.UFILETIME fileTime;
-            fileTime = new Scan.UFILETIME();
             Scan.DosDateTimeToFileTime(ct, 0, out fileTime);
             long highBits = ((long)fileTime.dwHighDateTime) << 32; long ftVal = highBits + fileTime.dwLowDateTime;
-            DateTime outValue = DateTime.FromFileTimeUtc(ftVal);
-            return outValue;
+            return DateTime.FromFileTimeUtc(ftVal);
         }
         //-------------for testing purpase of tree---
         #region LiveQuickScan
@@ -175,7 +163,7 @@ namespace DalvoVel
                 Person perName = new Person();
                 if (tempPerson == null)
                 {
-                    string key_child = Marshal.PtrToStringAuto((System.IntPtr)pRootNode.pwcName);
+                    string key_child = Marshal.PtrToStringAuto(pRootNode.pwcName);
                     // The static root is reused rather than a new node, so every top-level call
                     // adds to and renames the same shared tree. The method always returns root,
                     // not Value.
@@ -203,7 +191,7 @@ namespace DalvoVel
                     if (ptr != System.IntPtr.Zero)
                     {
 
-                        string name = Marshal.PtrToStringAuto((System.IntPtr)ms2.pwcName);
+                        string name = Marshal.PtrToStringAuto(ms2.pwcName);
                         IntPtr pParent = (System.IntPtr)ms2.pParent;
 
                         if ((System.IntPtr)ms2.pChild == System.IntPtr.Zero)
@@ -286,7 +274,7 @@ namespace DalvoVel
                     if (ptr != System.IntPtr.Zero)
 
                     {
-                        key_child = Marshal.PtrToStringAuto((System.IntPtr)ms2.pwcName);
+                        key_child = Marshal.PtrToStringAuto(ms2.pwcName);
                         IntPtr pParent = (System.IntPtr)ms2.pParent;
 
                         if ((System.IntPtr)ms2.pChild == System.IntPtr.Zero)
@@ -348,8 +336,8 @@ namespace DalvoVel
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    p.ModifiedDate = setdatetime(ms2.wCT);
-                                p.ActualDate = setActualdatetime(ms2.wCT);
+                                    p.ModifiedDate = DosDateToText(ms2.wCT);
+                                p.ActualDate = DosDateToDateTime(ms2.wCT);
                             }
                             else
                             {
@@ -358,8 +346,8 @@ namespace DalvoVel
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    p.ModifiedDate = setdatetime(ms2.wAT);
-                                p.ActualDate = setActualdatetime(ms2.wAT);
+                                    p.ModifiedDate = DosDateToText(ms2.wAT);
+                                p.ActualDate = DosDateToDateTime(ms2.wAT);
                             }
 
                             tempPerson.Children.Add(p);
@@ -413,8 +401,8 @@ namespace DalvoVel
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    p.ModifiedDate = setdatetime(ms2.wCT);
-                                p.ActualDate = setActualdatetime(ms2.wCT);
+                                    p.ModifiedDate = DosDateToText(ms2.wCT);
+                                p.ActualDate = DosDateToDateTime(ms2.wCT);
 
                             }
                             else
@@ -424,8 +412,8 @@ namespace DalvoVel
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    p.ModifiedDate = setdatetime(ms2.wAT);
-                                p.ActualDate = setActualdatetime(ms2.wAT);
+                                    p.ModifiedDate = DosDateToText(ms2.wAT);
+                                p.ActualDate = DosDateToDateTime(ms2.wAT);
                             }
                             tempPerson.Children.Add(p);
                             // For folders only the count is raised. Their size is not added, so
@@ -521,7 +509,7 @@ namespace DalvoVel
                         else
                         {
                             // The name is read only for folders in this variant.
-                            string key_child = Marshal.PtrToStringAuto((System.IntPtr)ms2.pwcName);
+                            string key_child = Marshal.PtrToStringAuto(ms2.pwcName);
                             Person p = new Person();
                             p.Name = key_child;
                             p.pParent = pParent;
@@ -558,8 +546,8 @@ namespace DalvoVel
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    p.ModifiedDate = setdatetime(ms2.wCT);
-                                p.ActualDate = setActualdatetime(ms2.wCT);
+                                    p.ModifiedDate = DosDateToText(ms2.wCT);
+                                p.ActualDate = DosDateToDateTime(ms2.wCT);
 
                             }
                             else
@@ -569,8 +557,8 @@ namespace DalvoVel
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    p.ModifiedDate = setdatetime(ms2.wAT);
-                                p.ActualDate = setActualdatetime(ms2.wAT);
+                                    p.ModifiedDate = DosDateToText(ms2.wAT);
+                                p.ActualDate = DosDateToDateTime(ms2.wAT);
                             }
                             tempPerson.Children.Add(p);
                             if (p.bStatus == 0)
@@ -697,7 +685,7 @@ namespace DalvoVel
                         {
 
                             Person p = new Person();
-                            p.Name = Marshal.PtrToStringAuto((System.IntPtr)Global.ms2.pwcName);
+                            p.Name = Marshal.PtrToStringAuto(Global.ms2.pwcName);
                             // In this view 4 and 5 map to status 1, so these nodes are listed and
                             // counted as existing.
                             if (Global.ms2.bStatus == 7)
@@ -736,8 +724,8 @@ namespace DalvoVel
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    p.ModifiedDate = setdatetime(Global.ms2.wCT);
-                                p.ActualDate = setActualdatetime(Global.ms2.wCT);
+                                    p.ModifiedDate = DosDateToText(Global.ms2.wCT);
+                                p.ActualDate = DosDateToDateTime(Global.ms2.wCT);
 
                             }
                             else
@@ -747,8 +735,8 @@ namespace DalvoVel
                                     p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    p.ModifiedDate = setdatetime(Global.ms2.wAT);
-                                p.ActualDate = setActualdatetime(Global.ms2.wAT);
+                                    p.ModifiedDate = DosDateToText(Global.ms2.wAT);
+                                p.ActualDate = DosDateToDateTime(Global.ms2.wAT);
                             }
 
                             // Remapped status 0 and 2 are built but not attached, so they never
@@ -778,7 +766,7 @@ namespace DalvoVel
                         else
                         {
                             Person q = new Person();
-                            q.Name = Marshal.PtrToStringAuto((System.IntPtr)Global.ms2.pwcName);
+                            q.Name = Marshal.PtrToStringAuto(Global.ms2.pwcName);
                             q.pParent = pParent;
                             q.IsChecked = false;
                             q.CurrentAddress = temppertr2;
@@ -814,8 +802,8 @@ namespace DalvoVel
                                     q.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    q.ModifiedDate = setdatetime(Global.ms2.wCT);
-                                q.ActualDate = setActualdatetime(Global.ms2.wCT);
+                                    q.ModifiedDate = DosDateToText(Global.ms2.wCT);
+                                q.ActualDate = DosDateToDateTime(Global.ms2.wCT);
 
                             }
                             else
@@ -825,8 +813,8 @@ namespace DalvoVel
                                     q.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    q.ModifiedDate = setdatetime(Global.ms2.wAT);
-                                q.ActualDate = setActualdatetime(Global.ms2.wAT);
+                                    q.ModifiedDate = DosDateToText(Global.ms2.wAT);
+                                q.ActualDate = DosDateToDateTime(Global.ms2.wAT);
                             }
 
                             if (q.bStatus == 0 || q.bStatus == 2)
@@ -999,7 +987,7 @@ namespace DalvoVel
                         else
                         {
                             Person q = new Person();
-                            q.Name = Marshal.PtrToStringAuto((System.IntPtr)Global.ms2.pwcName);
+                            q.Name = Marshal.PtrToStringAuto(Global.ms2.pwcName);
                             q.pParent = pParent;
                             q.IsChecked = false;
                             q.CurrentAddress = temppertr2;
@@ -1032,8 +1020,8 @@ namespace DalvoVel
                                     q.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    q.ModifiedDate = setdatetime(Global.ms2.wCT);
-                                q.ActualDate = setActualdatetime(Global.ms2.wCT);
+                                    q.ModifiedDate = DosDateToText(Global.ms2.wCT);
+                                q.ActualDate = DosDateToDateTime(Global.ms2.wCT);
 
                             }
                             else
@@ -1043,8 +1031,8 @@ namespace DalvoVel
                                     q.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    q.ModifiedDate = setdatetime(Global.ms2.wAT);
-                                q.ActualDate = setActualdatetime(Global.ms2.wAT);
+                                    q.ModifiedDate = DosDateToText(Global.ms2.wAT);
+                                q.ActualDate = DosDateToDateTime(Global.ms2.wAT);
                             }
 
                             if (q.bStatus == 0 || q.bStatus == 2)
@@ -1138,7 +1126,7 @@ namespace DalvoVel
                             if ((System.IntPtr)Global.ds_ms2.pChild == System.IntPtr.Zero)
                             {
                                 DeepScanNodes p = new DeepScanNodes();
-                                p.Name = Marshal.PtrToStringAuto((System.IntPtr)Global.ds_ms2.pwcName);
+                                p.Name = Marshal.PtrToStringAuto(Global.ds_ms2.pwcName);
                                 p.pParent = (System.IntPtr)Global.ds_ms2.pParent;
                                 p.ullSize = Global.ds_ms2.ullSize;
                                 p.IsChecked = false;
@@ -1172,8 +1160,8 @@ namespace DalvoVel
                                         p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }
                                     else
-                                        p.ModifiedDate = setdatetime(Global.ds_ms2.wCT);
-                                    p.ActualDate = setActualdatetime(Global.ds_ms2.wCT);
+                                        p.ModifiedDate = DosDateToText(Global.ds_ms2.wCT);
+                                    p.ActualDate = DosDateToDateTime(Global.ds_ms2.wCT);
 
                                 }
                                 else
@@ -1183,8 +1171,8 @@ namespace DalvoVel
                                         p.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }
                                     else
-                                        p.ModifiedDate = setdatetime(Global.ds_ms2.wAT);
-                                    p.ActualDate = setActualdatetime(Global.ds_ms2.wAT);
+                                        p.ModifiedDate = DosDateToText(Global.ds_ms2.wAT);
+                                    p.ActualDate = DosDateToDateTime(Global.ds_ms2.wAT);
                                 }
                                 p.CurrentAddress = ptr;
                                 ds_tempPerson.ChildrenDeep.Add(p);
@@ -1196,7 +1184,7 @@ namespace DalvoVel
                             else
                             {
                                 DeepScanNodes q = new DeepScanNodes();
-                                q.Name = Marshal.PtrToStringAuto((System.IntPtr)Global.ds_ms2.pwcName);
+                                q.Name = Marshal.PtrToStringAuto(Global.ds_ms2.pwcName);
                                 q.pParent = (System.IntPtr)Global.ds_ms2.pParent;
                                 q.IsChecked = false;
                                 q.ullSize = Global.ds_ms2.ullSize;
@@ -1229,8 +1217,8 @@ namespace DalvoVel
                                         q.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }
                                     else
-                                        q.ModifiedDate = setdatetime(Global.ds_ms2.wCT);
-                                    q.ActualDate = setActualdatetime(Global.ds_ms2.wCT);
+                                        q.ModifiedDate = DosDateToText(Global.ds_ms2.wCT);
+                                    q.ActualDate = DosDateToDateTime(Global.ds_ms2.wCT);
 
                                 }
                                 else
@@ -1240,8 +1228,8 @@ namespace DalvoVel
                                         q.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }
                                     else
-                                        q.ModifiedDate = setdatetime(Global.ds_ms2.wAT);
-                                    q.ActualDate = setActualdatetime(Global.ds_ms2.wAT);
+                                        q.ModifiedDate = DosDateToText(Global.ds_ms2.wAT);
+                                    q.ActualDate = DosDateToDateTime(Global.ds_ms2.wAT);
                                 }
 
                                 q.Count = Convert.ToInt32(Global.ds_ms2.ullFilesCount);

@@ -155,8 +155,8 @@ namespace DalvoVel
         public static int SettingTotalItem;
         public static bool Useredited;
         public static bool AppDataSlt;
-        public static ImageSource CommonFolderImage = Database.ListImage();
-        public static ImageSource CommonLostParitionImage = Database.LostPartiton();
+        public static ImageSource CommonFolderImage = Database.FolderImage();
+        public static ImageSource CommonLostParitionImage = Database.LostPartitionImage();
         #endregion
 
         #region "Saving"

@@ -788,9 +788,9 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
                         node.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                     }
                     else
-                        node.ModifiedDate = Database.setdatetime(_DynamicNode.wCT);
+                        node.ModifiedDate = Database.DosDateToText(_DynamicNode.wCT);
 
-                    node.ActualDate = Database.setActualdatetime(_DynamicNode.wCT);
+                    node.ActualDate = Database.DosDateToDateTime(_DynamicNode.wCT);
                 }
                 else
                 {
@@ -799,9 +799,9 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
                         node.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                     }
                     else
-                        node.ModifiedDate = Database.setdatetime(_DynamicNode.wAT);
+                        node.ModifiedDate = Database.DosDateToText(_DynamicNode.wAT);
 
-                    node.ActualDate = Database.setActualdatetime(_DynamicNode.wAT);
+                    node.ActualDate = Database.DosDateToDateTime(_DynamicNode.wAT);
                 }
                 node.IsThisRAWFolderFile = _DynamicNode.bIsThisRAWFolderFile;
                 #endregion

@@ -52,8 +52,8 @@ namespace DalvoVel
                         Persons.ModifiedDate = System.DateTime.Now.ToString("dd-MM-yyyy");
                     }
                     else
-                        Persons.ModifiedDate = Database.setdatetime(_DynamicNode.wCT);
-                    Persons.ActualDate = Database.setActualdatetime(_DynamicNode.wCT);
+                        Persons.ModifiedDate = Database.DosDateToText(_DynamicNode.wCT);
+                    Persons.ActualDate = Database.DosDateToDateTime(_DynamicNode.wCT);
 
                 }
                 else
@@ -63,8 +63,8 @@ namespace DalvoVel
                         Persons.ModifiedDate = System.DateTime.Now.ToString("dd-MM-yyyy");
                     }
                     else
-                        Persons.ModifiedDate = Database.setdatetime(_DynamicNode.wAT);
-                    Persons.ActualDate = Database.setActualdatetime(_DynamicNode.wAT);
+                        Persons.ModifiedDate = Database.DosDateToText(_DynamicNode.wAT);
+                    Persons.ActualDate = Database.DosDateToDateTime(_DynamicNode.wAT);
                 }
                 if (Persons != null)
                 {
