@@ -10,7 +10,7 @@ namespace DalvoVel
     /// </summary>
     public class SQLiteDatabase
     {
-        private string dbConnection = "";
+        private string connectionString = "";
         private string popuDBconnection = "";
 
         public SQLiteDatabase()
@@ -20,7 +20,7 @@ namespace DalvoVel
                 string syncAppFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
                 string AppFolder = syncAppFolderPath + "\\RennoVo\\daldavo\\";
                 string dbfile = System.IO.Path.Combine(AppFolder, "bramevio.db");
-                dbConnection = "Data Source=" + dbfile;
+                connectionString = "Data Source=" + dbfile;
             }
             catch(Exception ex)
             {
@@ -37,7 +37,7 @@ namespace DalvoVel
         {
             try
             {
-                using (SQLiteConnection cn = new SQLiteConnection(dbConnection))
+                using (SQLiteConnection cn = new SQLiteConnection(connectionString))
                 using (SQLiteCommand cmd = new SQLiteCommand(cn))
                 {
                     cn.Open();

@@ -557,7 +557,7 @@ namespace DalvoVel
         {
             int tempcount = 0;
             uint count;
-            bool percnt = true;
+            bool firstBatch = true;
             while (true)
             {
                 try
@@ -607,13 +607,13 @@ namespace DalvoVel
                             if (tempcount != 0)
                             {
                                 lock (pListOfNodeVectors) pListOfNodeVectors.RemoveRange(0, tempcount);
-                                // percnt is true only for the first batch: it clears the abort
+                                // The first batch alone clears the abort
                                 // and home flags and starts the 10 second deep-scan percentage
                                 // timer once. The pause flag is left as it is, so a pause pressed
                                 // during this batch holds.
-                                if (percnt)
+                                if (firstBatch)
                                 {
-                                    percnt = false;
+                                    firstBatch = false;
                                     g_bCloseWindow = false;
                                     Global.HomeButtonClicked = false;
                                     Global.bAbortScan = false;
@@ -652,7 +652,7 @@ namespace DalvoVel
                 ds_Pipe = true;
                 if (Global.SelectedSpecialFolder == "Recycle Bin")
                 {
-                    string tt = "";
+                    string recycleBinPath = "";
                     // The last four entries of DriveListItems are not drives to search; the loop
                     // also stops at the first entry with no drive type.
                     for (int i = 0; i < (Global.mainWindow.DriveListItems.Count - 4); i++)
@@ -661,12 +661,12 @@ namespace DalvoVel
                         {
                             break;
                         }
-                        tt = "";
+                        recycleBinPath = "";
                         // Each drive's recycle bin is set as the custom path and run through
                         // deleted-file recovery one after another.
-                        tt = Global.mainWindow.DriveListItems[i].DriveName + "\\$Recycle.Bin";
-                        SetCustomPath(tt);
-                        DeletedRecovery(tt);
+                        recycleBinPath = Global.mainWindow.DriveListItems[i].DriveName + "\\$Recycle.Bin";
+                        SetCustomPath(recycleBinPath);
+                        DeletedRecovery(recycleBinPath);
                     }
                 }
                 else

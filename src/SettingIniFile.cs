@@ -15,7 +15,7 @@ namespace DalvoVel
         private static extern long WritePrivateProfileString(string Section, string Key, string Value, [MarshalAs(UnmanagedType.LPWStr)] string FilePath);
         [DllImport("kernel32", CharSet = CharSet.Unicode)]
         private static extern int GetPrivateProfileString(string Section, string Key, string Default, System.Text.StringBuilder RetVal, int Size, [MarshalAs(UnmanagedType.LPWStr)] string FilePath);
-        string EXE = "DalvoVel Software";
+        string DefaultSection = "DalvoVel Software";
         public SettingIniFile(string IniPath = null)
         {
             Path = IniPath;
@@ -26,12 +26,12 @@ namespace DalvoVel
             // Values longer than 254 characters are cut to fit the 255-character buffer. A missing
             // key reads as "".
             var RetVal = new System.Text.StringBuilder(255);
-            GetPrivateProfileString(Section ?? EXE, Key, "", RetVal, 255, Path);
+            GetPrivateProfileString(Section ?? DefaultSection, Key, "", RetVal, 255, Path);
             return RetVal.ToString();
         }
         public void Write(string Key, string Value, string Section = null)
         {
-                WritePrivateProfileString(Section ?? EXE, Key, Value, Path);
+                WritePrivateProfileString(Section ?? DefaultSection, Key, Value, Path);
         }
         // ----------------------------------------------------------------------------------------
         //	 Function	 :	SettingIniFile.DeleteKey
@@ -40,7 +40,7 @@ namespace DalvoVel
         public void DeleteKey(string Key, string Section = null)
         {
             // Writing a null value through WritePrivateProfileString removes the key.
-            Write(Key, null, Section ?? EXE);
+            Write(Key, null, Section ?? DefaultSection);
         }
         // ----------------------------------------------------------------------------------------
         //	 Function	 :	SettingIniFile.DeleteSection
@@ -49,7 +49,7 @@ namespace DalvoVel
         public void DeleteSection(string Section = null)
         {
             // A null key removes the whole section.
-            Write(null, null, Section ?? EXE);
+            Write(null, null, Section ?? DefaultSection);
         }
         // ----------------------------------------------------------------------------------------
         //	 Function	 :	SettingIniFile.KeyExists
