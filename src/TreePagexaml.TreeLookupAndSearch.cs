@@ -833,7 +833,7 @@ namespace DalvoVel
                     Global._SearchViewModel = new SearchViewModel(SearchNodesT);
                     ListviewPath.Visibility = Visibility.Collapsed;
                     SearchReultText.Visibility = Visibility.Visible;
-                    Page1 mys = new Page1();
+                    SearchPage mys = new SearchPage();
                     SearchView.Content = mys;
 
                     // CancelAsync only asks the old worker to stop. Search_DoWork never reads the
@@ -938,7 +938,7 @@ namespace DalvoVel
                     {
                         Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
-                            Page1 s = new Page1();
+                            SearchPage s = new SearchPage();
                             SearchView.Content = s;
                             s.pagereset();
                         }));                        

@@ -19,9 +19,9 @@ using FILETIME = System.Runtime.InteropServices.ComTypes.FILETIME;
 
 namespace DalvoVel
 {
-    public partial class Page1 : Page
+    public partial class SearchPage : Page
     {
-        public Page1()
+        public SearchPage()
         {
             InitializeComponent();
             SearchView.DataContext = Global._SearchViewModel;
