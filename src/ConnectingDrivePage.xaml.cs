@@ -50,7 +50,7 @@ namespace DalvoVel
                     ConnectingDriveGrid.Visibility = Visibility.Visible;
                     // The countdown runs off the UI thread so the window stays responsive, and its
                     // screen updates go through the dispatcher.
-                    System.Threading.Thread ImgThread = new System.Threading.Thread(() => ImageTimeUpdateConnecting());
+                    System.Threading.Thread ImgThread = new System.Threading.Thread(() => RunCountdown());
                     ImgThread.Start();
                 }
                 else
@@ -75,7 +75,7 @@ namespace DalvoVel
                     }
                     ConnectingDriveFullGrid.Visibility = Visibility.Visible;
                     ConnectingDriveGrid.Visibility = Visibility.Visible;
-                    System.Threading.Thread ImgThread = new System.Threading.Thread(() => ImageTimeUpdateConnecting());
+                    System.Threading.Thread ImgThread = new System.Threading.Thread(() => RunCountdown());
                     ImgThread.Start();
                 }
                 // The pages are created here on the UI thread. An existing tree page is reused.
@@ -89,7 +89,7 @@ namespace DalvoVel
         /// Cancellation is only checked at the start of each step, so it can take up to a second to
         /// take effect.
         /// </summary>
-        public void ImageTimeUpdateConnecting()
+        public void RunCountdown()
         {
             int i;
             for (i = 5; i >= 1; i--)
@@ -102,26 +102,26 @@ namespace DalvoVel
                 // the current step's value.
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    ImageCount.Text = i.ToString();
+                    CountdownText.Text = i.ToString();
                     if (i == 5)
                     {
-                        ImageCount.Margin = new Thickness(-5, 2, 0, 0);
+                        CountdownText.Margin = new Thickness(-5, 2, 0, 0);
                     }
                     else if (i == 4)
                     {
-                        ImageCount.Margin = new Thickness(-8, 2, 0, 0);
+                        CountdownText.Margin = new Thickness(-8, 2, 0, 0);
                     }
                     else if (i == 3)
                     {
-                        ImageCount.Margin = new Thickness(-3, 2, 0, 0);
+                        CountdownText.Margin = new Thickness(-3, 2, 0, 0);
                     }
                     else if (i == 2)
                     {
-                        ImageCount.Margin = new Thickness(3, 2, 0, 0);
+                        CountdownText.Margin = new Thickness(3, 2, 0, 0);
                     }
                     else if (i == 1)
                     {
-                        ImageCount.Margin = new Thickness(-8, 2, 0, 0);
+                        CountdownText.Margin = new Thickness(-8, 2, 0, 0);
                     }
                 }));
                 System.Threading.Thread.Sleep(1000);

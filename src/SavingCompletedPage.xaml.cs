@@ -128,7 +128,7 @@ namespace DalvoVel
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OpenFile_Click(object sender, RoutedEventArgs e)
+        private void OpenFolder_Click(object sender, RoutedEventArgs e)
         {
             // With an empty path (no destination set, or already cleared) there is no folder to
             // open, and nothing is started.

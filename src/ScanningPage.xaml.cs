@@ -86,7 +86,7 @@ namespace DalvoVel
                 if (Global.PhysicalDriveScan)
                 {
                     // ChangeDriveSelected is cleared before the thread starts because
-                    // dispatcherTimer_Tick does nothing while it is true.
+                    // ApplyLayoutAndAnimate does nothing while it is true.
                     Global.ChangeDriveSelected = false;
                     Global.StopClick = false;
                     string SelectedDriveRecover = "";
@@ -100,7 +100,7 @@ namespace DalvoVel
                         Global.TreePagexaml.ScanningButtonStack.Visibility = Visibility.Visible;
                         Global.TreePagexaml.ScanName.Visibility = Visibility.Visible;
                         Global.TreePagexaml.TimePanel.Visibility = Visibility.Visible;
-                        Global.TreePagexaml.TreeViewD.FirstTree.Visibility = Visibility.Collapsed;
+                        Global.TreePagexaml.TreeViewD.QuickScanTree.Visibility = Visibility.Collapsed;
 
                         Global.mainWindow.TaskBarProgress.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
                         // This text is later compared word for word to tell a deep scan from a
@@ -108,13 +108,13 @@ namespace DalvoVel
                         Global.TreePagexaml.ScanName.Text = "Deep Scan in progress...";
                         Global.TreePagexaml.Tree_Tooltip.Visibility = Visibility.Visible;
 
-                        Global.TreePagexaml.TreeViewD.Secondtree.Visibility = Visibility.Visible;
+                        Global.TreePagexaml.TreeViewD.DeepScanTree.Visibility = Visibility.Visible;
 
                     }));
 
                     // Layout and animation start on their own thread so the caller is not blocked
                     // while the arc animation runs.
-                    Thread t = new Thread(() => dispatcherTimer_Tick());
+                    Thread t = new Thread(() => ApplyLayoutAndAnimate());
                     t.Start();
                 }
                 else
@@ -155,12 +155,12 @@ namespace DalvoVel
                     }
                     Application.Current.Dispatcher.Invoke(new Action(() => {
                         Global.mainWindow.TaskBarProgress.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
-                        Global.TreePagexaml.TreeViewD.Secondtree.Visibility = Visibility.Collapsed;
+                        Global.TreePagexaml.TreeViewD.DeepScanTree.Visibility = Visibility.Collapsed;
                     }));
 
                     // Same start-up as the physical-disk branch, but the second tree stays
                     // collapsed for a quick scan.
-                    Thread t_Sess = new Thread(() => dispatcherTimer_Tick());
+                    Thread t_Sess = new Thread(() => ApplyLayoutAndAnimate());
                     t_Sess.Start();
 
                 }
@@ -363,7 +363,7 @@ namespace DalvoVel
         /// Runs on a worker thread. The margin changes are marshalled to the UI thread, then a
         /// further thread runs the arc animation for ScanningGrid.
         /// </summary>
-        public void dispatcherTimer_Tick()
+        public void ApplyLayoutAndAnimate()
         {
 
             if(!Global.ChangeDriveSelected)

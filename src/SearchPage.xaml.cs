@@ -30,7 +30,7 @@ namespace DalvoVel
         /// Shows the result list when there are results and the empty-state panel when there are
         /// none.
         /// </summary>
-        public void pagereset()
+        public void ShowResultsOrEmptyState()
         {
             if (Global._SearchViewModel.ChildrenList.Count == 0)
             {

@@ -14,7 +14,7 @@ namespace DalvoVel
     /// </summary>
     public partial class SplashScreen : Window
     {
-        string reviewPathtemp;
+        string reviewFolder;
 
         /// <summary>
         /// The order matters: SltDataRead creates the per-user folder, and AppdataPath sets the
@@ -105,10 +105,10 @@ namespace DalvoVel
         /// </summary>
         public void AppdataPath()
         {
-            reviewPathtemp = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string CommonFolder = reviewPathtemp + "\\RennoVo";
-            string AppFolder = reviewPathtemp + "\\RennoVo\\LANVAREL\\";
-            reviewPathtemp = AppFolder;
+            reviewFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string CommonFolder = reviewFolder + "\\RennoVo";
+            string AppFolder = reviewFolder + "\\RennoVo\\LANVAREL\\";
+            reviewFolder = AppFolder;
         }
 
         public void SltDataRead()
@@ -177,7 +177,7 @@ namespace DalvoVel
                 List<string> newParagraphAfterRemove = new List<string>();
                 string App_Path = Path.GetFullPath(Path.Combine(Assembly.GetExecutingAssembly().Location, @"../"));
                 string path = App_Path + "Reviewfile.txt";
-                string path2 = reviewPathtemp + @"Temp.txt";
+                string path2 = reviewFolder + @"Temp.txt";
 
                 string[] lines = File.ReadAllLines(path);
                 foreach (var line in lines)

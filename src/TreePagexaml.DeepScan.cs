@@ -65,12 +65,12 @@ namespace DalvoVel
                     if (Global.PhysicalDriveScan)
                     {
                         Scan.StopScanning(false);
-                        TreeViewD.FirstTree.Visibility = Visibility.Collapsed;
+                        TreeViewD.QuickScanTree.Visibility = Visibility.Collapsed;
                     }
-                    TreeViewD.Secondtree.Visibility = Visibility.Visible;
+                    TreeViewD.DeepScanTree.Visibility = Visibility.Visible;
                     TreeViewD.DeepClock.Visibility = Visibility.Visible;
                     ScanName.Text = "Deep Scan in progress...";
-                    TreeViewD.Secondtree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+                    TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
                     Tree_Tooltip.Visibility = Visibility.Visible;
                 }));
                 // The worker runs StartDeepScanCallbacks at the same time as Scan.DeepScan below. It picks the
@@ -130,7 +130,7 @@ namespace DalvoVel
                     ds_TemprootPerson = null;
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        TreeViewD.Secondtree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+                        TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
 
                         // Checks are set on a separate thread only when files are selected.
                         // QuickScan[0] is the root entry of the deep scan tree.
@@ -259,7 +259,7 @@ Global.Commontree = default(NODE);
 ds_TemprootPerson = null;
 Application.Current.Dispatcher.Invoke(new Action(() =>
 {
-    TreeViewD.Secondtree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+    TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
     if (Scan.SelectedFileCount != 0)
     {
         var setchecks = new Thread(() => SetCheckChecked(Global.TreePagexaml._familyTreeDeepSCan.QuickScan[0]));
@@ -363,7 +363,7 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
                     CallFileCalculation();
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        TreeViewD.Secondtree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+                        TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
 
                         if (Scan.SelectedFileCount != 0)
                         {
@@ -477,7 +477,7 @@ ds_TemprootPerson = null;
 
 Application.Current.Dispatcher.Invoke(new Action(() =>
 {
-    TreeViewD.Secondtree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+    TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
     if (Scan.SelectedFileCount != 0)
     {
         var setchecks = new Thread(() => SetCheckChecked(Global.TreePagexaml._familyTreeDeepSCan.QuickScan[0]));

@@ -391,7 +391,7 @@ namespace DalvoVel
             {
                 // The DataContext is set on the UI thread, after the tree is fully built and
                 // checked, so the view never shows a half-built tree.
-                TreeViewD.Secondtree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+                TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
                 Global.GotLostPartitionStatictree = false;
             }));
         }

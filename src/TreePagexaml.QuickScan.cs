@@ -144,7 +144,7 @@ namespace DalvoVel
                             }
                             else if (extension.Equals(".ppt") || extension.Equals(".pptx"))
                             {
-                                Global.Preview_Window.MsPointPreview(byteContents, extension, Filename);
+                                Global.Preview_Window.MsPowerPointPreview(byteContents, extension, Filename);
                             }
                             else if (extension.Equals(".xls") || extension.Equals(".xlsx") || extension.Equals(".csv"))
                             {
@@ -441,7 +441,7 @@ namespace DalvoVel
                 db.initialize();
 
                 // An empty NODE and a null tempperson give an initial tree that is bound to
-                // FirstTree before scanning starts. The tree is filled in later by
+                // QuickScanTree before scanning starts. The tree is filled in later by
                 // setQuickscanStaticTree.
                 rootPerson = db.GetQuickScan(new NODE(), tempperson);
                 db.Deinitialize();
@@ -492,7 +492,7 @@ namespace DalvoVel
                 // starts filling it.
                 Application.Current.Dispatcher.Invoke(new System.Action(() =>
                 {
-                    TreeViewD.FirstTree.DataContext = _familyTree._quickscan;
+                    TreeViewD.QuickScanTree.DataContext = _familyTree._quickscan;
                 }));
 
                 // This call blocks this thread until the quick scan returns.
@@ -598,7 +598,7 @@ namespace DalvoVel
 
                     Application.Current.Dispatcher.Invoke(new System.Action(() =>
                     {
-                        TreeViewD.Secondtree.Visibility = Visibility.Visible;
+                        TreeViewD.DeepScanTree.Visibility = Visibility.Visible;
                     }));
 
                     BackgroundWorker DeepScanWorker = new BackgroundWorker();
@@ -693,8 +693,8 @@ namespace DalvoVel
 
                 Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
                 {
-                    TreeViewD.Secondtree.DataContext = _familyTreeDeepSCan._quickscan;
-                    TreeViewD.Secondtree.Visibility = Visibility.Visible;
+                    TreeViewD.DeepScanTree.DataContext = _familyTreeDeepSCan._quickscan;
+                    TreeViewD.DeepScanTree.Visibility = Visibility.Visible;
                     TreeViewD.QuickTick.Visibility = Visibility.Visible;
                     TreeViewD.DeepTick.Visibility = Visibility.Visible;
                     Global.DriveView = true;
@@ -808,7 +808,7 @@ namespace DalvoVel
 
                 Application.Current.Dispatcher.Invoke(new System.Action(() =>
                 {
-                    TreeViewD.FirstTree.DataContext = _familyTree._quickscan;
+                    TreeViewD.QuickScanTree.DataContext = _familyTree._quickscan;
                     // The flag is set on the UI thread in the same step that binds the tree, so
                     // any reader on the UI thread sees the two change together.
                     quickscanGotFullTree = true;

@@ -940,7 +940,7 @@ namespace DalvoVel
                         {
                             SearchPage s = new SearchPage();
                             SearchView.Content = s;
-                            s.pagereset();
+                            s.ShowResultsOrEmptyState();
                         }));                        
                     }
                 }

@@ -207,7 +207,7 @@ namespace DalvoVel
                     ScanningButtonStack.Visibility = Visibility.Visible;
                     ScanName.Visibility = Visibility.Visible;
                     TimePanel.Visibility = Visibility.Visible;
-                    TreeViewD.FirstTree.Visibility = Visibility.Collapsed;
+                    TreeViewD.QuickScanTree.Visibility = Visibility.Collapsed;
                     string drive = "";
                     Global.StopClick = false;
                     drive = "Physical Disk (" + Global.PathDriveName + ")";
@@ -216,7 +216,7 @@ namespace DalvoVel
 
                     ScanName.Text = "Deep Scan in progress...";
                     Tree_Tooltip.Visibility = Visibility.Visible;
-                    TreeViewD.Secondtree.Visibility = Visibility.Visible;
+                    TreeViewD.DeepScanTree.Visibility = Visibility.Visible;
                 }
                 else
                 {
@@ -241,7 +241,7 @@ namespace DalvoVel
                     Global.mainWindow.TaskBarProgress.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
                     Thread t1 = new Thread(() => ImageTimeUpdate());
                     t1.Start();
-                    TreeViewD.Secondtree.Visibility = Visibility.Collapsed;
+                    TreeViewD.DeepScanTree.Visibility = Visibility.Collapsed;
                 }
             }
         }

@@ -58,7 +58,7 @@ namespace DalvoVel.Dialogs
         /// <summary>
         /// Enabling or disabling OK button by filling all elements in Add type
         /// </summary>
-        private void FileSiganture_GotFocus(object sender, System.Windows.Input.TextCompositionEventArgs e)
+        private void Field_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
             var textBox = sender as TextBox;
             if (textBox.Name == "FileSiganture")
@@ -120,13 +120,13 @@ namespace DalvoVel.Dialogs
 
         private void OK_Click(object sender, RoutedEventArgs e)
         {
-            datafillstructure();
+            AddFileTypeFromFields();
         }
 
         /// <summary>
         /// File structure creation using all datas from WinForm
         /// </summary>
-        public void datafillstructure()
+        public void AddFileTypeFromFields()
         {
             // The digit filter does not see pasted text, so an offset or size that is not a
             // number (or too large) leaves the dialog open with nothing added.
@@ -160,7 +160,7 @@ namespace DalvoVel.Dialogs
             this.Close(); // Closing window after adding
         }
 
-        private void FileSiganture_KeyDown(object sender, KeyEventArgs e)
+        private void Field_KeyUp(object sender, KeyEventArgs e)
         {
             AllDataFilled();
         }

@@ -38,7 +38,7 @@ namespace DalvoVel.Dialogs
             // unknown message leaves these hidden and keeps the XAML defaults: all five buttons
             // visible, labelled Skip, Skip all, Cancel, Cancel and OK.
             CircularSave.Visibility = Visibility.Hidden;
-            BLimg.Visibility = Visibility.Hidden;
+            WaitGifImage.Visibility = Visibility.Hidden;
             SaveDBLabel.Visibility = Visibility.Hidden;
             SaveDBLabel1.Visibility = Visibility.Hidden;
             Skltn_Border_Logo_Content_TotalDS.Visibility = Visibility.Hidden;
@@ -127,7 +127,7 @@ namespace DalvoVel.Dialogs
                     // percentage labels. SavePercentageTextChange and the three timing setters
                     // update them while saving runs.
                     CircularSave.Visibility = Visibility.Visible;
-                    BLimg.Visibility = Visibility.Hidden;
+                    WaitGifImage.Visibility = Visibility.Hidden;
                     Skltn_Border_Logo_Img.Visibility = Visibility.Hidden;
                     Skltn_Border_Logo_Top.Text = "Saving recovered files";
                     Skltn_Border_Logo_Title.Text = "Saving in progress, please wait...";
@@ -590,11 +590,11 @@ namespace DalvoVel.Dialogs
                     CircularBi.UriSource = new Uri(Global.imagePath + "\\1-Loading-please-wait_GrayBG.gif");
                     CircularBi.CacheOption = BitmapCacheOption.OnLoad;
                     CircularBi.EndInit();
-                    // The animated source is set on BLimg, so BLimg is shown and the static image
+                    // The animated source is set on WaitGifImage, so WaitGifImage is shown and the static image
                     // and the progress ring are hidden.
-                    WpfAnimatedGif.ImageBehavior.SetAnimatedSource(BLimg, CircularBi);
+                    WpfAnimatedGif.ImageBehavior.SetAnimatedSource(WaitGifImage, CircularBi);
 
-                    BLimg.Visibility = Visibility.Visible;
+                    WaitGifImage.Visibility = Visibility.Visible;
                     Skltn_Border_Logo_Img.Visibility = Visibility.Hidden;
                     CircularSave.Visibility = Visibility.Hidden;
                     Skltn_Border_Logo_Top.Text = "Saving";

@@ -245,7 +245,7 @@ namespace DalvoVel.Dialogs
         /// Handles Click, so it runs for every click of the three-state box. When the box lands on
         /// null, neither branch runs and no item changes.
         /// </summary>
-        private void MarkallCheck_Checked(object sender, RoutedEventArgs e)
+        private void MarkallCheck_Click(object sender, RoutedEventArgs e)
         {
             Global.bClickPreviewcheck = true;
             if (MarkallCheck.IsChecked == true)
@@ -443,7 +443,7 @@ namespace DalvoVel.Dialogs
         /// Writes the bytes to a temp file and prints it to XPS. It then opens the XPS that shares
         /// the same base name.
         /// </summary>
-        public void MsPointPreview(byte[] temp, string extension, string Filename)
+        public void MsPowerPointPreview(byte[] temp, string extension, string Filename)
         {
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
@@ -1472,7 +1472,7 @@ namespace DalvoVel.Dialogs
 
         #endregion
         #region Text Preview
-        private void TextPreview_PreviewKeyDown(object sender, KeyEventArgs e)
+        private void DocumentPreview_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             if ((e.Key == Key.C) && ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control))
             {

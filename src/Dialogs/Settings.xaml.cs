@@ -34,13 +34,13 @@ namespace DalvoVel.Dialogs
         /// Checked state at the last Apply (or when the dialog was built). Each flat index is one
         /// child, in category order then child order.
         /// </summary>
-        private List<bool?> _OldsettingsViewModel = new List<bool?>();
+        private List<bool?> _appliedChecks = new List<bool?>();
 
         /// <summary>
         /// Checked state from before the latest Apply; Clear reverts to these values. Uses the same
-        /// flat indexing as _OldsettingsViewModel.
+        /// flat indexing as _appliedChecks.
         /// </summary>
-        private List<bool?> _ClearOldsettingsViewModel = new List<bool?>();
+        private List<bool?> _clearChecks = new List<bool?>();
 
         public bool oneItemChecked = false;
 
@@ -152,16 +152,16 @@ namespace DalvoVel.Dialogs
         /// </summary>
         private void FillSnapshots()
         {
-            _ClearOldsettingsViewModel.Clear();
-            _OldsettingsViewModel.Clear();
+            _clearChecks.Clear();
+            _appliedChecks.Clear();
             // Assumes exactly 12 categories. Clear_Click, Apply_Click and ParentCheckStart walk
             // them in the same order, so their flat indexes line up with these lists.
             for (int j = 0; j < 12; j++)
             {
                 for (int i = 0; i < _settingsViewModel.ChildrenList[j].ChildrenList.Count; i++)
                 {
-                    _ClearOldsettingsViewModel.Add(_settingsViewModel.ChildrenList[j].ChildrenList[i].IsChecked);
-                    _OldsettingsViewModel.Add(_settingsViewModel.ChildrenList[j].ChildrenList[i].IsChecked);
+                    _clearChecks.Add(_settingsViewModel.ChildrenList[j].ChildrenList[i].IsChecked);
+                    _appliedChecks.Add(_settingsViewModel.ChildrenList[j].ChildrenList[i].IsChecked);
                 }
             }
         }
@@ -208,7 +208,7 @@ namespace DalvoVel.Dialogs
                 foreach (var child in _settingsViewModel.ChildrenList[i].ChildrenList)
                 {
                     // A snapshot value of null (partial) is restored as unchecked.
-                    if (_ClearOldsettingsViewModel[o] == true) child.IsChecked = true;
+                    if (_clearChecks[o] == true) child.IsChecked = true;
                     else child.IsChecked = false;
                     o = o + 1;
                 }
@@ -230,7 +230,7 @@ namespace DalvoVel.Dialogs
                 {
                     // Moves the previously applied state into the Clear snapshot, so Clear after
                     // Apply returns to the state before this Apply.
-                    _ClearOldsettingsViewModel[o] = _OldsettingsViewModel[o];
+                    _clearChecks[o] = _appliedChecks[o];
                     o = o + 1;
                 }
             }
@@ -239,7 +239,7 @@ namespace DalvoVel.Dialogs
             {
                 for (int r = 0; r < _settingsViewModel.ChildrenList[i].ChildrenList.Count; r++)
                 {
-                    _OldsettingsViewModel[j] = _settingsViewModel.ChildrenList[i].ChildrenList[r].IsChecked;
+                    _appliedChecks[j] = _settingsViewModel.ChildrenList[i].ChildrenList[r].IsChecked;
                     // Partial (null) counts as not selected.
                     if (_settingsViewModel.ChildrenList[i].ChildrenList[r].IsChecked == true)
                     {
@@ -581,7 +581,7 @@ namespace DalvoVel.Dialogs
                 {
                     // Enables Apply as soon as any child differs from the last-applied snapshot.
                     // The break only leaves the inner loop; the check below leaves the outer one.
-                    if (_OldsettingsViewModel[nCount] == _settingsViewModel.ChildrenList[i].ChildrenList[c].IsChecked)
+                    if (_appliedChecks[nCount] == _settingsViewModel.ChildrenList[i].ChildrenList[c].IsChecked)
                     {
                         Apply.IsEnabled = false;
                     }
