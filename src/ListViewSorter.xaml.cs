@@ -105,10 +105,9 @@ namespace DalvoVel
             Binding columnBinding = columnHeader.Column?.DisplayMemberBinding as Binding;
             if (columnBinding != null)
             {
-                ICollectionView dataView = CollectionViewSource.GetDefaultView(this.ItemsSource);
                 // This cast requires the default view to be a ListCollectionView, which is the
                 // case for an IList source.
-                ListCollectionView lstView = (ListCollectionView)dataView;
+                ListCollectionView lstView = (ListCollectionView)CollectionViewSource.GetDefaultView(this.ItemsSource);
                 // The name is set before CustomSort is assigned, so the flipped direction is
                 // already in place when assigning CustomSort refreshes the view.
                 _customSorter.SortPropertyName = columnBinding.Path.Path;

@@ -144,8 +144,7 @@ namespace DalvoVel
         private void Locate_Click(object sender, RoutedEventArgs e)
         {
             Global.DoubleClickedSearch = false;
-            object objtt = SearchView.SelectedItem;
-            if (objtt != null)
+            if (SearchView.SelectedItem != null)
             {
                 LocateOnTree(((SearchViewModel)SearchView.SelectedItem).Name, ((SearchViewModel)SearchView.SelectedItem).Path);
             }

@@ -105,10 +105,7 @@ namespace DalvoVel
         /// </summary>
         public void AppdataPath()
         {
-            reviewFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string CommonFolder = reviewFolder + "\\RennoVo";
-            string AppFolder = reviewFolder + "\\RennoVo\\LANVAREL\\";
-            reviewFolder = AppFolder;
+            reviewFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\RennoVo\\LANVAREL\\";
         }
 
         public void SltDataRead()

@@ -184,8 +184,7 @@ namespace DalvoVel.Dialogs
 
         public void SelectedFileReading(string TemPath)
         {
-            tagFTN fileTypeNode = new tagFTN();
-            fileTypeNode = FileReading.ReadSelectedFile(TemPath);
+            tagFTN fileTypeNode = FileReading.ReadSelectedFile(TemPath);
             // This reverses the ASCII encoding used when saving, giving one character per byte.
             FileSiganture.Text = Encoding.ASCII.GetString(fileTypeNode.m_FileSign);
             FileExtension.Text = fileTypeNode.m_szExtension;

@@ -496,8 +496,7 @@ namespace DalvoVel.Dialogs
 
             // Must match the output name produced for CommonFileName, with only the extension
             // swapped to .xps.
-            var pptpath1 = Commonpath + "\\" + Filename + Global.szTmpText + ".xps";
-            PptPreview(pptpath1);
+            PptPreview(Commonpath + "\\" + Filename + Global.szTmpText + ".xps");
         }
 
         /// <summary>
@@ -671,8 +670,7 @@ namespace DalvoVel.Dialogs
                 object oRouteDocument = System.Reflection.Missing.Value;
                 Global.wordapplication.Quit(ref saveOption, ref oOriginalFormat, ref oRouteDocument);
                 //Open XPS Document
-                var xpsdoc = new XpsDocument(xpsDocName, FileAccess.ReadWrite);
-                return xpsdoc;
+                return new XpsDocument(xpsDocName, FileAccess.ReadWrite);
             }
             catch (Exception exfirst)
             {
@@ -1369,8 +1367,7 @@ namespace DalvoVel.Dialogs
                 biImg.BeginInit();
                 biImg.StreamSource = ms;
                 biImg.EndInit();
-                ImageSource imgSrc = biImg;
-                return imgSrc;
+                return biImg;
             }
             catch (Exception ex)
             {

@@ -72,15 +72,13 @@ namespace DalvoVel.Dialogs
         public void CheckUncheck(bool? tempcheck)
         {
 
-            string pathFileType = Global.sltWritePath;
             _parent.IsChecked = tempcheck;
 
-            WriteSltDat(pathFileType);
+            WriteSltDat(Global.sltWritePath);
         }
 
         public void RemoveFromList()
         {
-            string pathFileType = Global.sltWritePath;
             // Only a selected user-defined type (FileUserType not 0) can be deleted.
             if (_parent == null) return;
             if (_parent.FileUserType == 0) return;
@@ -93,7 +91,7 @@ namespace DalvoVel.Dialogs
                 var x = _settingsViewModel._childrenList.Single(X => X.FileName == _parent.FileTitle);
                 x._childrenList.Remove(x._childrenList.Single(S => S.Sno == _parent.Sno)); //Filetype List                      
                 FillSnapshots();
-                WriteSltDat(pathFileType);
+                WriteSltDat(Global.sltWritePath);
             }
             catch (Exception ex)
             {
@@ -140,8 +138,7 @@ namespace DalvoVel.Dialogs
                 });
             }
             this.nOldCount = CountValue;
-            SettingsNode person1 = db.SettingsList(Global.SettingsList);
-            _settingsViewModel = new SettingsViewModel(person1);
+            _settingsViewModel = new SettingsViewModel(db.SettingsList(Global.SettingsList));
 
             FileTypeTree.ItemsSource = _settingsViewModel.ChildrenList;
             FillSnapshots();
@@ -274,8 +271,7 @@ namespace DalvoVel.Dialogs
             }
 
             //Writing AppData file.
-            string pathFileType = Global.sltWritePath;
-            FileReading.WriteSltDat(pathFileType);
+            FileReading.WriteSltDat(Global.sltWritePath);
         }
 
         private void searchbutton_Click(object sender, RoutedEventArgs e)
