@@ -255,10 +255,10 @@ namespace DalvoVel
             SetIsChecked(state, false, true);
         }
 
-        public void ReferenceOFSelectedNode(SettingsNode person, SettingsViewModel parent)
+        public void ReferenceOFSelectedNode(SettingsNode person, SettingsViewModel selectedItem)
         {
-            Global.settingsWindow._person = person;
-            Global.settingsWindow._parent = parent;
+            Global.settingsWindow._selectedNode = person;
+            Global.settingsWindow._selectedItem = selectedItem;
 
         }
         public bool IsSelected

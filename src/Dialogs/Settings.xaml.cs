@@ -28,7 +28,7 @@ namespace DalvoVel.Dialogs
         public SettingsViewModel _settingsViewModel;
 
         private Invisible invi = new Invisible();
-        public SettingsViewModel _parent;
+        public SettingsViewModel _selectedItem;
 
         /// <summary>
         /// Checked state at the last Apply (or when the dialog was built). Each flat index is one
@@ -48,7 +48,7 @@ namespace DalvoVel.Dialogs
 
         public bool? ISparentChek = false;
 
-        public SettingsNode _person;
+        public SettingsNode _selectedNode;
         public int nOldCount = 0, nNewCount = 0;
         public CollectionView viewTemp;
         /// <summary>
@@ -72,7 +72,7 @@ namespace DalvoVel.Dialogs
         public void CheckUncheck(bool? tempcheck)
         {
 
-            _parent.IsChecked = tempcheck;
+            _selectedItem.IsChecked = tempcheck;
 
             WriteSltDat(Global.sltWritePath);
         }
@@ -80,16 +80,16 @@ namespace DalvoVel.Dialogs
         public void RemoveFromList()
         {
             // Only a selected user-defined type (FileUserType not 0) can be deleted.
-            if (_parent == null) return;
-            if (_parent.FileUserType == 0) return;
+            if (_selectedItem == null) return;
+            if (_selectedItem.FileUserType == 0) return;
 
             try
             {               
                 // Single throws when there is no match or more than one. The catch logs it, but
                 // removals already made before the throw stay.
-                tagFTNList.Remove(tagFTNList.Single(S => S.Sno == _parent.Sno));
-                var x = _settingsViewModel._childrenList.Single(X => X.FileName == _parent.FileTitle);
-                x._childrenList.Remove(x._childrenList.Single(S => S.Sno == _parent.Sno)); //Filetype List                      
+                tagFTNList.Remove(tagFTNList.Single(S => S.Sno == _selectedItem.Sno));
+                var x = _settingsViewModel._childrenList.Single(X => X.FileName == _selectedItem.FileTitle);
+                x._childrenList.Remove(x._childrenList.Single(S => S.Sno == _selectedItem.Sno)); //Filetype List                      
                 FillSnapshots();
                 WriteSltDat(Global.sltWritePath);
             }
