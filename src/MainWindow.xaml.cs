@@ -26,7 +26,7 @@ namespace DalvoVel
         /// <summary>
         /// The physical disk of the entry being scanned.
         /// </summary>
-        public Disk dr;
+        public Disk ScanDisk;
 
         private List<Disk> diskList;
         private static readonly string systemDrive = Path.GetPathRoot(Environment.SystemDirectory).Substring(0, 2);
@@ -192,14 +192,14 @@ namespace DalvoVel
             {
                 Global.PathDriveName = item.DriveName;
                 Global.szScanDriveName = item.DriveName;
-                dr = DiskOf(item.DriveName);
+                ScanDisk = DiskOf(item.DriveName);
             }
             else if (item.Name == "Recycle Bin")
             {
                 Global.SelectedSpecialFolder = item.Name;
                 Global.PathDriveName = systemDrive + "\\$Recycle.Bin";
                 Global.szScanDriveName = systemDrive;
-                dr = DiskOf(systemDrive);
+                ScanDisk = DiskOf(systemDrive);
             }
             else if (item.Name == "Select Folder")
             {
@@ -210,7 +210,7 @@ namespace DalvoVel
                 Global.SelectedFolder = true;
                 Global.PathDriveName = folder.SelectedPath;
                 Global.szScanDriveName = folder.SelectedPath.Substring(0, 2);
-                dr = DiskOf(folder.SelectedPath.Substring(0, 2));
+                ScanDisk = DiskOf(folder.SelectedPath.Substring(0, 2));
             }
             else
             {
@@ -223,7 +223,7 @@ namespace DalvoVel
                 Global.PhysicalDriveScan = true;
                 Global.PathDriveName = DiskNumber(disk);
                 Global.szScanDriveName = DiskNumber(disk);
-                dr = disk;
+                ScanDisk = disk;
             }
             StartConnecting();
         }
@@ -304,7 +304,7 @@ namespace DalvoVel
                 Global.SelectedSpecialFolder = "";
                 Global.PathDriveName = "";
                 Global.szScanDriveName = "";
-                dr = DiskOf(scannedPath.Substring(0, 2));
+                ScanDisk = DiskOf(scannedPath.Substring(0, 2));
                 StartConnecting();
             }
             catch (Exception ex)

@@ -457,19 +457,19 @@ namespace DalvoVel
                 Scan.StopScanning(false);
                 // The drive type string must be exactly "HDD", "SSD", "USB" or "SD". Any other
                 // value leaves the device type unset.
-                if (Global.mainWindow.dr.Drivetype == "HDD")
+                if (Global.mainWindow.ScanDisk.Drivetype == "HDD")
                 {
                     Scan.SetDeviceType(1);
                 }
-                else if (Global.mainWindow.dr.Drivetype == "SSD")
+                else if (Global.mainWindow.ScanDisk.Drivetype == "SSD")
                 {
                     Scan.SetDeviceType(6);
                 }
-                else if (Global.mainWindow.dr.Drivetype == "USB")
+                else if (Global.mainWindow.ScanDisk.Drivetype == "USB")
                 {
                     Scan.SetDeviceType(9);
                 }
-                else if (Global.mainWindow.dr.Drivetype == "SD")
+                else if (Global.mainWindow.ScanDisk.Drivetype == "SD")
                 {
                     Scan.SetDeviceType(12);
                 }

@@ -344,7 +344,7 @@ namespace DalvoVel
         }
         /// <summary>
         /// Looks for a physical disk whose caption, DeviceID, formatted size and derived media type
-        /// all equal those stored in Global.mainWindow.dr. A disk that differs in caption, DeviceID
+        /// all equal those stored in Global.mainWindow.ScanDisk. A disk that differs in caption, DeviceID
         /// or size is skipped and the next disk is checked.
         /// </summary>
         public bool FindPhysical()
@@ -371,7 +371,7 @@ namespace DalvoVel
                     if (wmi_HD.Properties["Caption"].Value != null)
                     {
                         Drivename = wmi_HD.Properties["Caption"].Value.ToString();
-                        if (Drivename != Global.mainWindow.dr.Name)
+                        if (Drivename != Global.mainWindow.ScanDisk.Name)
                         {
                             continue;
                         }
@@ -380,7 +380,7 @@ namespace DalvoVel
                     if (wmi_HD.Properties["DeviceID"].Value != null)
                     {
                         DeiviceId = wmi_HD.Properties["DeviceID"].Value.ToString();
-                        if (DeiviceId != Global.mainWindow.dr.DeiviceId)
+                        if (DeiviceId != Global.mainWindow.ScanDisk.DeiviceId)
                         {
                             continue;
                         }
@@ -394,7 +394,7 @@ namespace DalvoVel
                     if (wmi_HD.Properties["Size"].Value != null)
                     {
                         Drivespace = FormatBytes(Drivespaceint);
-                        if (Drivespace != Global.mainWindow.dr.Drivespace)
+                        if (Drivespace != Global.mainWindow.ScanDisk.Drivespace)
                         {
                             continue;
                         }
@@ -457,7 +457,7 @@ namespace DalvoVel
                                 Drivetype = "USB";
                                 break;
                         }
-                        if (Drivetype == Global.mainWindow.dr.Drivetype)
+                        if (Drivetype == Global.mainWindow.ScanDisk.Drivetype)
                         {
                             return true;
                         }
