@@ -9,14 +9,14 @@ using System.Windows.Input;
 namespace DalvoVel
 {
     /// <summary>
-    /// Exposes one scan tree to the view. QuickScan always starts with exactly one item, the root
+    /// Exposes one scan tree to the view. Roots always starts with exactly one item, the root
     /// built here. Search walks that tree one match at a time.
     /// </summary>
     public class DeepScanFamilyModel : INotifyPropertyChanged
     {
 
         public DeepScanViewModel _rootDeepScanNodes;
-        public ObservableCollection<DeepScanViewModel> _quickscan { get; set; }
+        public ObservableCollection<DeepScanViewModel> _roots { get; set; }
         public ObservableCollection<DeepScanViewModel> _deepscan { get; set; }
         public ObservableCollection<DeepScanFamilyModel> _twoObservable { get; set; }
         private readonly ICommand _searchCommand;
@@ -26,7 +26,7 @@ namespace DalvoVel
         public DeepScanFamilyModel(DeepScanNodes rootDeepScanNodes)
         {
             this._rootDeepScanNodes = new DeepScanViewModel(rootDeepScanNodes);
-            this._quickscan = new ObservableCollection<DeepScanViewModel>(new DeepScanViewModel[] { this._rootDeepScanNodes });
+            this._roots = new ObservableCollection<DeepScanViewModel>(new DeepScanViewModel[] { this._rootDeepScanNodes });
             this._searchCommand = new SearchFamilyTreeCommand(this);
         }
         public ObservableCollection<DeepScanFamilyModel> TwoObservable
@@ -39,13 +39,13 @@ namespace DalvoVel
             }
 
         }
-        public ObservableCollection<DeepScanViewModel> QuickScan
+        public ObservableCollection<DeepScanViewModel> Roots
         {
-            get { return this._quickscan; }
+            get { return this._roots; }
             set
             {
-                this._quickscan = value;
-                this.OnPropertyChanged("QuickScan");
+                this._roots = value;
+                this.OnPropertyChanged("Roots");
             }
 
         }

@@ -122,7 +122,7 @@ namespace DalvoVel
                         l_node.Name = _DriveSelectionNodes.Name;
                         l_node.IsChecked = _DriveSelectionNodes.IsChecked;
                         l_node.CurrentAddress = _DriveSelectionNodes.CurrentAddress;
-                        Global.TreePagexaml.DeepScanCheckBox(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, l_node);
+                        Global.TreePagexaml.DeepScanCheckBox(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep, l_node);
                     }
                     // The check list is refreshed from the drive check box after either branch,
                     // even when Identity is neither 1 nor 2.
@@ -150,7 +150,7 @@ namespace DalvoVel
                         l_node.Name = _DriveSelectionNodes.Name;
                         l_node.IsChecked = _DriveSelectionNodes.IsChecked;
                         l_node.CurrentAddress = _DriveSelectionNodes.CurrentAddress;
-                        Global.TreePagexaml.DeepScanCheckBox(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, l_node);
+                        Global.TreePagexaml.DeepScanCheckBox(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep, l_node);
                     }
                     Global.TreePagexaml.UpdateCheckListValue(Global.TreePagexaml.TreeViewD.DriveCheckBox.IsChecked);
                 }
@@ -379,7 +379,7 @@ namespace DalvoVel
                         l_node.Name = _DriveSelectionNodes.Name;
                         l_node.IsChecked = _DriveSelectionNodes.IsChecked;
                         l_node.CurrentAddress = _DriveSelectionNodes.CurrentAddress;
-                        Global.TreePagexaml.IsselectedFromIndexDeep(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, l_node);
+                        Global.TreePagexaml.IsselectedFromIndexDeep(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep, l_node);
                     }
 
                 }

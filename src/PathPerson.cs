@@ -238,7 +238,7 @@ namespace DalvoVel
                             tempNode.dwSelfNum = _PathPerson.dwSelfNum;
                             tempNode.CurrentAddress = _PathPerson.CurrentAddress;
                             Global.TreePagexaml.GotNode = false;
-                            Global.TreePagexaml.IsselectedFromIndexDeep(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, tempNode);
+                            Global.TreePagexaml.IsselectedFromIndexDeep(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep, tempNode);
                         }
                     }
                     catch (Exception Ex)

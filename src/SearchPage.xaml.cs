@@ -235,7 +235,7 @@ namespace DalvoVel
                 }
                 else
                 {
-                    ObservableCollection<DeepScanViewModel> _childrenDeep = Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep;
+                    ObservableCollection<DeepScanViewModel> _childrenDeep = Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep;
                     DeepScanNodes node = new DeepScanNodes();
                     // A path whose second segment is "Deep Scan" starts the walk at index 2,
                     // whatever the length of the drive prefix.
@@ -277,7 +277,7 @@ namespace DalvoVel
                     }
                     Global.TreePagexaml.Back.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
                     Global.TreePagexaml.GotNode = false;
-                    Global.TreePagexaml.IsselectedFromIndexLocateDeep(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep, node);
+                    Global.TreePagexaml.IsselectedFromIndexLocateDeep(Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep, node);
                     // The deep list may be unset after the locate, and in that case nothing is
                     // selected.
                     if (Global.TreePagexaml._dsfamilyTreeList.ChildrenList != null)

@@ -53,7 +53,7 @@ namespace DalvoVel
                     }
                     else
                     {
-                        Global.TreePagexaml.CheckBoxForDeepscan(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, _SearchNodes);
+                        Global.TreePagexaml.CheckBoxForDeepscan(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep, _SearchNodes);
                     }
                     
                    
@@ -72,7 +72,7 @@ namespace DalvoVel
                         }
                         else
                         {
-                            Global.TreePagexaml.CheckBoxForDeepscan(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, _SearchNodes);
+                            Global.TreePagexaml.CheckBoxForDeepscan(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep, _SearchNodes);
                         }
                        
                         
@@ -435,7 +435,7 @@ namespace DalvoVel
                     else
                     {
                         Global.DoubleClickedSearch = true;
-                        Global.TreePagexaml.IsDoubleClickFromDeepScanNode(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep, _SearchNodes);
+                        Global.TreePagexaml.IsDoubleClickFromDeepScanNode(Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep, _SearchNodes);
                     }
                 }
                 else

@@ -554,14 +554,14 @@ namespace DalvoVel
                     if (_familyTree != null)
                         _familyTree._quickscan[0].IsChecked = true;
                     if (_familyTreeDeepSCan != null)
-                        _familyTreeDeepSCan._quickscan[0].IsChecked = true;
+                        _familyTreeDeepSCan._roots[0].IsChecked = true;
                 }
                 else
                 {
                     if (_familyTree != null)
                         _familyTree._quickscan[0].IsChecked = false;
                     if (_familyTreeDeepSCan != null)
-                        _familyTreeDeepSCan._quickscan[0].IsChecked = false;
+                        _familyTreeDeepSCan._roots[0].IsChecked = false;
                 }
             }
         }

@@ -70,7 +70,7 @@ namespace DalvoVel
                     TreeViewD.DeepScanTree.Visibility = Visibility.Visible;
                     TreeViewD.DeepClock.Visibility = Visibility.Visible;
                     ScanName.Text = "Deep Scan in progress...";
-                    TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+                    TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._roots;
                     Tree_Tooltip.Visibility = Visibility.Visible;
                 }));
                 // The worker runs StartDeepScanCallbacks at the same time as Scan.DeepScan below. It picks the
@@ -130,13 +130,13 @@ namespace DalvoVel
                     ds_TemprootPerson = null;
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+                        TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._roots;
 
                         // Checks are set on a separate thread only when files are selected.
-                        // QuickScan[0] is the root entry of the deep scan tree.
+                        // Roots[0] is the root entry of the deep scan tree.
                         if (Scan.SelectedFileCount != 0)
                         {
-                            var setchecks = new Thread(() => SetCheckChecked(Global.TreePagexaml._familyTreeDeepSCan.QuickScan[0]));
+                            var setchecks = new Thread(() => SetCheckChecked(Global.TreePagexaml._familyTreeDeepSCan.Roots[0]));
                             setchecks.Start();
                         }
 
@@ -259,10 +259,10 @@ Global.Commontree = default(NODE);
 ds_TemprootPerson = null;
 Application.Current.Dispatcher.Invoke(new Action(() =>
 {
-    TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+    TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._roots;
     if (Scan.SelectedFileCount != 0)
     {
-        var setchecks = new Thread(() => SetCheckChecked(Global.TreePagexaml._familyTreeDeepSCan.QuickScan[0]));
+        var setchecks = new Thread(() => SetCheckChecked(Global.TreePagexaml._familyTreeDeepSCan.Roots[0]));
         setchecks.Start();
     }
     Global.DriveView = true;
@@ -363,11 +363,11 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
                     CallFileCalculation();
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+                        TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._roots;
 
                         if (Scan.SelectedFileCount != 0)
                         {
-                            var setchecks = new Thread(() => SetCheckChecked(Global.TreePagexaml._familyTreeDeepSCan.QuickScan[0]));
+                            var setchecks = new Thread(() => SetCheckChecked(Global.TreePagexaml._familyTreeDeepSCan.Roots[0]));
                             setchecks.Start();
                         }
 
@@ -477,10 +477,10 @@ ds_TemprootPerson = null;
 
 Application.Current.Dispatcher.Invoke(new Action(() =>
 {
-    TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+    TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._roots;
     if (Scan.SelectedFileCount != 0)
     {
-        var setchecks = new Thread(() => SetCheckChecked(Global.TreePagexaml._familyTreeDeepSCan.QuickScan[0]));
+        var setchecks = new Thread(() => SetCheckChecked(Global.TreePagexaml._familyTreeDeepSCan.Roots[0]));
         setchecks.Start();
     }
     Global.DriveView = true;
@@ -832,28 +832,28 @@ Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             Global.nDSselfnum = node.dwParentNum;
                         }
-                        FirstNodeAdding(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, _parent, Global.TreePagexaml._familyTreeDeepSCan._quickscan[0], node);
+                        FirstNodeAdding(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep, _parent, Global.TreePagexaml._familyTreeDeepSCan._roots[0], node);
                     }
                     else
                     {
                         //#1355
                         if (_parent.IsThisRAWFolderFile == 1)
                         {
-                            ParentAdding(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep[0], _parent, node);
+                            ParentAdding(Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep[0], _parent, node);
                         }
                         else if (_parent.IsThisRAWFolderFile == 2)
                         {
-                            ParentAdding(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep[1], _parent, node);
+                            ParentAdding(Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep[1], _parent, node);
                         }
                         else
                         {
                             // The search starts at 2 because slots 0 and 1 are the raw groups. A
                             // node whose partition matches no group is not added.
-                            for (int PI = 2; PI < Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep.Count; PI++)
+                            for (int PI = 2; PI < Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep.Count; PI++)
                             {//Dedicaterd for Part number
-                                if (Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep[PI].pPartInfo == _parent.pPartInfo)
+                                if (Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep[PI].pPartInfo == _parent.pPartInfo)
                                 {
-                                    ParentAdding(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep[PI], _parent, node);
+                                    ParentAdding(Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep[PI], _parent, node);
                                     break;
                                 }
                             }

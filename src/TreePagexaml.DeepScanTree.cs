@@ -72,10 +72,10 @@ namespace DalvoVel
 
 
                     // add the lost partition to root node.(root node will be Deepscan)
-                    Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep.Add(Temp2);
+                    Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep.Add(Temp2);
                     // The model list has to receive the same item as ChildrenDeep just above, or
                     // the two trees drift apart.
-                    Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._DeepScanNodes.ChildrenDeep.Add(person);
+                    Global.TreePagexaml._familyTreeDeepSCan._roots[0]._DeepScanNodes.ChildrenDeep.Add(person);
 
                     // One increment per lost partition added at root level.
                     LostPartitioncount++;
@@ -391,7 +391,7 @@ namespace DalvoVel
             {
                 // The DataContext is set on the UI thread, after the tree is fully built and
                 // checked, so the view never shows a half-built tree.
-                TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._quickscan;
+                TreeViewD.DeepScanTree.DataContext = Global.TreePagexaml._familyTreeDeepSCan._roots;
                 Global.GotLostPartitionStatictree = false;
             }));
         }
@@ -404,7 +404,7 @@ namespace DalvoVel
             Global.DeepScanCheckBoxRetainList = Global.DeepScanCheckBoxRetain.ToList<IntPtr>();
 
             // Starts below the root. The root's own check state is never restored.
-            RetainCheckTrue(LostPrtitionRoot.QuickScan[0].ChildrenDeep);
+            RetainCheckTrue(LostPrtitionRoot.Roots[0].ChildrenDeep);
 
 
 
@@ -624,7 +624,7 @@ namespace DalvoVel
                     {
                         if (DeepScanNodes.IsSelected)
                         {
-                            DeepScanNodeSlectionChange(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep);
+                            DeepScanNodeSlectionChange(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep);
                         }
                     }
 
@@ -650,7 +650,7 @@ namespace DalvoVel
                     if (_familyTree != null)
                         DriveListQuickScanNodes(_familyTree._quickscan[0].Children);
                     if (_familyTreeDeepSCan != null)
-                        DriveListDeepscanNodes(_familyTreeDeepSCan._quickscan[0]._ChildrenDeep);
+                        DriveListDeepscanNodes(_familyTreeDeepSCan._roots[0]._ChildrenDeep);
 
                 }));
             }

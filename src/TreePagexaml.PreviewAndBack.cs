@@ -246,11 +246,11 @@ namespace DalvoVel
                     }
                     else
                     {
-                        if (Global.TreePagexaml._familyTreeDeepSCan._quickscan[0] != null)
+                        if (Global.TreePagexaml._familyTreeDeepSCan._roots[0] != null)
                         {
                             Global.ds_GnodeDetails.Clear();
                             Global.TreePagexaml.GotNode = false;
-                            Global.TreePagexaml.IsselectedFromIndexDeep(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, _PreviewDeepscanNodes);
+                            Global.TreePagexaml.IsselectedFromIndexDeep(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep, _PreviewDeepscanNodes);
                             Global.TreePagexaml.RefreshDeepScanList();
                         }
                     }
@@ -826,7 +826,7 @@ namespace DalvoVel
                         {
                             if (Global.TreePagexaml._familyTreeDeepSCan != null)
                             {
-                                Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked = temp;
+                                Global.TreePagexaml._familyTreeDeepSCan._roots[0].IsChecked = temp;
                             }
                         }));
 
@@ -842,7 +842,7 @@ namespace DalvoVel
                             if (Global.TreePagexaml._familyTree != null && Global.TreePagexaml._familyTreeDeepSCan != null)
                             {
                                 Global.TreePagexaml._familyTree._quickscan[0].IsChecked = temp;
-                                Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked = temp;
+                                Global.TreePagexaml._familyTreeDeepSCan._roots[0].IsChecked = temp;
                             }
                         }));
 
@@ -870,15 +870,15 @@ namespace DalvoVel
                     {
                         if (Global.TreePagexaml._familyTreeDeepSCan != null)
                         {
-                            if (Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked == true)
+                            if (Global.TreePagexaml._familyTreeDeepSCan._roots[0].IsChecked == true)
                             {
                                 TreeViewD.DriveCheckBox.IsChecked = true;
                             }
-                            else if (Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked == false)
+                            else if (Global.TreePagexaml._familyTreeDeepSCan._roots[0].IsChecked == false)
                             {
                                 TreeViewD.DriveCheckBox.IsChecked = false;
                             }
-                            else if (Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked == null)
+                            else if (Global.TreePagexaml._familyTreeDeepSCan._roots[0].IsChecked == null)
                                 TreeViewD.DriveCheckBox.IsChecked  = null;
                         }
                     }
@@ -886,15 +886,15 @@ namespace DalvoVel
                     {
                         if (Global.TreePagexaml._familyTreeDeepSCan != null && Global.TreePagexaml._familyTree != null)
                         {
-                            if (Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked == true && Global.TreePagexaml._familyTree._quickscan[0].IsChecked == true)
+                            if (Global.TreePagexaml._familyTreeDeepSCan._roots[0].IsChecked == true && Global.TreePagexaml._familyTree._quickscan[0].IsChecked == true)
                             {
                                 TreeViewD.DriveCheckBox.IsChecked = true;
                             }
-                            else if (Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked == false && Global.TreePagexaml._familyTree._quickscan[0].IsChecked == false)
+                            else if (Global.TreePagexaml._familyTreeDeepSCan._roots[0].IsChecked == false && Global.TreePagexaml._familyTree._quickscan[0].IsChecked == false)
                             {
                                 TreeViewD.DriveCheckBox.IsChecked = false;
                             }
-                            else if (Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked == null || Global.TreePagexaml._familyTree._quickscan[0].IsChecked == null)
+                            else if (Global.TreePagexaml._familyTreeDeepSCan._roots[0].IsChecked == null || Global.TreePagexaml._familyTree._quickscan[0].IsChecked == null)
                                 TreeViewD.DriveCheckBox.IsChecked = null;
                         }
                     }

@@ -693,7 +693,7 @@ namespace DalvoVel
 
                 Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
                 {
-                    TreeViewD.DeepScanTree.DataContext = _familyTreeDeepSCan._quickscan;
+                    TreeViewD.DeepScanTree.DataContext = _familyTreeDeepSCan._roots;
                     TreeViewD.DeepScanTree.Visibility = Visibility.Visible;
                     TreeViewD.QuickTick.Visibility = Visibility.Visible;
                     TreeViewD.DeepTick.Visibility = Visibility.Visible;

@@ -349,11 +349,11 @@ namespace DalvoVel
                 {
                     if (Global.TreePagexaml._familyTreeDeepSCan != null)
                     {
-                        if (Global.TreePagexaml._familyTreeDeepSCan._quickscan[0] != null)
+                        if (Global.TreePagexaml._familyTreeDeepSCan._roots[0] != null)
                         {
-                            for (int i = 0; i < Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep.Count; i++)
+                            for (int i = 0; i < Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep.Count; i++)
                             {
-                                tmpcheck = Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep[i].Name + " (" + Global.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep[i].Count.ToString() + ")";
+                                tmpcheck = Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep[i].Name + " (" + Global.TreePagexaml._familyTreeDeepSCan._roots[0].ChildrenDeep[i].Count.ToString() + ")";
                                 // The measurement uses a 14 px bold font, matching the font of the
                                 // tree labels.
                                 using (Font labelFont = new Font(ff, 14f, System.Drawing.FontStyle.Bold, GraphicsUnit.Pixel))

@@ -926,7 +926,7 @@ namespace DalvoVel
                     SearchinquickScan(_familyTree._quickscan[0]._children);
 
                 if (Global.TreePagexaml._familyTreeDeepSCan != null)
-                    SearchinDeepScan(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep);
+                    SearchinDeepScan(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep);
                 
                 // SearchStatus is cleared here, after both walks, and this releases the wait in
                 // the next RunSearch.

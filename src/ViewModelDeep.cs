@@ -821,7 +821,7 @@ namespace DalvoVel
         {
             Global.ds_GnodeDetails.Clear();
             Global.TreePagexaml.GotNode = false;
-            Global.TreePagexaml.IsselectedFromIndexDeep(Global.TreePagexaml._familyTreeDeepSCan._quickscan[0]._ChildrenDeep, _DeepScanNodes);
+            Global.TreePagexaml.IsselectedFromIndexDeep(Global.TreePagexaml._familyTreeDeepSCan._roots[0]._ChildrenDeep, _DeepScanNodes);
         }
 
         /// <summary>
