@@ -336,9 +336,9 @@ namespace DalvoVel
 
             }
         }
-        public void Students_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        public void ChildrenList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            this.NotifyPropertyChanged("Students");
+            this.NotifyPropertyChanged("ChildrenList");
         }
         /// <summary>
         /// While bSkipDoubleClick is set, one double click is ignored and the flag is cleared, so

@@ -319,9 +319,9 @@ namespace DalvoVel
                 .ToList<PathViewModel>());
         }
 
-        public void Students_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        public void ChildrenList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            NotifyPropertyChanged("Students");
+            NotifyPropertyChanged("ChildrenList");
         }
 
         public void DoubleClickMethod()

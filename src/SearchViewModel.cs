@@ -403,9 +403,9 @@ namespace DalvoVel
                 ).ToList());
         }
 
-        public void Students_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        public void ChildrenList_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            NotifyPropertyChanged("Students");
+            NotifyPropertyChanged("ChildrenList");
         }
        
         /// <summary>

@@ -394,9 +394,9 @@ namespace DalvoVel
             List<SettingsViewModel> chil = new List<SettingsViewModel>(_childrenList);
             _child = chil;
         }
-        public void Students_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        public void ChildrenList_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            NotifyPropertyChanged("Students");
+            NotifyPropertyChanged("ChildrenList");
         }
         public void DoubleClickMethod()
         {

@@ -710,9 +710,9 @@ namespace DalvoVel
            _person.Children.Select(child => new ViewModel(child, this)).ToList());
         }
         
-        public void Students_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        public void ChildrenList_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            NotifyPropertyChanged("Students");
+            NotifyPropertyChanged("ChildrenList");
         }
         public void DoubleClickMethod()
         {

@@ -774,9 +774,9 @@ namespace DalvoVel
         }
 
 
-        public void Students_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        public void ChildrenList_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            NotifyPropertyChanged("Students");
+            NotifyPropertyChanged("ChildrenList");
         }
 
         /// <summary>
