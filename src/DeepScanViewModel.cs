@@ -770,10 +770,7 @@ namespace DalvoVel
             ImageSource iconImage;
             if (tempullsize == 0)
             {
-                string currentDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
-                string folderName = "Images";
-                string fullPath = System.IO.Path.Combine(currentDirectory, folderName);
-                iconImage = new BitmapImage(new Uri(fullPath + "//Folder_87x87.png"));
+                iconImage = new BitmapImage(new Uri(Global.imagePath + "//Folder_87x87.png"));
 
 
             }

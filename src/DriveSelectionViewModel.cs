@@ -298,11 +298,8 @@ namespace DalvoVel
                 }
                 else
                 {
-                    string curDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                    string subDirectory = "Images";
-                    string path = System.IO.Path.Combine(curDirectory, subDirectory);
 
-                    ListIconTemp = new BitmapImage(new Uri(path + "//Folder_87x87.png"));
+                    ListIconTemp = new BitmapImage(new Uri(Global.imagePath + "//Folder_87x87.png"));
                 }
             }));
             return ListIconTemp;

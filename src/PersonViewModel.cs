@@ -294,11 +294,8 @@ namespace DalvoVel
             {
                 if (_person.ullSize == 0 && (_person.bStatus == 2 || _person.bStatus == 3))
                 {
-                    string applicationPath = AppDomain.CurrentDomain.BaseDirectory;
-                    string ImageFolderPath = "Images";
-                    string FolderformatPath = Path.Combine(applicationPath, ImageFolderPath);
                     ImageSource path1 = new BitmapImage(
-                   new Uri(FolderformatPath + @"//Folder_87x87.png"));
+                   new Uri(Global.imagePath + @"//Folder_87x87.png"));
                     path1.Freeze();
                     _person.SystemIcon = path1;
                 }
@@ -640,11 +637,8 @@ namespace DalvoVel
             ImageSource temppath  ;
             if (tempullsize == 0)
             {
-                string applicationPath = AppDomain.CurrentDomain.BaseDirectory;
-                string ImageFolderPath = "Images";
-                string FolderformatPath = Path.Combine(applicationPath, ImageFolderPath);
                 temppath = new BitmapImage(
-               new Uri(FolderformatPath + @"//Folder_87x87.png"));
+               new Uri(Global.imagePath + @"//Folder_87x87.png"));
             }
             else
                 temppath = IconManager.FindIconForFilename(tempname, false);

@@ -364,10 +364,7 @@ namespace DalvoVel
             if (TullSize == 0)
             {
 
-                string path = AppDomain.CurrentDomain.BaseDirectory;
-                string exeName = "Images";
-                string teststr = System.IO.Path.Combine(path, exeName);
-                source = new System.Windows.Media.Imaging.BitmapImage(new Uri(teststr + "//Folder_87x87.png"));
+                source = new System.Windows.Media.Imaging.BitmapImage(new Uri(Global.imagePath + "//Folder_87x87.png"));
                 source.Freeze();
             }
             else

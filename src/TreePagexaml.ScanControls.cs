@@ -811,12 +811,9 @@ namespace DalvoVel
                 // size takes the icon from the file name.
                 if (TullSize == 0)
                 {
-                    string appPath = AppDomain.CurrentDomain.BaseDirectory;
-                    string dirName = "Images";
-                    string path = System.IO.Path.Combine(appPath, dirName);
                     // The image is built from the install folder's Images directory, not a pack
                     // URI, so the file must exist on disk.
-                    index = new BitmapImage(new Uri(path + "//Folder_87x87.png"));
+                    index = new BitmapImage(new Uri(Global.imagePath + "//Folder_87x87.png"));
                 }
                 else
                     index = IconManager.FindIconForFilename(Tname, false);

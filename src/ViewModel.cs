@@ -655,10 +655,7 @@ namespace DalvoVel
             {
                 if (TullSize == 0)
                 {
-                    string startupPath1 = AppDomain.CurrentDomain.BaseDirectory;
-                    String InFilePath1 = "Images";
-                    String NewFilePath1 = System.IO.Path.Combine(startupPath1, InFilePath1);
-                    ImageSource TempImageSourceFolderImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(NewFilePath1 + "//Folder_87x87.png"));
+                    ImageSource TempImageSourceFolderImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Global.imagePath + "//Folder_87x87.png"));
                     TempImageSourceFolderImage.Freeze();
                     ListIconTemp1 = TempImageSourceFolderImage;
                 }

@@ -736,10 +736,7 @@ namespace DalvoVel
             if (TullSize == 0)
             {
 
-                string currentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                string localDirectory = @"Images";
-                string folder_Location = System.IO.Path.Combine(currentDirectory, localDirectory);
-                ImageSource = new BitmapImage(new Uri(folder_Location + "//Folder_87x87.png"));
+                ImageSource = new BitmapImage(new Uri(Global.imagePath + "//Folder_87x87.png"));
                 ImageSource.Freeze();
             }
             else
