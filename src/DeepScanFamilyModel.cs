@@ -22,7 +22,7 @@ namespace DalvoVel
         private readonly ICommand _searchCommand;
         private ICommand _selectedItemChangedCommand;
         private string _searchText = string.Empty;
-        private IEnumerator<DeepScanViewModel> _matchingPeopleEnumerator;
+        private IEnumerator<DeepScanViewModel> _matchEnumerator;
         public DeepScanFamilyModel(DeepScanNodes rootDeepScanNodes)
         {
             this._rootDeepScanNodes = new DeepScanViewModel(rootDeepScanNodes);
@@ -92,7 +92,7 @@ namespace DalvoVel
                 // A new text drops the current enumerator, so the next search starts again from
                 // the first match. Setting the same text keeps the place.
                 this._searchText = value;
-                this._matchingPeopleEnumerator = null;
+                this._matchEnumerator = null;
             }
         }
         /// <summary>
@@ -101,11 +101,11 @@ namespace DalvoVel
         /// </summary>
         private void PerformSearch()
         {
-            if (this._matchingPeopleEnumerator == null
-                    || !this._matchingPeopleEnumerator.MoveNext())
-                this.VerifyMatchingPeopleEnumerator();
+            if (this._matchEnumerator == null
+                    || !this._matchEnumerator.MoveNext())
+                this.RestartMatchEnumerator();
 
-            DeepScanViewModel person = this._matchingPeopleEnumerator.Current;
+            DeepScanViewModel person = this._matchEnumerator.Current;
             // With nothing to select, the tree is left as it is.
             if (person == null)
                 return;
@@ -116,11 +116,11 @@ namespace DalvoVel
                 person.Parent.IsExpanded = true;
             person.IsSelected = true;
         }
-        private void VerifyMatchingPeopleEnumerator()
+        private void RestartMatchEnumerator()
         {
             IEnumerable<DeepScanViewModel> matches = this.FindMatches(this._searchText, this._rootDeepScanNodes);
-            this._matchingPeopleEnumerator = matches.GetEnumerator();
-            if (!this._matchingPeopleEnumerator.MoveNext())
+            this._matchEnumerator = matches.GetEnumerator();
+            if (!this._matchEnumerator.MoveNext())
 
                 MessageBox.Show("No matching names were found.", "Try Again", MessageBoxButton.OK, MessageBoxImage.Information);
         }
@@ -128,12 +128,12 @@ namespace DalvoVel
         /// Pre-order, depth-first: a node comes before its children. Because the method is lazy,
         /// the tree is walked only as far as the enumerator has advanced.
         /// </summary>
-        private IEnumerable<DeepScanViewModel> FindMatches(string searchText, DeepScanViewModel DeepScanNodes)
+        private IEnumerable<DeepScanViewModel> FindMatches(string searchText, DeepScanViewModel node)
         {
-            if (DeepScanNodes.NameContainsText(searchText))
-                yield return DeepScanNodes;
+            if (node.NameContainsText(searchText))
+                yield return node;
 
-            foreach (DeepScanViewModel child in DeepScanNodes.ChildrenDeep)
+            foreach (DeepScanViewModel child in node.ChildrenDeep)
                 foreach (DeepScanViewModel match in this.FindMatches(searchText, child))
                     yield return match;
         }

@@ -121,12 +121,12 @@ namespace DalvoVel
 
             // Runs once per node as the tree is built, so DeepScanFilecount ends up counting every
             // status 0/1 entry at every level.
-            var current_Status_Code = _DeepScanNodes.ChildrenDeep.Count();
+            var childCount = _DeepScanNodes.ChildrenDeep.Count();
 
-            if (current_Status_Code > 0)
+            if (childCount > 0)
             {
                 _DeepScanNodes.IsVisibility = Visibility.Hidden;
-                for (int icheck = 0; icheck < current_Status_Code; icheck++)
+                for (int icheck = 0; icheck < childCount; icheck++)
                 {
                     // The node stays Hidden unless at least one child has size 0 and status 2 or
                     // 3, which is what the code treats as a folder.
@@ -674,15 +674,15 @@ namespace DalvoVel
                     Global.TreePagexaml.Deeprefer(_DeepScanNodes, Parent, _ChildrenDeep);
                    
 
-                    var current_Status_Code = _ChildrenDeep.Count;
+                    var childCount = _ChildrenDeep.Count;
 
                     // Cleared even when there are no children, so selecting an empty folder
                     // empties the list.
                     Global.ds_nodeDetails.Clear();
-                    if (current_Status_Code > 0)
+                    if (childCount > 0)
                     {
 
-                        for (int iupdateall = 0; iupdateall < current_Status_Code; iupdateall++)
+                        for (int iupdateall = 0; iupdateall < childCount; iupdateall++)
                         {
                             // A size of 0 marks a child as a folder entry, and its FolderVisibilty
                             // is collapsed.
@@ -1127,13 +1127,13 @@ namespace DalvoVel
 
                 if (Global.advancefiltertab.b_Onemnth_checked)
                 {
-                    DateTime today = DateTime.Today.AddMonths(-1);
-                    DateTime expiryDate = DateTime.Now;
+                    DateTime windowStart = DateTime.Today.AddMonths(-1);
+                    DateTime now = DateTime.Now;
                     // ModifiedDate is stored as "dd-MM-yyyy" and read in that form whatever the
                     // culture. The window runs from midnight one month back up to the present
                     // moment.
                     DateTime Date = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
-                    if (Date <= expiryDate && Date >= today)
+                    if (Date <= now && Date >= windowStart)
                     {
                         return temp_isContained = true;
 
@@ -1143,10 +1143,10 @@ namespace DalvoVel
 
                 if (Global.advancefiltertab.b_LastSvnDays_checked)
                 {
-                    DateTime today = DateTime.Today.AddDays(-7);
-                    DateTime expiryDate = DateTime.Now;
+                    DateTime windowStart = DateTime.Today.AddDays(-7);
+                    DateTime now = DateTime.Now;
                     DateTime Date = DateTime.ParseExact(_person.ModifiedDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
-                    if (Date <= expiryDate && Date >= today)
+                    if (Date <= now && Date >= windowStart)
                     {
                         return temp_isContained = true;
 
