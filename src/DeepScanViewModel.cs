@@ -728,8 +728,7 @@ namespace DalvoVel
                     // A width of exactly 1 is put back to 245 before the nudge below.
                     if (Convert.ToInt32(Global.TreePagexaml.TreeColumn.Width.Value) == 1)
                     {
-                        GridLength newwidth = new GridLength(245);
-                        Global.TreePagexaml.TreeColumn.Width = newwidth;
+                        Global.TreePagexaml.TreeColumn.Width = new GridLength(245);
 
                     }
 
@@ -1219,7 +1218,7 @@ namespace DalvoVel
                 // SelectedFilesSize would grow on every re-check.
                 if (!Global.SavingNodesHashSet.Contains(_DeepScanNodes.CurrentAddress) && (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1))
                 {
-                    if (_DeepScanNodes.CurrentAddress != new IntPtr())
+                    if (_DeepScanNodes.CurrentAddress != IntPtr.Zero)
                     {
                         Scan.SelectedFileCount++;
                         Scan.SelectedFileCounttoCore++;
@@ -1237,7 +1236,7 @@ namespace DalvoVel
             {
                 if (Global.SavingNodesHashSet.Contains(_DeepScanNodes.CurrentAddress) && (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1))
                 {
-                    if (_DeepScanNodes.CurrentAddress != new IntPtr())
+                    if (_DeepScanNodes.CurrentAddress != IntPtr.Zero)
                     {
                         Scan.SelectedFileCount--;
                         Scan.SelectedFileCounttoCore--;

@@ -7,22 +7,22 @@ namespace DalvoVel
     { 
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            FrameworkElement elemnt = container as FrameworkElement;
-            Drives lstdrives = item as Drives;
-            if (lstdrives != null)
+            FrameworkElement element = container as FrameworkElement;
+            Drives drive = item as Drives;
+            if (drive != null)
             {
                 // Heading must match these literals exactly, including case. Any other or null
                 // Heading gets template2.
-                if ((lstdrives.Heading == "Select Drive") || (lstdrives.Heading == "External Drives"))
+                if ((drive.Heading == "Select Drive") || (drive.Heading == "External Drives"))
                 {
-                    return elemnt.FindResource("template1") as DataTemplate;
+                    return element.FindResource("template1") as DataTemplate;
                 }
-                if (lstdrives.Heading == "Recovery Session")
+                if (drive.Heading == "Recovery Session")
                 {
-                    return elemnt.FindResource("template3") as DataTemplate;
+                    return element.FindResource("template3") as DataTemplate;
                 }
                 else
-                    return elemnt.FindResource("template2") as DataTemplate;
+                    return element.FindResource("template2") as DataTemplate;
             }
             // Items that are not Drives, and null, get no template from this selector.
             return null;

@@ -284,7 +284,7 @@ namespace DalvoVel
                 return ListIconTemp;
             }
         }
-        public ImageSource ListImage(DriveSelectionNodes Tname)
+        public ImageSource ListImage(DriveSelectionNodes node)
         {
             ImageSource ListIconTemp = null;
             Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -292,9 +292,9 @@ namespace DalvoVel
           
                 // Ok and Deleted items get the icon matching their file name. Any other status
                 // gets the folder image from the Images folder beside the executable.
-                if (Tname.bStatus == (byte)NodeType.Ok || Tname.bStatus == (byte)NodeType.Deleted)
+                if (node.bStatus == (byte)NodeType.Ok || node.bStatus == (byte)NodeType.Deleted)
                 {
-                    ListIconTemp = IconManager.FindIconForFilename(Tname.Name, false);
+                    ListIconTemp = IconManager.FindIconForFilename(node.Name, false);
                 }
                 else
                 {

@@ -274,7 +274,7 @@ namespace DalvoVel
                 if (_SearchNodes.ullSize == 0 && (_SearchNodes.bStatus == 2 || _SearchNodes.bStatus == 3))
                     return "";
                 else
-                    return Scan.SizeSuffix((long)sizeInBytes, 2);
+                    return Scan.SizeSuffix(sizeInBytes, 2);
             }
         }
 
@@ -533,12 +533,7 @@ namespace DalvoVel
 
                     // Fills the unsupported/too-large notice with the file's icon, name, size and
                     // modified date.
-                    System.Windows.Media.ImageSource _source = null;
-
-
-                    UInt64 result = Convert.ToUInt64(_person.ullSize);
-                    _source = ListImage(result, _person.Name);
-                    Global.Preview_Window.UnsupImage.Source = _source;
+                    Global.Preview_Window.UnsupImage.Source = ListImage(_person.ullSize, _person.Name);
                     Global.Preview_Window.UnsupName.Content = _person.Name;
                     Global.Preview_Window.UnsupSize.Content = Scan.SizeSuffix((long)_person.ullSize, 2);
                     Global.Preview_Window.UnsupDM.Content = _person.ModifiedDate;

@@ -36,7 +36,6 @@ namespace DalvoVel
                 {
                     _previewPerson = NodeDetails;
 
-                    ulong ulsize = Convert.ToUInt64(NodeDetails.ullSize);
                     PreviewbuttonText.Text = "Preview";
 
                     bool foundimg = false;
@@ -99,7 +98,6 @@ namespace DalvoVel
                     _previewPerson = NodeDetails;
 
                     PreviewbuttonText.Text = "Open";
-                    ulong ulsize = Convert.ToUInt64(NodeDetails.ullSize);
                     PreviewImage.Source = Global.CommonFolderImage;
                     PreviewName.Text = NodeDetails.Name;
                     PreviewTextSize.Visibility = Visibility.Collapsed;
@@ -133,7 +131,6 @@ namespace DalvoVel
                 {
                     _PreviewDeepscanNodes = NodeDetails;
 
-                    ulong ulsize = Convert.ToUInt64(NodeDetails.ullSize);
                     PreviewbuttonText.Text = "Preview";
 
                     bool foundimg = false;
@@ -183,7 +180,6 @@ namespace DalvoVel
                     _PreviewDeepscanNodes = NodeDetails;
 
                     PreviewbuttonText.Text = "Open";
-                    ulong ulsize = Convert.ToUInt64(NodeDetails.ullSize);
                     PreviewImage.Source = Global.CommonFolderImage;
                     PreviewName.Text = NodeDetails.Name;
                     PreviewTextSize.Visibility = Visibility.Collapsed;

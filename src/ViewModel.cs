@@ -163,11 +163,7 @@ namespace DalvoVel
                                 Global.Preview_Window.TooLargePreview.Visibility = Visibility.Collapsed;
                             }
 
-                            ImageSource TempImageSource = null;
-                            ulong TUllsize = Convert.ToUInt64(_person.ullSize);
-                            TempImageSource = ListImage(TUllsize, _person.Name);
-                          
-                            Global.Preview_Window.UnsupImage.Source = TempImageSource;
+                            Global.Preview_Window.UnsupImage.Source = ListImage(_person.ullSize, _person.Name);
                             Global.Preview_Window.UnsupName.Content = _person.Name;
                             Global.Preview_Window.UnsupSize.Content = Scan.SizeSuffix((long)_person.ullSize, 2);
                             Global.Preview_Window.UnsupDM.Content = _person.ModifiedDate;
@@ -826,11 +822,7 @@ namespace DalvoVel
                         Global.Preview_Window.TooLargePreview.Visibility = Visibility.Collapsed;
                     }
 
-                    ImageSource TempImageSource = null;
-                    ulong TUllsize = Convert.ToUInt64(_person.ullSize);
-                    TempImageSource = ListImage(TUllsize, _person.Name);
-
-                    Global.Preview_Window.UnsupImage.Source = TempImageSource;
+                    Global.Preview_Window.UnsupImage.Source = ListImage(_person.ullSize, _person.Name);
                     Global.Preview_Window.UnsupName.Content = _person.Name;
                     Global.Preview_Window.UnsupSize.Content = Scan.SizeSuffix((long)_person.ullSize, 2);
                     Global.Preview_Window.UnsupDM.Content = _person.ModifiedDate;

@@ -600,7 +600,6 @@ namespace DalvoVel
 
                                         System.Windows.Media.ImageSource hImage = null;
 
-                                        ulong filesize = Convert.ToUInt64(_DeepScanNodes.ullSize);
                                         // Files (bStatus 0 or 1) get their shell icon, folders the
                                         // shared folder image.
                                         if (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1)
@@ -934,7 +933,6 @@ namespace DalvoVel
 
                             System.Windows.Media.ImageSource hImage = null;
 
-                            ulong filesize = Convert.ToUInt64(_DeepScanNodes.ullSize);
                             if (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1)
                                 hImage = IconManager.GetLargeIcon(_DeepScanNodes.Name, false, false);
                             else
