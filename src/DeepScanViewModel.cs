@@ -845,8 +845,8 @@ namespace DalvoVel
             bool temp_isContained = true;
             if (person.bStatus != 2 && person.bStatus != 3)
             {
-                temp_isContained = SizeUpdate(person);
-                temp_isContained = DateboolUpdate(person, temp_isContained);
+                temp_isContained = PassesSizeFilter(person);
+                temp_isContained = PassesDateFilter(person, temp_isContained);
             }
 
 
@@ -915,9 +915,9 @@ namespace DalvoVel
                             isContained = Global.FilterLists[i].Any(x => extension.Contains(x));
                             if (isContained)
                             {
-                                isContained = SizeUpdate(person);
+                                isContained = PassesSizeFilter(person);
 
-                                isContained = DateboolUpdate(person, isContained);
+                                isContained = PassesDateFilter(person, isContained);
                             }
 
 
@@ -979,7 +979,7 @@ namespace DalvoVel
         /// smaller file at once. Otherwise it marks a failure that a later checked preset or the
         /// range can still overturn. So with both 1 MB and 100 MB checked, a 50 MB file passes.
         /// </summary>
-        public bool SizeUpdate(DeepScanNodes person)
+        public bool PassesSizeFilter(DeepScanNodes person)
         {
             bool temp_isContained = true;
             if (Global.advancefiltertab.b_Onemb_checked)
@@ -1095,7 +1095,7 @@ namespace DalvoVel
         /// Applies only when the size check passed. As with sizes, each checked date preset can
         /// pass the node at once, and a failure can be overturned by a later checked preset.
         /// </summary>
-        public bool DateboolUpdate(DeepScanNodes _person, bool temp_isContained)
+        public bool PassesDateFilter(DeepScanNodes _person, bool temp_isContained)
         {
             if (temp_isContained)
             {

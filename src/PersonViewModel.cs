@@ -703,8 +703,8 @@ namespace DalvoVel
             bool bflag = true;
             if (!(person.bStatus == 2 || person.bStatus == 3))
             {
-                bflag = SizeUpdate(person);
-                bflag = DateboolUpdate(person, bflag);
+                bflag = PassesSizeFilter(person);
+                bflag = PassesDateFilter(person, bflag);
             }
             if (person.bStatus == 2 || person.bStatus == 3)
                 return true;
@@ -760,8 +760,8 @@ namespace DalvoVel
                             temp_isContained = Global.FilterLists[i].Any(x => extension.Contains(x));
                             if (temp_isContained)
                             {
-                                temp_isContained = SizeUpdate(person);
-                                temp_isContained = DateboolUpdate(person, temp_isContained);
+                                temp_isContained = PassesSizeFilter(person);
+                                temp_isContained = PassesDateFilter(person, temp_isContained);
                             }
                         }
                         if (temp_isContained)
@@ -813,7 +813,7 @@ namespace DalvoVel
         /// flags widens the match rather than narrowing it. 1048576 bytes is one MiB, so the limits
         /// are sizes strictly below 1 MiB, 100 MiB and 1 GiB.
         /// </summary>
-        public bool SizeUpdate(Person person)
+        public bool PassesSizeFilter(Person person)
         {
             bool temp_isContained = true;
             if (Global.advancefiltertab.b_Onemb_checked)
@@ -937,7 +937,7 @@ namespace DalvoVel
         /// Returns false at once when the size check already failed. Date flags act like the size
         /// flags: the first one that passes wins.
         /// </summary>
-        public bool DateboolUpdate(Person person, bool temp_isContained)
+        public bool PassesDateFilter(Person person, bool temp_isContained)
         {
             if (temp_isContained)
             {

@@ -318,13 +318,13 @@ namespace DalvoVel
 
         /// <summary>
         /// Same rules as FiltersCheck without the extension test. Size must be tested before date,
-        /// because DateboolUpdate returns a failed size result untouched.
+        /// because PassesDateFilter returns a failed size result untouched.
         /// </summary>
         public Visibility AllfilesChecked(Person person)
         {
             bool temp_isContained = true;
-            temp_isContained = SizeUpdate(person);
-            temp_isContained = DateboolUpdate(person, temp_isContained);
+            temp_isContained = PassesSizeFilter(person);
+            temp_isContained = PassesDateFilter(person, temp_isContained);
             if (person.bStatus == 2 || person.bStatus == 3)
                 return Visibility.Visible;
             else if (temp_isContained)
@@ -379,8 +379,8 @@ namespace DalvoVel
                             temp_isContained = Global.FilterLists[i].Any(x => extd.Contains(x));
                             if (temp_isContained)
                             {
-                                temp_isContained = SizeUpdate(person);
-                                temp_isContained = DateboolUpdate(person, temp_isContained);
+                                temp_isContained = PassesSizeFilter(person);
+                                temp_isContained = PassesDateFilter(person, temp_isContained);
                             }
                         }
                         if (temp_isContained)
@@ -423,7 +423,7 @@ namespace DalvoVel
             catch (Exception ex) { return Visibility.Visible;}
         }
 
-        public bool SizeUpdate(Person person)
+        public bool PassesSizeFilter(Person person)
         {
             bool temp_isContained = true;
             // Each checked size preset is an upper limit, and the presets combine as "any of". A
@@ -560,7 +560,7 @@ namespace DalvoVel
         /// untouched, so dates can only narrow a size match. With no date option checked the input
         /// passes straight through.
         /// </summary>
-        public bool DateboolUpdate(Person person, bool temp_isContained)
+        public bool PassesDateFilter(Person person, bool temp_isContained)
         {
             if (temp_isContained)
             {

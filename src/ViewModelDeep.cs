@@ -108,9 +108,9 @@ namespace DalvoVel
         public Visibility AllfilesChecked(DeepScanNodes person)
         {
             bool temp_isContained = true;
-            temp_isContained = SizeUpdate(person);
+            temp_isContained = PassesSizeFilter(person);
 
-            temp_isContained = DateboolUpdate(person, temp_isContained);
+            temp_isContained = PassesDateFilter(person, temp_isContained);
             
 
             if (person.bStatus == 2 || person.bStatus == 3)
@@ -179,8 +179,8 @@ namespace DalvoVel
                             temp_isContained = Global.FilterLists[i].Any(x => sExtension.Contains(x));
                             if (temp_isContained)
                             {
-                                temp_isContained = SizeUpdate(person);
-                                temp_isContained = DateboolUpdate(person, temp_isContained);
+                                temp_isContained = PassesSizeFilter(person);
+                                temp_isContained = PassesDateFilter(person, temp_isContained);
                             }
                         }
                         if (temp_isContained)
@@ -235,7 +235,7 @@ namespace DalvoVel
         /// still accept it. Preset limits are exclusive: 1048576 bytes (1 MB), 104857600 (100 MB),
         /// 1073741824 (1 GB).
         /// </summary>
-        public bool SizeUpdate(DeepScanNodes person)
+        public bool PassesSizeFilter(DeepScanNodes person)
         {
             bool temp_isContained = true;
             if (Global.advancefiltertab.b_Onemb_checked)
@@ -390,7 +390,7 @@ namespace DalvoVel
         /// Date options also combine as OR and are tested only when the size test passed; a false
         /// input is returned unchanged.
         /// </summary>
-        public bool DateboolUpdate(DeepScanNodes person, bool temp_isContained)
+        public bool PassesDateFilter(DeepScanNodes person, bool temp_isContained)
         {
             bool dateCompare = temp_isContained;
             if (dateCompare)
