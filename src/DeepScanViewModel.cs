@@ -33,7 +33,7 @@ namespace DalvoVel
         private bool _isSelected;
         private Visibility _isRequiredInView;
 
-        bool bYesNo = false;
+        bool bWidenNext = false;
 
         /// <summary>
         /// The path must be set before the children are built below, because each child builds its
@@ -588,9 +588,7 @@ namespace DalvoVel
                 // "Documents2" becomes "Document...". A 9-character name is kept whole.
                 if (CurrentItem.Name.Length > 9)
                 {
-                    var length = CurrentItem.Name.Length;
-                    var newnname = CurrentItem.Name.Remove(8);
-                    nodepath.Name = newnname + "...";
+                    nodepath.Name = CurrentItem.Name.Remove(8) + "...";
 
                 }
                 else
@@ -608,9 +606,7 @@ namespace DalvoVel
                 PathPerson nodepath = new PathPerson();
                 if (temp.Name.Length > 9)
                 {
-                    var length = temp.Name.Length;
-                    var newnname = temp.Name.Remove(8);
-                    nodepath.Name = newnname + "...";
+                    nodepath.Name = temp.Name.Remove(8) + "...";
 
                 }
                 else
@@ -737,7 +733,7 @@ namespace DalvoVel
                     // The width alternates between −1 and +1, so each selection changes it and two
                     // selections of the same node restore it. The flag belongs to each node, not
                     // to the whole tree.
-                    if (bYesNo == false)
+                    if (bWidenNext == false)
                     {
                         columnWidth = new GridLength(Convert.ToInt32(Global.TreePagexaml.TreeColumn.Width.Value) - 1);
 
@@ -748,7 +744,7 @@ namespace DalvoVel
                         columnWidth = new GridLength(Convert.ToInt32(Global.TreePagexaml.TreeColumn.Width.Value) + 1);
                     }
 
-                    bYesNo = !bYesNo;
+                    bWidenNext = !bWidenNext;
                     Global.TreePagexaml.TreeColumn.Width = columnWidth;
 
                     if (Global.Preview_Window != null)

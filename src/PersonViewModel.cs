@@ -81,7 +81,7 @@ namespace DalvoVel
         bool _isSelected;
         Visibility _isRequiredInView;
         private Visibility visibility;
-        bool bYesNo = false;
+        bool bWidenNext = false;
         int ChildrenCount = 0;
         int nCount = 0;
         private PersonViewModel(Person person, PersonViewModel parent)
@@ -473,10 +473,7 @@ namespace DalvoVel
                     // characters stay whole.
                     if (CurrentItem.Name.Length > 9)
                     {
-                        int nCount = CurrentItem.Name.Length;
-                        string szTemp = CurrentItem.Name.Remove(8);
-                        pathpersonitem1.Name = szTemp;
-                        pathpersonitem1.Name = pathpersonitem1.Name + "...";
+                        pathpersonitem1.Name = CurrentItem.Name.Remove(8) + "...";
                     }
                     else {
                         pathpersonitem1.Name = CurrentItem.Name;
@@ -490,10 +487,7 @@ namespace DalvoVel
                     PathPerson pathpersonitem = new PathPerson();
                     if (temp.Name.Length > 9)
                     {
-                        int nCount = temp.Name.Length;
-                        string szTemp = temp.Name.Remove(8);
-                        pathpersonitem.Name = szTemp;
-                        pathpersonitem.Name = pathpersonitem.Name + "...";
+                        pathpersonitem.Name = temp.Name.Remove(8) + "...";
                     }
                     else {
                         pathpersonitem.Name = temp.Name;
@@ -604,7 +598,7 @@ namespace DalvoVel
                             gd = new GridLength(245);
                             Global.TreePagexaml.TreeColumn.Width = gd;
                         }
-                        if (!bYesNo)
+                        if (!bWidenNext)
                         {
                             gd = new GridLength(Convert.ToInt32(Global.TreePagexaml.TreeColumn.Width.Value) - 1);
                         }
@@ -612,7 +606,7 @@ namespace DalvoVel
                         {
                             gd = new GridLength(Convert.ToInt32(Global.TreePagexaml.TreeColumn.Width.Value) + 1);
                         }
-                        bYesNo = !bYesNo;
+                        bWidenNext = !bWidenNext;
                         Global.TreePagexaml.TreeColumn.Width = gd;
 
 
