@@ -45,7 +45,7 @@ namespace DalvoVel
         }
         /// <summary>
         /// Hangs a lost partition (Temp2 / person) directly under the single "Deep Scan" root at
-        /// _quickscan[0]. Both the view-model list and the model list get the item, so they stay
+        /// _roots[0]. Both the view-model list and the model list get the item, so they stay
         /// parallel.
         /// </summary>
         public void FirstNodeAdding(ObservableCollection<DeepScanViewModel> Temp, DeepScanViewModel Temp2, DeepScanViewModel Parent, DeepScanNodes person)

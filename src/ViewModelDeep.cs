@@ -810,7 +810,7 @@ namespace DalvoVel
 
         /// <summary>
         /// The parameter hides the field of the same name. The search starts from the first root's
-        /// children, so _quickscan needs at least one entry; ds_GnodeDetails and GotNode are reset
+        /// children, so _roots needs at least one entry; ds_GnodeDetails and GotNode are reset
         /// so an earlier search does not carry over.
         /// </summary>
         public void FolderTraverse(DeepScanNodes _DeepScanNodes)
